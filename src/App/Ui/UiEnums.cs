@@ -1,0 +1,47 @@
+namespace App.Ui
+{
+    public enum ThemeColor
+    {
+        WHITE,
+        BLACK,
+        LINK,
+    }
+
+    /// <summary>
+    /// Sets the direction in which reader pages move.
+    /// </summary>
+    public enum ScrollDirection
+    {
+        Horizontal,
+        Vertical,
+    }
+
+    public enum ReadingTheme
+    {
+        normal,
+        sepia,
+        night,
+        dark,
+    }
+
+    /// <summary>
+    /// Lists the states a download can be in, including pause, recovery and failure.
+    /// </summary>
+    public enum DownloadState
+    {
+        STARTING,
+        RUNNING,
+        PAUSED,
+        CANCELED,
+        COMPLETED,
+        RECOVERING,
+        FAILED,
+    }
+
+    public enum FitMode
+    {
+        fit_auto,
+        fit_width,
+        fit_height,
+    }
+}

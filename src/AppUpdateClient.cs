@@ -1,0 +1,10 @@
+using valtara.DataAccess.WebService;
+using valtara.DataAccess.WebService.StoreAPI.Request;
+using valtara.DataAccess.WebService.StoreAPI.Response;
+
+internal sealed class AppUpdateClient : WebServiceCaller2, IAppUpdateClient
+{
+    public AppUpdateClient(string baseUrl) : base(baseUrl)
+    {
+    }
+}

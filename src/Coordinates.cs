@@ -1,0 +1,5 @@
+internal struct Coordinates
+{
+    public int X;
+    public int Y;
+}

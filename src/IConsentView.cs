@@ -1,0 +1,10 @@
+using valtara.Business.Consent.Model;
+
+internal interface IConsentView
+{
+    ConsentModel ConsentModel { get; set; }
+
+    void Refresh(int value);
+
+    void Refresh();
+}

@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+public interface IMessageView
+{
+    void ShowMessage(string message);
+
+    void ShowError(string message);
+
+    void ShowMessage(ListBox listBox, string message);
+}

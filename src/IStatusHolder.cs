@@ -1,0 +1,8 @@
+internal interface IStatusHolder
+{
+    bool IsReady();
+
+    object GetValue();
+
+    void Reset();
+}

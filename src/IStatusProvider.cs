@@ -1,0 +1,4 @@
+internal interface IStatusProvider
+{
+    IStatusHolder GetStatus();
+}

@@ -1,0 +1,10 @@
+internal interface IStepRunner
+{
+    void Start();
+
+    void Stop();
+
+    void Pause();
+
+    void Resume();
+}

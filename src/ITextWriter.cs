@@ -1,0 +1,4 @@
+internal interface ITextWriter
+{
+    void Write(string text);
+}

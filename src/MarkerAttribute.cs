@@ -1,0 +1,6 @@
+using System;
+
+[Marker]
+internal sealed class MarkerAttribute : Attribute
+{
+}

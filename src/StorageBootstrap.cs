@@ -1,0 +1,60 @@
+using System;
+using System.Threading;
+
+internal static class StorageBootstrap
+{
+    public static IByteReader CreateStorage()
+    {
+        return TryCreateSecureStorage() ?? new MemoryStorage();
+    }
+
+    private static IByteReader TryCreateSecureStorage()
+    {
+        try
+        {
+            var buffer = new SecureByteBuffer();
+            if (!PassesSelfTest(buffer))
+            {
+                buffer.Dispose();
+                return null;
+            }
+            return buffer;
+        }
+        catch (Exception exception) when (!IsFatal(exception))
+        {
+            return null;
+        }
+    }
+
+    private static bool IsFatal(Exception exception)
+    {
+        return exception is ThreadAbortException || exception is ThreadInterruptedException;
+    }
+
+    private static bool PassesSelfTest(IByteReader storage)
+    {
+        byte[] sample = { 0, 130, 255 };
+        for (int index = 0; index < sample.Length; index++)
+        {
+            byte value = sample[index];
+            storage.TransformByte(index, ref value);
+        }
+
+        if (storage.GetCount() != sample.Length)
+            return false;
+
+        for (int index = 0; index < sample.Length; index++)
+        {
+            byte stored;
+            storage.ReadByte(index, out stored);
+            if (stored != sample[index])
+                return false;
+        }
+
+        storage.Clear();
+        if (storage.GetCount() != 0)
+            return false;
+
+        return true;
+    }
+}

@@ -1,0 +1,277 @@
+using FluentResults;
+using valtara.DataAccess.Database;
+using valtara.DataAccess.Database.CollectionDB;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using static Dapper.SqlMapper;
+using valtara.Business.MyCollection.Model;
+using valtara.Business.PublicBookCatalog;
+
+
+namespace valtara.Business.MyCollection
+{
+    internal sealed class MyCollectionService : ICollectionStore
+    {
+        private IUserProfileService _userProfileService;
+        private readonly CollectionSyncService _collectionSyncService;
+        private List<CollectionDBTable> _list_CollectionDBTable;
+        private bool isUpdatable = false;
+        private CollectionSyncData _collectionSyncData;
+
+
+
+        public MyCollectionService()
+        {
+            this._collectionSyncService = new CollectionSyncService();
+            this._list_CollectionDBTable = openCollectionDB();
+
+
+        }
+
+
+        public bool IsUpdatable
+        {
+            get { return isUpdatable; }
+            set { isUpdatable = value; }
+        }
+
+        public CollectionSyncData SyncData
+        {
+            get { return _collectionSyncData; }
+            set { _collectionSyncData = value; }
+        }
+
+
+
+        public List<CollectionDBTable> openCollectionDB()
+        {
+            return CollectionDBAccess.GetListCollectionDB();
+
+        }
+
+
+
+        public async Task initializeDataBase()
+        {
+            if (this._list_CollectionDBTable.Count > 0)
+            {
+                await Save(this._list_CollectionDBTable, null, false);
+            }
+
+        }
+
+
+        public List<string> GetListOfBookTagIDs(string AlriniaID)
+        {
+            return CollectionDBAccess.GetListBookTagIDs(AlriniaID);
+        }
+
+
+
+
+
+
+
+        public async void updateCollectionDBFromNio(MyCollectionDataModel CurrentSelectedCollection)
+        {
+
+
+            _list_CollectionDBTable = openCollectionDB();
+            bool resultcompare = await this.downloadCollectionUpdate(_list_CollectionDBTable, CurrentSelectedCollection);
+
+            if (resultcompare == true)
+            {
+                await Save(_list_CollectionDBTable, null, true);
+
+                isUpdatable = false;
+            }
+
+
+        }
+
+
+
+
+        public async Task<Result<MyCollectionDataModel>> FindCollectionAsync(string mcode, string email)
+        {
+
+            return await _collectionSyncService.getCollection(mcode, email);
+
+
+
+        }
+
+        public async Task Delete()
+        {
+            await Save(_list_CollectionDBTable, null, false);
+
+        }
+
+
+
+        private async Task<bool> downloadCollectionUpdate(List<CollectionDBTable> list_CollectionDBTable, MyCollectionDataModel myCollectionDataModel)
+        {
+
+
+
+            Result<UpdateCollectionsData> result = await _collectionSyncService.updateCollections(CollectionPropertyHelper.getLastCollectionUpdates());
+
+            List<IndexModel> list_IndexModel = result.Value.blocks.ToList();
+            List<BookNameModel> list_BookNameModel = result.Value.bookList.ToList();
+            List<BookTagModel> list_BookTagModel = result.Value.tagList.ToList();
+            List<BookTaggedModel> list_BookTaggedModel = result.Value.tagged.ToList();
+
+
+            List<CollectionSequenceModel> list_CollectionSequenceModel =
+              result.Value.collectionSequence.Where(item => item.CollectionId == myCollectionDataModel.CollectionId).ToList();
+
+
+            List<IndexModel> list_IndexModelTemp = new List<IndexModel>();
+
+            foreach (var item in list_IndexModel)
+            {
+                if (item.CollectionId == myCollectionDataModel.CollectionId)
+                {
+                    list_IndexModelTemp.Add(item);
+                }
+            }
+
+            List<BookNameModel> list_BookNameModelTemp = new List<BookNameModel>();
+
+            foreach (var item in list_BookNameModel)
+            {
+                if (item.CollectionId == myCollectionDataModel.CollectionId)
+                {
+                    list_BookNameModelTemp.Add(item);
+                }
+            }
+
+
+
+            List<BookTagModel> list_BookTagModelTemp = new List<BookTagModel>();
+
+            foreach (var item in list_BookTagModel)
+            {
+                if (item.CollectionId == myCollectionDataModel.CollectionId)
+                {
+                    list_BookTagModelTemp.Add(item);
+                }
+            }
+
+            List<BookTaggedModel> list_BookTaggedModelTemps = new List<BookTaggedModel>();
+
+            foreach (var item in list_BookTaggedModel)
+            {
+                if (item.CollectionId == myCollectionDataModel.CollectionId)
+                {
+                    list_BookTaggedModelTemps.Add(item);
+                }
+            }
+
+            foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
+            {
+                await collectionDBTable.deleteCollectionSequenceDB(collectionDBTable.alriniaID);
+                await collectionDBTable.deleteIndexDB(collectionDBTable.alriniaID);
+                await collectionDBTable.deleteBookNameDB(collectionDBTable.alriniaID);
+                await collectionDBTable.deleteBookTagTableDB(collectionDBTable.alriniaID);
+                await collectionDBTable.deleteTaggedDB(collectionDBTable.alriniaID);
+
+            }
+
+
+
+
+
+
+
+
+
+
+
+            foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
+            {
+
+                await collectionDBTable.updateCollectionSequenceDB(list_CollectionSequenceModel, collectionDBTable.alriniaID);
+
+
+                await collectionDBTable.updateIndexDB(list_IndexModelTemp, collectionDBTable.alriniaID);
+
+                await collectionDBTable.updateBookNameDB(list_BookNameModelTemp, collectionDBTable.alriniaID);
+                await collectionDBTable.updateBookTagTableDB(list_BookTagModelTemp, collectionDBTable.alriniaID);
+                await collectionDBTable.updateTaggedDB(list_BookTaggedModelTemps, collectionDBTable.alriniaID);
+            }
+
+
+
+
+
+            return true;
+        }
+
+
+        public async Task Save(List<CollectionDBTable> list_CollectionDBTable, List<CollectionSequenceModel> list_CollectionSequenceModel, bool isupdate)
+        {
+            foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
+            {
+                List<CollectionSequenceModel> tableSequences = list_CollectionSequenceModel ?? await collectionDBTable.GetCollectionSequenceDB();
+
+
+                await collectionDBTable.makeCollectionSequenceTable(tableSequences);
+
+                await collectionDBTable.createTableCollectionSchema(collectionDBTable.alriniaID, true);
+                await collectionDBTable.copyDataToClctNewTable(isupdate);
+                await collectionDBTable.copyDataToCollectionBookSelectTable(collectionDBTable);
+                await collectionDBTable.dropExistingTables(collectionDBTable.alriniaID);
+                await collectionDBTable.renameTableNewToMain(collectionDBTable.alriniaID, true);
+                await collectionDBTable.createDatabaseViews(collectionDBTable.alriniaID, tableSequences);
+
+
+
+
+            }
+
+        }
+
+
+        public async Task Clear()
+        {
+
+            if (this._list_CollectionDBTable.Count > 0)
+            {
+                _list_CollectionDBTable = openCollectionDB();
+
+                foreach (CollectionDBTable collectionDBTable in _list_CollectionDBTable)
+                {
+
+                    Stream fs = collectionDBTable.OpenCollectionAssetsDB();
+                    await collectionDBTable.copyCollectionImageFiles(fs);
+
+                }
+            }
+
+
+
+
+
+        }
+
+        public async Task SaveCollectionData(MyCollectionDataModel myCollectionDataModel)
+        {
+            int collectionId = myCollectionDataModel.CollectionId;
+            await _collectionSyncService.SaveCollection(collectionId);
+        }
+
+
+        public async Task Delete(string alriniaID)
+        {
+            await _collectionSyncService.removeCollection(alriniaID);
+            _list_CollectionDBTable = openCollectionDB();
+        }
+
+
+
+    }
+}
