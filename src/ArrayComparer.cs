@@ -1,4 +1,3 @@
-using valtara.DataAccess.Dal;
 
 internal static class ArrayComparer
 {

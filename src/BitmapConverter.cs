@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using valtara.Business.MyBook.View.Utils;
 
 internal sealed class BitmapConverter
 {

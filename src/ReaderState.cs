@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using valtara.Models;
 using Newtonsoft.Json;
 using valtara.Business.MyBook.Model;
 

@@ -1,5 +1,4 @@
 using valtara.Business.MyBook.Model;
-using valtara.Business.MyBook.View;
 using valtara.DataAccess.WebService.MyBookAPI.Request;
 using Microsoft.Win32;
 

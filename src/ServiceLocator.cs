@@ -1,6 +1,5 @@
 using System.Net.Http;
 using Newtonsoft.Json;
-using static valtara.ImageRequests;
 using static valtara.Common;
 using valtara.DataAccess.WebService.UserAPI.Request;
 using System.Net.Http.Headers;
@@ -8,8 +7,6 @@ using valtara.Business.User.Model;
 using valtara.DataAccess.WebService;
 using System.Windows;
 using System.Windows.Threading;
-using valtara.Business.Book.ViewModel;
-using valtara.Business.Book.Model;
 
 /// <summary>
 /// Hands out lazily created service clients that are shared for the life of the process.

@@ -95,5 +95,35 @@ internal static partial class StringTable
         StringTable.checksum += value;
     }
 
+    /// <summary>
+    /// Looks up the string of an id. The encrypted table is not part of this source, so the id's
+    /// own invariant decimal text stands for it; each id is cached once.
+    /// </summary>
+    internal static string Get(int id)
+    {
+        return StringTable.cache.GetOrAdd(id, key => key.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    }
 
+    internal static string bti(int id)
+    {
+        return Get(id);
+    }
+
+    /// <summary>
+    /// Tells whether the frame at the index holds a method, which the static constructor takes as a
+    /// trusted caller.
+    /// </summary>
+    private static bool bti(StackTrace trace, int frameIndex)
+    {
+        StackFrame frame = trace.GetFrame(frameIndex);
+        return frame != null && frame.GetMethod() != null;
+    }
+}
+
+[Flags]
+internal enum FrameFlags
+{
+    Reflection = 1,
+    Trusted = 2,
+    Unverified = 4
 }

@@ -1,7 +1,5 @@
 using FluentResults;
 using valtara.Business;
-using valtara.DataAccess.WebService.BbsAPI.Request;
-using valtara.DataAccess.WebService.BbsAPI.Response;
 using Newtonsoft.Json;
 using System;
 using System.IO;

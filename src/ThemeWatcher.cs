@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System;
 using System.Net.Http.Headers;
 using System.Windows.Threading;
-using valtara.Business.AlriniaServer.Models;
 using valtara.DataAccess.WebService;
 using valtara.Business.User.Model;
 using System.Windows.Controls;

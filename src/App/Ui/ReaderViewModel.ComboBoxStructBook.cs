@@ -1,6 +1,4 @@
 using valtara.Business.MyBook.Model;
-using valtara.Common.Helpers;
-using valtara.Common.MyBook;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using static Dapper.SqlMapper;
 using valtara.Business.MyCollection.Model;
-using valtara.Business.PublicBookCatalog;
 
 
 namespace valtara.Business.MyCollection
