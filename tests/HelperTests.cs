@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Xunit;
+
+public class HelperTests
+{
+    [Fact]
+    public void Md5HexIsLowerCaseDigestOfTheAsciiText()
+    {
+        Assert.Equal("5f4dcc3b5aa765d61d8327deb882cf99", CryptoHelper.ComputeMd5Hex("password"));
+    }
+
+    [Fact]
+    public void HmacSha256IsBase64OfTheKeyedDigest()
+    {
+        // RFC 4231 test case 2.
+        Assert.Equal("W9zBRr9gdU5qBCQmCJV1x1oAPwidJzmDnexYuWTsOEM=",
+            CryptoHelper.ComputeHmacSha256("what do ya want for nothing?", "Jefe"));
+    }
+
+    [Fact]
+    public void Base64RoundTripsUtf8AndTreatsNullAsEmpty()
+    {
+        Assert.Equal("héllo", CryptoHelper.DecodeBase64(CryptoHelper.EncodeBase64("héllo")));
+        Assert.Equal(string.Empty, CryptoHelper.EncodeBase64(null));
+        Assert.Equal(string.Empty, CryptoHelper.DecodeBase64(null));
+    }
+
+    private sealed class Counted
+    {
+        [JsonConverter(typeof(IntegerJsonConverter))]
+        public int Count { get; set; }
+    }
+
+    [Fact]
+    public void IntegerConverterReadsNumbersStringsAndNull()
+    {
+        Assert.Equal(7, JsonConvert.DeserializeObject<Counted>("{\"Count\":\"7\"}").Count);
+        Assert.Equal(0, JsonConvert.DeserializeObject<Counted>("{\"Count\":null}").Count);
+        Assert.Equal("{\"Count\":3}", JsonConvert.SerializeObject(new Counted { Count = 3 }));
+        Assert.Throws<FormatException>(() => JsonConvert.DeserializeObject<Counted>("{\"Count\":\"1.5\"}"));
+    }
+
+    [Fact]
+    public void KeyValueParserChecksItsInputOnlyWhenEnumerated()
+    {
+        IEnumerable<KeyValuePair<string, string>> lazy = KeyValueParser.Parse(null);
+        Assert.Throws<ArgumentException>(() => lazy.ToList());
+        Assert.Single(KeyValueParser.Parse("page.html?a=1"));
+        Assert.Empty(KeyValueParser.Parse("page.html"));
+    }
+}
