@@ -18,12 +18,12 @@ namespace valtara.DataAccess.Database.UserDB
         {
             UserDBTable result = null;
 
-            using (var connection = OpenConnection())
+            using (var connection = CreateConnection())
             {
                 try
                 {
                     // The explicit Open, paired with Close in finally, presumes that
-                    // OpenConnection returns a connection that is not yet open.
+                    // CreateConnection returns a connection that is not yet open.
                     connection.Open();
                     result = connection.Get<UserDBTable>(user_name);
                 }
@@ -43,7 +43,7 @@ namespace valtara.DataAccess.Database.UserDB
 
         public void DeleteAllData()
         {
-            using (var connection = OpenConnection())
+            using (var connection = CreateConnection())
             {
                 try
                 {
@@ -67,7 +67,7 @@ namespace valtara.DataAccess.Database.UserDB
             // Returns null on a SQLiteException, while an empty table yields an empty list.
             List<UserDBTable> result = null;
 
-            using (var connection = OpenConnection())
+            using (var connection = CreateConnection())
             {
                 try
                 {
@@ -90,7 +90,7 @@ namespace valtara.DataAccess.Database.UserDB
 
         public void ClearCurrentLoggedInUser()
         {
-            using (var connection = OpenConnection())
+            using (var connection = CreateConnection())
             {
                 try
                 {
@@ -109,6 +109,15 @@ namespace valtara.DataAccess.Database.UserDB
                     connection.Close();
                 }
             }
+        }
+
+        /// <summary>
+        /// The user whose row holds a token (ClearCurrentLoggedInUser clears it); null when nobody
+        /// is logged in or the read fails.
+        /// </summary>
+        public UserDBTable GetCurrentLoggedInUser()
+        {
+            return GetAllUser()?.Find(user => !string.IsNullOrEmpty(user.enc_token));
         }
 
         /// <summary>
