@@ -1,5 +1,8 @@
 using Dapper;
+using Dapper.Contrib.Extensions;
+using FluentResults;
 using valtara.Business.MyCollection.Model;
+using valtara.DataAccess.WebService.CollectionAPI.Request;
 using valtara.DataAccess.Database.CollectionDB;
 using System;
 using System.Collections.Generic;
@@ -27,7 +30,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
         var userName = ServiceLocator2.GetLogger().GetCurrentUser().UserName;
         List<CollectionDBTable> record = new List<CollectionDBTable>();
 
-        using (var conn = dbCollectionPath())
+        using (var conn = CreateConnection())
         {
             try
             {
@@ -316,7 +319,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
     {
         string sql = "INSERT INTO Collections (user_name, collection_name, server_collection_id, order_id, status, edit_date, books) VALUES (@user_name, @collection_name, @server_collection_id, @order_id, @status, @edit_date, @books)";
 
-        using (var conn = dbCollectionPath())
+        using (var conn = CreateConnection())
         {
             conn.Open();
 
@@ -362,7 +365,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
         // are bound as parameters but are not columns this statement changes.
         string sql = "UPDATE Collections SET books=@books, edit_date=@edit_date,  status=@status WHERE collection_id = @collection_id AND user_name = @user_name";
 
-        using (var conn = dbCollectionPath())
+        using (var conn = CreateConnection())
         {
             conn.Open();
 
@@ -381,6 +384,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
                             cmd.Parameters.AddWithValue("@edit_date", value.edit_date);
                             cmd.Parameters.AddWithValue("@books", value.books ?? string.Empty);
                             cmd.Parameters.AddWithValue("@server_collection_id", value.server_collection_id ?? string.Empty);
+                            cmd.Parameters.AddWithValue("@collection_id", value.collection_id);
                             cmd.ExecuteNonQuery();
                             // As with the insert, a failed update never commits, so the row stays
                             // as it was.
@@ -404,7 +408,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
         // This adds a new history row on every call and never replaces an earlier one.
         string sql = "INSERT INTO collection_history (collection_name, status, edit_date, collection_id, user_name) VALUES (@collection_name, @status, @edit_date, @collection_id, @user_name)";
 
-        using (var conn = dbCollectionPath())
+        using (var conn = CreateConnection())
         {
             conn.Open();
 
@@ -444,5 +448,59 @@ internal sealed partial class CollectionSyncService : BaseRepository
     }
 
     #endregion
+
+    public List<CollectionDBTable> GetCollectionTables()
+    {
+        using (var conn = CreateConnection())
+        {
+            return conn.Query<CollectionDBTable>("SELECT * FROM collections ORDER BY order_id").AsList();
+        }
+    }
+
+    private List<CollectionDBTable> GetCollectionsByServerId(string serverCollectionId)
+    {
+        using (var conn = CreateConnection())
+        {
+            return conn.Query<CollectionDBTable>("SELECT * FROM collections WHERE server_collection_id = @serverCollectionId", new { serverCollectionId }).AsList();
+        }
+    }
+
+    /// <summary>
+    /// Keeps a history row of each stored collection that the service knows by this id.
+    /// </summary>
+    public async Task SaveCollection(int collectionId)
+    {
+        foreach (CollectionDBTable collection in GetCollectionsByServerId(collectionId.ToString()))
+        {
+            await InsertHistoryAsync(collection);
+        }
+    }
+
+    /// <summary>
+    /// Deletes the collection's row and keeps a history row of it with the removed status.
+    /// </summary>
+    public async Task removeCollection(string collectionId)
+    {
+        using (var conn = CreateConnection())
+        {
+            List<CollectionDBTable> removed = conn.Query<CollectionDBTable>("SELECT * FROM collections WHERE collection_id = @collectionId", new { collectionId }).AsList();
+            foreach (CollectionDBTable collection in removed)
+            {
+                collection.status = COLLECTION_STATUS_REMOVE;
+                await InsertHistoryAsync(collection);
+            }
+            await conn.DeleteAsync(removed);
+        }
+    }
+
+    public Task<Result<MyCollectionDataModel>> getCollection(string mcode, string email)
+    {
+        return new MyCollectionService2().SyncMyCollectionAsync(new UserSyncMyCollectionRequest(mcode, email));
+    }
+
+    public Task<Result<UpdateCollectionsData>> updateCollections(UpdateCollectionRequest request)
+    {
+        return new CollectionUpdater().UpdateCollectionAsync(request);
+    }
 
 }

@@ -16,7 +16,7 @@ internal sealed class MyBookDataAccess : BaseRepository
     public MyBookDBTable GetBookByKey(string key)
     {
         MyBookDBTable result = null;
-        using (System.Data.SQLite.SQLiteConnection sqliteConnection = this.inr())
+        using (System.Data.SQLite.SQLiteConnection sqliteConnection = CreateConnection())
         {
             try
             {
@@ -38,9 +38,9 @@ internal sealed class MyBookDataAccess : BaseRepository
     public void CreateTables()
     {
         string sqlStr = string.Format(StringTable.bti(-2033465532), new object[0]);
-        this.cpc(sqlStr);
+        this.NonQuery(sqlStr);
         sqlStr = string.Format(StringTable.bti(-2033465444), new object[0]);
-        this.cpc(sqlStr);
+        this.NonQuery(sqlStr);
     }
 
     public void SaveBook(MyBookDBTable book)
@@ -73,12 +73,12 @@ internal sealed class MyBookDataAccess : BaseRepository
 
         if (list.Count > 0)
         {
-            this.cpf<MyBookDBTable>(list);
+            this.UpdateMultipleRecords<MyBookDBTable>(list);
         }
 
         if (list2.Count > 0)
         {
-            this.cpe<MyBookDBTable>(list2);
+            this.BatchInsert<MyBookDBTable>(list2);
         }
     }
 
@@ -99,7 +99,7 @@ internal sealed class MyBookDataAccess : BaseRepository
 
         if (list.Count > 0)
         {
-            using (System.Data.SQLite.SQLiteConnection sqliteConnection = this.inr())
+            using (System.Data.SQLite.SQLiteConnection sqliteConnection = CreateConnection())
             {
                 try
                 {
@@ -121,6 +121,6 @@ internal sealed class MyBookDataAccess : BaseRepository
 
     public void ClearAll()
     {
-        this.cpc(StringTable.bti(-2033467156), null);
+        this.NonQuery(StringTable.bti(-2033467156), null);
     }
 }

@@ -125,7 +125,7 @@ namespace valtara.Business.MyCollection
 
 
             List<CollectionSequenceModel> list_CollectionSequenceModel =
-              result.Value.collectionSequence.Where(item => item.CollectionId == myCollectionDataModel.CollectionId).ToList();
+              result.Value.collectionSequence.Where(item => item.CollectionID == myCollectionDataModel.CollectionId.ToString()).ToList();
 
 
             List<IndexModel> list_IndexModelTemp = new List<IndexModel>();
@@ -172,11 +172,11 @@ namespace valtara.Business.MyCollection
 
             foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
             {
-                await collectionDBTable.deleteCollectionSequenceDB(collectionDBTable.alriniaID);
-                await collectionDBTable.deleteIndexDB(collectionDBTable.alriniaID);
-                await collectionDBTable.deleteBookNameDB(collectionDBTable.alriniaID);
-                await collectionDBTable.deleteBookTagTableDB(collectionDBTable.alriniaID);
-                await collectionDBTable.deleteTaggedDB(collectionDBTable.alriniaID);
+                await collectionDBTable.deleteCollectionSequenceDB(collectionDBTable.collection_id);
+                await collectionDBTable.deleteIndexDB(collectionDBTable.collection_id);
+                await collectionDBTable.deleteBookNameDB(collectionDBTable.collection_id);
+                await collectionDBTable.deleteBookTagTableDB(collectionDBTable.collection_id);
+                await collectionDBTable.deleteTaggedDB(collectionDBTable.collection_id);
 
             }
 
@@ -193,14 +193,14 @@ namespace valtara.Business.MyCollection
             foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
             {
 
-                await collectionDBTable.updateCollectionSequenceDB(list_CollectionSequenceModel, collectionDBTable.alriniaID);
+                await collectionDBTable.updateCollectionSequenceDB(list_CollectionSequenceModel, collectionDBTable.collection_id);
 
 
-                await collectionDBTable.updateIndexDB(list_IndexModelTemp, collectionDBTable.alriniaID);
+                await collectionDBTable.updateIndexDB(list_IndexModelTemp, collectionDBTable.collection_id);
 
-                await collectionDBTable.updateBookNameDB(list_BookNameModelTemp, collectionDBTable.alriniaID);
-                await collectionDBTable.updateBookTagTableDB(list_BookTagModelTemp, collectionDBTable.alriniaID);
-                await collectionDBTable.updateTaggedDB(list_BookTaggedModelTemps, collectionDBTable.alriniaID);
+                await collectionDBTable.updateBookNameDB(list_BookNameModelTemp, collectionDBTable.collection_id);
+                await collectionDBTable.updateBookTagTableDB(list_BookTagModelTemp, collectionDBTable.collection_id);
+                await collectionDBTable.updateTaggedDB(list_BookTaggedModelTemps, collectionDBTable.collection_id);
             }
 
 
@@ -220,12 +220,12 @@ namespace valtara.Business.MyCollection
 
                 await collectionDBTable.makeCollectionSequenceTable(tableSequences);
 
-                await collectionDBTable.createTableCollectionSchema(collectionDBTable.alriniaID, true);
+                await collectionDBTable.createTableCollectionSchema(collectionDBTable.collection_id, true);
                 await collectionDBTable.copyDataToClctNewTable(isupdate);
                 await collectionDBTable.copyDataToCollectionBookSelectTable(collectionDBTable);
-                await collectionDBTable.dropExistingTables(collectionDBTable.alriniaID);
-                await collectionDBTable.renameTableNewToMain(collectionDBTable.alriniaID, true);
-                await collectionDBTable.createDatabaseViews(collectionDBTable.alriniaID, tableSequences);
+                await collectionDBTable.dropExistingTables(collectionDBTable.collection_id);
+                await collectionDBTable.renameTableNewToMain(collectionDBTable.collection_id, true);
+                await collectionDBTable.createDatabaseViews(collectionDBTable.collection_id, tableSequences);
 
 
 

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Dapper;
+using valtara.Business.MyCollection;
+using valtara.Business.MyCollection.Model;
+using valtara.DataAccess.Database;
+using valtara.DataAccess.Database.CollectionDB;
+using valtara.DataAccess.Database.UserDB;
+using Xunit;
+
+/// <summary>
+/// The collection jobs on the program's SQLite file, in a temporary data folder, with a logged-in
+/// user.
+/// </summary>
+[Collection("LocalDatabase")]
+public class CollectionStoreTests : IDisposable
+{
+    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    private readonly CollectionSyncService service = new CollectionSyncService();
+
+    public CollectionStoreTests()
+    {
+        Directory.CreateDirectory(folder);
+        AppPaths.CachedDataFolder = folder;
+        new SchemaMigrator().MigrateAsync().Wait();
+        new UserDBRepository().SaveUser(new UserDBTable { user_name = "ann", enc_token = "token" });
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    private List<T> Query<T>(string sql)
+    {
+        using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, AppPaths.DatabaseFileName)))
+        {
+            return connection.Query<T>(sql).ToList();
+        }
+    }
+
+    private static CollectionDBTable FromService(string id, string name, int deleted, params string[] books)
+    {
+        return new CollectionDBTable(new Collections { CollectionID = id, CollectionName = name, BookIDList = books.ToList(), EditDate = "2026-01-02", Deleted = deleted });
+    }
+
+    [Fact]
+    public async Task SyncedCollectionIsSavedOnceAndARemovedOneIsSkipped()
+    {
+        List<CollectionDBTable> fromService = new List<CollectionDBTable> { FromService("17", "Novels", 0, "b1", "b2"), FromService("18", "Old", 1) };
+        await service.ProcessTablesAsync(fromService);
+        await service.ProcessTablesAsync(fromService);
+
+        CollectionDBTable stored = Assert.Single(await service.LoadCollectionTablesAsync());
+        Assert.Equal(("ann", "Novels", "17", Collections.COLLECTION_STATUS_DEFAULT), (stored.user_name, stored.collection_name, stored.server_collection_id, stored.status));
+        Assert.Equal(new[] { "b1", "b2" }, CollectionDBAccess.GetListBookTagIDs(stored.collection_id));
+    }
+
+    [Fact]
+    public async Task BooksOfAStoredCollectionChangeButItsNameStays()
+    {
+        await service.InsertCollectionAsync(FromService("17", "Novels", 0, "b1"));
+        CollectionDBTable stored = CollectionDBAccess.GetListCollectionDB().Single();
+
+        stored.books = "b2,b3";
+        stored.status = Collections.COLLECTION_STATUS_MOVE;
+        stored.collection_name = "Renamed";
+        await service.UpdateCollectionAsync(stored);
+
+        CollectionDBTable updated = CollectionDBAccess.GetListCollectionDB().Single();
+        Assert.Equal(new[] { "b2", "b3" }, CollectionDBAccess.GetListBookTagIDs(updated.collection_id));
+        Assert.Equal(Collections.COLLECTION_STATUS_MOVE, updated.status);
+        // The given UPDATE does not set collection_name, so a rename is not kept.
+        Assert.Equal("Novels", updated.collection_name);
+    }
+
+    [Fact]
+    public async Task SavedAndRemovedCollectionsLeaveHistoryRows()
+    {
+        await service.InsertCollectionAsync(FromService("17", "Novels", 0, "b1"));
+        await service.SaveCollection(17);
+        await service.removeCollection(CollectionDBAccess.GetListCollectionDB().Single().collection_id);
+
+        Assert.Empty(CollectionDBAccess.GetListCollectionDB());
+        Assert.Equal(new[] { ("Novels", Collections.COLLECTION_STATUS_DEFAULT), ("Novels", Collections.COLLECTION_STATUS_REMOVE) },
+            Query<(string, long)>("SELECT collection_name, status FROM collection_history").Select(row => (row.Item1, (int)row.Item2)));
+    }
+
+    [Fact]
+    public async Task SavingTheCollectionsRebuildsEachOnesBookTable()
+    {
+        await service.InsertCollectionAsync(FromService("17", "Novels", 0, "b2", "b1"));
+        string id = CollectionDBAccess.GetListCollectionDB().Single().collection_id;
+
+        await new MyCollectionService().initializeDataBase();
+
+        Assert.Equal(new[] { "b2", "b1" }, Query<string>("SELECT book_id FROM \"clct_" + id + "\" ORDER BY order_id"));
+        Assert.Equal(new[] { id }, Query<string>("SELECT collection_id FROM collection_sequence"));
+    }
+}
