@@ -19,10 +19,11 @@ internal sealed class AppPaths
 	public static string DataFolderName = StringTable.Get(-2033492667);
 	/// <summary>
 	/// These choices are made when the statics initialize, so changing IsDebugBuild later leaves
-	/// them unchanged.
+	/// them unchanged. The ALVATIX_SERVER environment variable, when set, takes the place of both
+	/// server addresses (e.g. http://127.0.0.1:5080/ for the local stub service).
 	/// </summary>
-	public static string ActiveServerName = IsDebugBuild ? StringTable.Get(-2033492538) : StringTable.Get(-2033492603);
-	public static string ServerRoot = IsDebugBuild ? StringTable.Get(-2033492386) : StringTable.Get(-2033492356);
+	public static string ActiveServerName = Environment.GetEnvironmentVariable("ALVATIX_SERVER") ?? (IsDebugBuild ? StringTable.Get(-2033492538) : StringTable.Get(-2033492603));
+	public static string ServerRoot = Environment.GetEnvironmentVariable("ALVATIX_SERVER") ?? (IsDebugBuild ? StringTable.Get(-2033492386) : StringTable.Get(-2033492356));
 	/// <summary>
 	/// Every endpoint is ServerRoot plus a suffix, so changing ServerRoot moves all of them.
 	/// </summary>

@@ -15,7 +15,7 @@ internal sealed class AppUpdateChecker
 	{
 		try
 		{
-			ServerResponse<GetLatestAutoUpdateAppVerResponse> response = await updateClient.__n27d0fd1edff80e0ac4289e29(request);
+			ServerResponse<GetLatestAutoUpdateAppVerResponse> response = await updateClient.GetLatestVersion(request);
 			// A response without a status counts as a failure, so Status is never read when null.
 			if (response.Status == null)
 			{

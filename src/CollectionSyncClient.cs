@@ -14,11 +14,11 @@ internal sealed class CollectionSyncClient : WebServiceCaller2, ICollectionSyncC
 
 	public async Task<ServerResponse<MyCollectionDataModel>> Sync(UserSyncMyCollectionRequest request)
 	{
-		return await base.ill11ils11ilI(request);
+		return await base.SendAsync<MyCollectionDataModel>("CollectionLogic", "UserSyncMyCollection", request, null);
 	}
 
 	public async Task<ServerResponse<UpdateCollectionsData>> Sync(UpdateCollectionRequest request)
 	{
-		return await base.ilI1il1IiI1l(request);
+		return await base.SendAsync<UpdateCollectionsData>("CollectionLogic", "UpdateCollection", request, null);
 	}
 }

@@ -19,7 +19,7 @@ internal sealed class ConsentLoader
     {
         try
         {
-            ServerResponse<ConsentModel> serverResponse = await consentAPI.UserGetConsent(request);
+            ServerResponse<ConsentModel> serverResponse = await consentAPI.GetConsent(request);
             if (serverResponse.Status.success)
             {
                 return Result.Ok(serverResponse.Data);

@@ -14,11 +14,11 @@ internal sealed class MyBookServiceClient : WebServiceCaller2, IMyBookApi {
     }
 
     public async Task<ServerResponse<UserOpenBookResponse>> OpenBook(UserOpenBookRequest request) {
-        return await this.SendAsync<ServerResponse<UserOpenBookResponse>>("/Logic/", "UserOpenBook", request, null);
+        return await this.SendAsync<UserOpenBookResponse>("/Logic/", "UserOpenBook", request, null);
     }
 
     public async Task<BookDownloadStartResponse> StartBookDownload(BookDownloadStartRequest request, ServiceLink progress) {
-        BookDownloadStartResponse bookDownloadStartResponse = await this.SendAsync<BookDownloadStartResponse>("/Logic/", "BookDownloadStart", request, progress);
+        BookDownloadStartResponse bookDownloadStartResponse = await this.SendAndDeserializeAsync<BookDownloadStartResponse>("/Logic/", "BookDownloadStart", request, progress);
         return bookDownloadStartResponse;
     }
 
@@ -59,7 +59,7 @@ internal sealed class MyBookServiceClient : WebServiceCaller2, IMyBookApi {
     /// add-browsed-file endpoint.
     /// </summary>
     public async Task<ServerResponse<object>> RemoveBooks(string command, string[] arguments) {
-        ServerResponse<object> serverResponse = await this.SendAsync<ServerResponse<object>>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.ADD_BROWSED_FILE_TO_BOOK_CLOUD_LOCATION, new Dictionary<string, object>
+        ServerResponse<object> serverResponse = await this.SendAsync<object>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.ADD_BROWSED_FILE_TO_BOOK_CLOUD_LOCATION, new Dictionary<string, object>
         {
             ["bookKey"] = command,
             ["browsedFiles"] = arguments
@@ -68,22 +68,22 @@ internal sealed class MyBookServiceClient : WebServiceCaller2, IMyBookApi {
     }
 
     public async Task<ServerResponse<CloudResult>> SearchMyCloud(UserSearchMyCloudRequest request) {
-        ServerResponse<CloudResult> serverResponse = await this.SendAsync<ServerResponse<CloudResult>>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_SEARCH_MY_CLOUD, request, null);
+        ServerResponse<CloudResult> serverResponse = await this.SendAsync<CloudResult>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_SEARCH_MY_CLOUD, request, null);
         return serverResponse;
     }
 
     public async Task<ServerResponse<object>> ArchiveMyCloudBook(UserMoveBookFromMyCloudToArchiveRequest request) {
-        ServerResponse<object> response = await this.SendAsync<ServerResponse<object>>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_MOVE_BOOK_FROM_MYCLOUD_TO_ARCHIVE, request, null);
+        ServerResponse<object> response = await this.SendAsync<object>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_MOVE_BOOK_FROM_MYCLOUD_TO_ARCHIVE, request, null);
         return response;
     }
 
     public async Task<ServerResponse<object>> SetReadingPage(UserSetCurrentReadingPageRequest request) {
-        ServerResponse<object> serverResponse = await this.SendAsync<ServerResponse<object>>("/Logic/", "UserSetCurrentReadingPage", request, null);
+        ServerResponse<object> serverResponse = await this.SendAsync<object>("/Logic/", "UserSetCurrentReadingPage", request, null);
         return serverResponse;
     }
 
     public async Task<ServerResponse<UserGetBookTocResponse>> GetBookToc(UserGetBookTocRequest request) {
-        ServerResponse<UserGetBookTocResponse> serverResponse = await this.SendAsync<ServerResponse<UserGetBookTocResponse>>("/Logic/", "UserGetBookToc", request, null);
+        ServerResponse<UserGetBookTocResponse> serverResponse = await this.SendAsync<UserGetBookTocResponse>("/Logic/", "UserGetBookToc", request, null);
         return serverResponse;
     }
 
@@ -96,10 +96,10 @@ internal sealed class MyBookServiceClient : WebServiceCaller2, IMyBookApi {
     }
 
     public async Task<ServerResponse<UserGetMultipleOptkeyResponse>> GetMultipleOptKeys(UserGetMultipleOptkeyRequest request, ServiceLink progress) {
-        return await this.SendAsync<ServerResponse<UserGetMultipleOptkeyResponse>>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_GET_MULTIPLE_OPTKEY, request, progress);
+        return await this.SendAsync<UserGetMultipleOptkeyResponse>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.USER_GET_MULTIPLE_OPTKEY, request, progress);
     }
 
     public async Task<ServerResponse<object>> AddBookReview(AddBookReviewRequest request) {
-        return await this.SendAsync<ServerResponse<object>>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.ADD_BOOK_REVIEW, request, null);
+        return await this.SendAsync<object>(ApiClientConstants.LOGIC_PATH, ApiClientConstants.ADD_BOOK_REVIEW, request, null);
     }
 }

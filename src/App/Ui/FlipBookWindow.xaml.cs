@@ -1,7 +1,10 @@
 using System;
 using System.Globalization;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
+using valtara.DataAccess.WebService;
+using valtara.DataAccess.WebService.CommentAPI.Request;
 
 internal sealed partial class CommentServiceClient : WebServiceCaller2, ICommentClient
 {
@@ -9,6 +12,11 @@ internal sealed partial class CommentServiceClient : WebServiceCaller2, IComment
     {
 
 
+    }
+
+    public async Task<ServerResponse<object>> AddComment(UserAddCommentRequest request)
+    {
+        return await SendAsync<object>("CommentLogic", "UserAddComment", request, null);
     }
 }
 

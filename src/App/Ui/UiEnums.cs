@@ -36,6 +36,7 @@ namespace App.Ui
         COMPLETED,
         RECOVERING,
         FAILED,
+        SUCCEEDED,
     }
 
     public enum FitMode

@@ -1,0 +1,24 @@
+using valtara.DataAccess.WebService.Base;
+using Newtonsoft.Json;
+
+namespace valtara.DataAccess.WebService.MyBookAPI.Request
+{
+    internal class AddBookReviewRequest : BaseRequest
+    {
+        public AddBookReviewRequest(string token, string bookId, string review)
+        {
+            Token = token;
+            BookId = bookId;
+            Review = review;
+        }
+
+        [JsonProperty("token")]
+        public string Token { get; set; }
+
+        [JsonProperty("book_id")]
+        public string BookId { get; set; }
+
+        [JsonProperty("review")]
+        public string Review { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using valtara.DataAccess.WebService.Base;
+using Newtonsoft.Json;
+
+namespace valtara.DataAccess.WebService.MyBookAPI.Request
+{
+    internal class UserOpenBookRequest : BaseRequest
+    {
+        public UserOpenBookRequest(string token, string bookId)
+        {
+            Token = token;
+            BookId = bookId;
+        }
+
+        [JsonProperty("token")]
+        public string Token { get; set; }
+
+        [JsonProperty("book_id")]
+        public string BookId { get; set; }
+    }
+}

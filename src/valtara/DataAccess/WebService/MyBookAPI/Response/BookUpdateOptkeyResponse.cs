@@ -1,0 +1,6 @@
+namespace valtara.DataAccess.WebService.MyBookAPI.Response
+{
+    internal class BookUpdateOptkeyResponse
+    {
+    }
+}

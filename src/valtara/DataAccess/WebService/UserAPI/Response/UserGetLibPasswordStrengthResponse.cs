@@ -1,0 +1,6 @@
+namespace valtara.DataAccess.WebService.UserAPI.Response
+{
+    internal class UserGetLibPasswordStrengthResponse
+    {
+    }
+}
