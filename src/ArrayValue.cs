@@ -35,13 +35,13 @@ internal sealed class ArrayValue : TypedValueBase
 		indices = value;
 	}
 
-	public override object GetValue()
+	public override object GetBoxedValue()
 	{
 		// The indices must match the array's rank and bounds, or Array.GetValue throws.
 		return GetArray().GetValue(GetIndices());
 	}
 
-	public override void SetValue(object value)
+	public override void SetBoxedValue(object value)
 	{
 		GetArray().SetValue(value, GetIndices());
 	}
@@ -49,7 +49,7 @@ internal sealed class ArrayValue : TypedValueBase
 	/// <summary>
 	/// Shallow: the clone shares both the array and the indices array with this instance.
 	/// </summary>
-	public override TypedValueBase2 Clone()
+	public override TypedValueBase2 Copy()
 	{
 		ArrayValue copy = new ArrayValue();
 		copy.SetArray(GetArray());
@@ -59,7 +59,7 @@ internal sealed class ArrayValue : TypedValueBase
 		return copy;
 	}
 
-	public override TypedValueBase2 CopyFrom(TypedValueBase2 source)
+	public override TypedValueBase2 Apply(TypedValueBase2 source)
 	{
 		SetTag(source.GetTag());
 		// Only another kind-11 value can be copied. The tag is set before the kind check, so it
@@ -75,7 +75,7 @@ internal sealed class ArrayValue : TypedValueBase
 		throw new ArgumentOutOfRangeException();
 	}
 
-	public override bool ValueEquals(TypedValueBase value)
+	public override bool IsSameValue(TypedValueBase value)
 	{
 		// Throws InvalidCastException for a non-ArrayValue. Equality means the same array instance
 		// and equal indices.

@@ -18,12 +18,12 @@ internal sealed class BoolValue : TypedValueBase2
         this.value = value;
     }
 
-    public override object __n7f97edec34f47e730ba5098d()
+    public override object GetRawValue()
     {
         return GetValue();
     }
 
-    public override void __n7f97edec34f47e730ba5098d(object obj)
+    public override void SetRawValue(object obj)
     {
         // These explicit casts bypass Convert's range checks. In an unchecked context -1 becomes
         // 4294967295, and 2.9 becomes 2.
@@ -62,34 +62,34 @@ internal sealed class BoolValue : TypedValueBase2
         SetValue(Convert.ToUInt32(obj));
     }
 
-    public override TypedValueBase2 __nacccd64e767d3b38d1b113a8()
+    public override TypedValueBase2 Copy()
     {
-        // The copy takes both the value and the base state set through dsa.
+        // The copy takes both the value and the tag set through SetTag.
         var copy = new BoolValue();
         copy.SetValue(value);
-        copy.dsa(iql());
+        copy.SetTag(GetTag());
         return copy;
     }
 
-    public override TypedValueBase2 __n7f97edec34f47e730ba5098d(TypedValueBase2 source)
+    public override TypedValueBase2 Apply(TypedValueBase2 source)
     {
         // The source's base state is copied before the type switch, so it has already been changed
         // when an unknown tag throws ArgumentOutOfRangeException below.
-        dsa(source.iql());
-        switch (source.dsa())
+        SetTag(source.GetTag());
+        switch (source.GetKind())
         {
             case MessagePackType.Single:
                 // Convert.ToByte maps true to 1 and false to 0.
-                SetValue((uint)Convert.ToByte(((BoolItem)source).Flag));
+                SetValue((uint)Convert.ToByte(((BoolItem)source).Flag()));
                 break;
             case MessagePackType.Integer:
                 SetValue((uint)((ByteItem)source).GetValue());
                 break;
             case MessagePackType.UInt16Array:
-                SetValue((uint)((GuidValue)source).fwx());
+                SetValue((uint)((GuidValue)source).GetValue());
                 break;
             case MessagePackType.Map:
-                SetValue((uint)((ValueHolder)source).aex());
+                SetValue((uint)((ValueHolder)source).GetValue());
                 break;
             case MessagePackType.Single3DVector:
                 SetValue((uint)((SByteValue)source).GetValue());
@@ -104,13 +104,13 @@ internal sealed class BoolValue : TypedValueBase2
                 SetValue((uint)((LongValue)source).GetValue());
                 break;
             case MessagePackType.String:
-                SetValue((uint)((DecimalValue)source).fvn());
+                SetValue((uint)((DecimalValue)source).GetValue());
                 break;
             case MessagePackType.Enumeration:
-                SetValue(Convert.ToUInt32(((EnumSerializationNode)source).fpa()));
+                SetValue(Convert.ToUInt32(((EnumSerializationNode)source).GetValue()));
                 break;
             case MessagePackType.Long:
-                SetValue(Convert.ToUInt32(((ObjectValue)source).chl()));
+                SetValue(Convert.ToUInt32(((ObjectValue)source).GetValue()));
                 break;
             case MessagePackType.IntPtr:
                 // In a 64-bit process ToInt32 throws OverflowException if the handle does not fit
@@ -121,10 +121,10 @@ internal sealed class BoolValue : TypedValueBase2
                 SetValue(((UnsignedNativeValue)source).GetNativeValue().ToUInt32());
                 break;
             case MessagePackType.SByteArray:
-                SetValue((uint)((LongRecordValue)source).aud());
+                SetValue((uint)((LongRecordValue)source).GetValue());
                 break;
             case MessagePackType.ByteArray:
-                SetValue((uint)((LongSlotValue)source).eew());
+                SetValue((uint)((LongSlotValue)source).GetValue());
                 break;
             default:
                 {

@@ -34,12 +34,12 @@ sealed class FieldReferenceNode : IndexedAccessorBase
 
     void SetNext(IndexedAccessorBase value) { next = value; }
 
-    public override TypedValueBase2 __n7f97edec34f47e730ba5098d(TypedValueBase2 other)
+    public override TypedValueBase2 Apply(TypedValueBase2 other)
     {
-        this.dsa(other.iql());
+        this.SetTag(other.GetTag());
 
         // Only another node with kind 18 can be copied; any other kind throws.
-        if (other.dsa() == 18)
+        if (other.GetKind() == 18)
         {
             var source = (FieldReferenceNode)other;
             // Only target and field are copied here; next stays as it was, unlike the clone, which
@@ -55,14 +55,14 @@ sealed class FieldReferenceNode : IndexedAccessorBase
         return this;
     }
 
-    public override TypedValueBase2 __nacccd64e767d3b38d1b113a8()
+    public override TypedValueBase2 Copy()
     {
         // The clone shares the target object and the next node with the original.
         var clone = new FieldReferenceNode();
         clone.SetTarget(GetTarget());
         clone.SetField(GetField());
         clone.SetNext(GetNext());
-        clone.dsa(iql());
+        clone.SetTag(GetTag());
 
         return clone;
     }

@@ -10,16 +10,14 @@ internal abstract class IndexedAccessorBase : TypedValueBase2
   {
   }
 
-  public override object DoNotUse_Array_Value
+  public override object GetRawValue()
   {
-    get
-    {
-      // Both reading and writing always throw.
-      throw new InvalidOperationException();
-    }
-    set
-    {
-      throw new InvalidOperationException();
-    }
+    // Both reading and writing always throw.
+    throw new InvalidOperationException();
+  }
+
+  public override void SetRawValue(object value)
+  {
+    throw new InvalidOperationException();
   }
 }

@@ -39,15 +39,15 @@ sealed class LongValue : TypedValueBase2
     {
         LongValue copyValue = new LongValue();
         copyValue.SetValue(long_Field);
-        copyValue.SetRuntimeType(GetDeclaredType());
+        copyValue.SetTag(GetTag());
         return copyValue;
     }
 
-    public override TypedValueBase2 SetFrom(TypedValueBase2 value)
+    public override TypedValueBase2 Apply(TypedValueBase2 value)
     {
-        this.SetRuntimeType(value.GetDeclaredType());
+        this.SetTag(value.GetTag());
 
-        switch (value.RuntimeType)
+        switch (value.GetKind())
         {
             case 15:
                 SetValue((long)Convert.ToByte(((BoolItem)value).Flag()));

@@ -26,24 +26,24 @@ internal sealed class MethodBaseValue : TypedValueBase2
         return GetMethod().MethodHandle.GetFunctionPointer();
     }
 
-    public override object __n7f97edec34f47e730ba5098d()
+    public override object GetRawValue()
     {
         return GetMethod();
     }
 
-    public override void __n7f97edec34f47e730ba5098d(object value)
+    public override void SetRawValue(object value)
     {
         SetMethod((MethodBase)value);
     }
 
     /// <summary>
     /// Copies only from another value tagged 21; any other kind throws ArgumentOutOfRangeException
-    /// after the iql value has already been copied.
+    /// after the tag has already been copied.
     /// </summary>
-    public override TypedValueBase2 __n7f97edec34f47e730ba5098d(TypedValueBase2 other)
+    public override TypedValueBase2 Apply(TypedValueBase2 other)
     {
-        dsa(other.iql());
-        if (other.dsa() == 21)
+        SetTag(other.GetTag());
+        if (other.GetKind() == 21)
         {
             SetMethod(((MethodBaseValue)other).GetMethod());
         }
@@ -55,13 +55,13 @@ internal sealed class MethodBaseValue : TypedValueBase2
     }
 
     /// <summary>
-    /// The clone shares the same MethodBase instance and copies the iql value.
+    /// The clone shares the same MethodBase instance and copies the tag.
     /// </summary>
-    public override TypedValueBase2 __nacccd64e767d3b38d1b113a8()
+    public override TypedValueBase2 Copy()
     {
         MethodBaseValue copy = new MethodBaseValue();
         copy.SetMethod(method);
-        copy.dsa(iql());
+        copy.SetTag(GetTag());
         return copy;
     }
 }

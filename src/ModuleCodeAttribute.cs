@@ -4,7 +4,7 @@ using System;
 /// At most one code per module.
 /// </summary>
 [AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
-[MarkerAttribute2]
+[Marker]
 internal sealed class ModuleCodeAttribute : Attribute
 {
     public readonly int Code;

@@ -41,15 +41,15 @@ sealed class SByteValue : TypedValueBase2
     {
         SByteValue copyValue = new SByteValue();
         copyValue.SetValue(sbyte_Field);
-        copyValue.SetRuntimeType(GetDeclaredType());
+        copyValue.SetTag(GetTag());
         return copyValue;
     }
 
-    public override TypedValueBase2 SetFrom(TypedValueBase2 value)
+    public override TypedValueBase2 Apply(TypedValueBase2 value)
     {
-        this.SetRuntimeType(value.GetDeclaredType());
+        this.SetTag(value.GetTag());
 
-        switch (value.RuntimeType)
+        switch (value.GetKind())
         {
             case 15:
                 SetValue(Convert.ToSByte(((BoolItem)value).Flag()));

@@ -11,9 +11,24 @@ internal abstract class TypedValueBase2
         this.kind = kind;
     }
 
-    public abstract object GetValue();
+    public int GetKind()
+    {
+        return kind;
+    }
 
-    public abstract void SetValue(object value);
+    public Type GetTag()
+    {
+        return valueType;
+    }
+
+    public void SetTag(Type value)
+    {
+        valueType = value;
+    }
+
+    public abstract object GetRawValue();
+
+    public abstract void SetRawValue(object value);
 
     public abstract TypedValueBase2 Apply(TypedValueBase2 other);
 

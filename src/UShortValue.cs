@@ -19,56 +19,54 @@ internal sealed class UShortValue : TypedValueBase2
         ushortValue = a;
     }
 
+    public override object GetRawValue()
+    {
+        return GetValue();
+    }
+
     /// <summary>
     /// Narrowing casts keep only the low 16 bits, so out-of-range values wrap instead of failing;
     /// float and double are truncated first.
     /// </summary>
-    public override object BoxedValue
+    public override void SetRawValue(object value)
     {
-        get
+        if (value is short)
         {
-            return GetValue();
+            SetValue((ushort)(short)value);
         }
-        set
+        else if (value is int)
         {
-            if (value is short)
-            {
-                SetValue((ushort)(short)value);
-            }
-            else if (value is int)
-            {
-                SetValue((ushort)(int)value);
-            }
-            else if (value is long)
-            {
-                SetValue((ushort)(long)value);
-            }
-            else if (value is uint)
-            {
-                SetValue((ushort)(uint)value);
-            }
-            else if (value is ulong)
-            {
-                SetValue((ushort)(ulong)value);
-            }
-            else if (value is float)
-            {
-                SetValue((ushort)(float)value);
-            }
-            else if (value is double)
-            {
-                SetValue((ushort)(double)value);
-            }
-            else
-            {
-                // Any other type goes through Convert.ToUInt16, which throws on overflow or
-                // unconvertible input.
-                SetValue(Convert.ToUInt16(value));
-            }
+            SetValue((ushort)(int)value);
+        }
+        else if (value is long)
+        {
+            SetValue((ushort)(long)value);
+        }
+        else if (value is uint)
+        {
+            SetValue((ushort)(uint)value);
+        }
+        else if (value is ulong)
+        {
+            SetValue((ushort)(ulong)value);
+        }
+        else if (value is float)
+        {
+            SetValue((ushort)(float)value);
+        }
+        else if (value is double)
+        {
+            SetValue((ushort)(double)value);
+        }
+        else
+        {
+            // Any other type goes through Convert.ToUInt16, which throws on overflow or
+            // unconvertible input.
+            SetValue(Convert.ToUInt16(value));
         }
     }
 
-    public override TypedValueBase2 Clone()
+    public override TypedValueBase2 Copy()
     {
         UShortValue copy = new UShortValue();
         copy.SetValue(ushortValue);
@@ -80,7 +78,7 @@ internal sealed class UShortValue : TypedValueBase2
     /// The tag is copied before the kind is checked, so an unknown kind throws
     /// ArgumentOutOfRangeException after the tag has already changed.
     /// </summary>
-    public override TypedValueBase2 CopyFrom(TypedValueBase2 source)
+    public override TypedValueBase2 Apply(TypedValueBase2 source)
     {
         SetTag(source.GetTag());
         switch (source.GetKind())

@@ -20,33 +20,33 @@ internal sealed class UnsignedNativeValue : TypedValueBase2
         value = newValue;
     }
 
-    public override TypedValueBase2 Clone()
+    public override TypedValueBase2 Copy()
     {
         UnsignedNativeValue copy = new UnsignedNativeValue();
         copy.SetNativeValue(value);
-        // The clone copies both the stored value and the iql state, so it matches the source.
-        copy.dsa(iql());
+        // The clone copies both the stored value and the tag, so it matches the source.
+        copy.SetTag(GetTag());
         return copy;
     }
 
     [SpecialName]
-    public override object GetValueObject()
+    public override object GetRawValue()
     {
         return GetNativeValue();
     }
 
     [SpecialName]
-    public override void SetValueObject(object newValue)
+    public override void SetRawValue(object newValue)
     {
         SetNativeValue((nuint)newValue);
     }
 
-    public override TypedValueBase2 CopyFrom(TypedValueBase2 other)
+    public override TypedValueBase2 Apply(TypedValueBase2 other)
     {
-        dsa(other.iql());
+        SetTag(other.GetTag());
         // The copy branches on the source's type code. Each supported type is converted to nuint,
         // and any unsupported code throws.
-        switch (other.dsa())
+        switch (other.GetKind())
         {
             case 20:
                 SetNativeValue(((UnsignedNativeValue)other).GetNativeValue());
@@ -57,31 +57,31 @@ internal sealed class UnsignedNativeValue : TypedValueBase2
             case 1:
                 // In an unchecked context, these 64-bit values are truncated when nuint is 32 bits
                 // wide.
-                SetNativeValue((nuint)(ulong)((ValueHolder)other).aex());
+                SetNativeValue((nuint)(ulong)((ValueHolder)other).GetValue());
                 break;
             case 16:
                 SetNativeValue((uint)((UShortValue)other).GetValue());
                 break;
             case 3:
-                SetNativeValue((nuint)((BoolValue)other).bka());
+                SetNativeValue((nuint)((BoolValue)other).GetValue());
                 break;
             case 13:
                 SetNativeValue((nuint)(ulong)((LongValue)other).GetValue());
                 break;
             case 14:
-                SetNativeValue((nuint)((DecimalValue)other).fvn());
+                SetNativeValue((nuint)((DecimalValue)other).GetValue());
                 break;
             case 7:
-                SetNativeValue((nuint)((ObjectValue)other).chl());
+                SetNativeValue((nuint)((ObjectValue)other).GetValue());
                 break;
             case 22:
-                SetNativeValue((nuint)(ulong)((LongRecordValue)other).aud());
+                SetNativeValue((nuint)(ulong)((LongRecordValue)other).GetValue());
                 break;
             case 19:
-                SetNativeValue(new UIntPtr(Convert.ToUInt64(((EnumSerializationNode)other).fpa())));
+                SetNativeValue(new UIntPtr(Convert.ToUInt64(((EnumSerializationNode)other).GetValue())));
                 break;
             case 8:
-                SetNativeValue((nuint)(ulong)((LongSlotValue)other).eew());
+                SetNativeValue((nuint)(ulong)((LongSlotValue)other).GetValue());
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
