@@ -188,9 +188,9 @@ internal sealed class NonClosingStream : Stream
 /// </summary>
 internal sealed class BlockCipher : IRandomSource, IDisposable
 {
-	protected dd.dg contextHandle;
+	protected NCryptNative.SafeProviderHandle contextHandle;
 
-	protected dd.df keyHandle;
+	protected NCryptNative.SafeKeyHandle keyHandle;
 
 	protected int blockSize;
 
@@ -212,14 +212,14 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 		{
 			throw new ArgumentNullException(StringTable.bti(-2033476544));
 		}
-		int num = options.GetPrimary().iqz();
+		int num = options.GetPrimary().GetBitLength();
 		blockSize = GetByteLength(num);
 		SetInputBlockSize(GetInputBlockSize(num, encrypt));
 		SetOutputBlockSize(GetOutputBlockSize(num, encrypt));
-		dd.blh(dd.blh(out contextHandle, StringTable.bti(-2033476621), 0u));
+		NCryptNative.ThrowIfFailed(NCryptNative.NCryptOpenStorageProvider(out contextHandle, StringTable.bti(-2033476621), 0u));
 		string blobType;
 		byte[] array = BuildKeyBlob(options, out blobType);
-		dd.blh(dd.blh(contextHandle, IntPtr.Zero, blobType, IntPtr.Zero, out keyHandle, array, array.Length, 64u));
+		NCryptNative.ThrowIfFailed(NCryptNative.NCryptImportKey(contextHandle, IntPtr.Zero, blobType, IntPtr.Zero, out keyHandle, array, array.Length, 64u));
 	}
 
 	/// <summary>
@@ -254,7 +254,7 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 		return cipher;
 	}
 
-	public int __n9f44477ca92fadd0f77bf8f7()
+	public int GetInputSize()
 	{
 		return inputBlockSize;
 	}
@@ -310,7 +310,7 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 		}
 	}
 
-	public int __n9f44477ca92fadd0f77bf8f7(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset, RandomNumberGenerator random)
+	public int Process(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset, RandomNumberGenerator random)
 	{
 		EnsureBuffers();
 		byte[] array = inputBuffer;
@@ -324,7 +324,7 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 		}
 		Buffer.BlockCopy(input, inputOffset, array, num, inputCount);
 		int written;
-		dd.blh(dd.blh(keyHandle, array, array.Length, IntPtr.Zero, outputBuffer, blockSize, out written, 1));
+		NCryptNative.ThrowIfFailed(NCryptNative.NCryptEncrypt(keyHandle, array, array.Length, IntPtr.Zero, outputBuffer, blockSize, out written, 1));
 		// Only the last GetLimit() bytes written are copied. With written 256 and a limit of 256,
 		// the copy starts at 0. output must have that many bytes free from outputOffset.
 		int num2 = GetLimit();
@@ -341,27 +341,27 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 
 	/// <summary>
 	/// Layout: the header struct, then the secondary bytes, then the primary bytes. The array is
-	/// sized exactly for these, so each eep must write as many bytes as its ees reports, in this
-	/// order.
+	/// sized exactly for these, so each WriteTo must write as many bytes as its GetByteLength
+	/// reports, in this order.
 	/// </summary>
 	protected static byte[] BuildHeader(DualHandlerOptions options)
 	{
-		int headerSize = Marshal.SizeOf(typeof(dd.de));
-		byte[] array = new byte[headerSize + options.GetSecondary().ees() + options.GetPrimary().ees()];
-		WriteHeader(new dd.de
+		int headerSize = Marshal.SizeOf(typeof(NCryptNative.KeyBlobHeader));
+		byte[] array = new byte[headerSize + options.GetSecondary().GetByteLength() + options.GetPrimary().GetByteLength()];
+		WriteHeader(new NCryptNative.KeyBlobHeader
 		{
-			bli = 826364754u,
-			blj = options.GetPrimary().iqz(),
-			blk = options.GetSecondary().ees(),
-			bll = options.GetPrimary().ees()
+			Version = 826364754u,
+			Length = options.GetPrimary().GetBitLength(),
+			Usage = options.GetSecondary().GetByteLength(),
+			Algorithm = options.GetPrimary().GetByteLength()
 		}, array, 0);
 		int num = headerSize;
-		num += options.GetSecondary().eep(array, num);
-		num += options.GetPrimary().eep(array, num);
+		num += options.GetSecondary().WriteTo(array, num);
+		num += options.GetPrimary().WriteTo(array, num);
 		return array;
 	}
 
-	protected static void WriteHeader(dd.de header, byte[] buffer, int offset)
+	protected static void WriteHeader(NCryptNative.KeyBlobHeader header, byte[] buffer, int offset)
 	{
 		int num = Marshal.SizeOf(header);
 		// Throws before any unmanaged memory is allocated when the header would not fit.
@@ -380,7 +380,7 @@ internal sealed class BlockCipher : IRandomSource, IDisposable
 			Marshal.StructureToPtr(header, intPtr, fDeleteOld: false);
 			Marshal.Copy(intPtr, buffer, offset, num);
 			// Frees memory owned by the marshalled fields before the block itself is freed.
-			Marshal.DestroyStructure(intPtr, typeof(dd.de));
+			Marshal.DestroyStructure(intPtr, typeof(NCryptNative.KeyBlobHeader));
 			Marshal.FreeHGlobal(intPtr);
 		}
 	}

@@ -21,7 +21,7 @@ internal static class BlockCipherHelper {
             throw new ArgumentException();
         }
 
-        int num = algoritma.__n9f44477ca92fadd0f77bf8f7();
+        int num = algoritma.GetInputSize();
         int outputSize = algoritma.GetLimit();
 
         // num2 is the length of the partial last block and num3 the block count rounded up, e.g.
@@ -68,7 +68,7 @@ internal static class BlockCipherHelper {
 
         for (int i = 0; i < num3; i++)
         {
-            algoritma.__n9f44477ca92fadd0f77bf8f7(text, num * i, num, block, outputSize * i, rng);
+            algoritma.Process(text, num * i, num, block, outputSize * i, rng);
         }
         return block;
     }

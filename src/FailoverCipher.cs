@@ -22,7 +22,7 @@ internal sealed class FailoverCipher : IRandomSource, IDisposable
 		this.options = options;
 		// The constructor argument is ignored here, so the managed cipher is always chosen.
 		useFallbackOnly = true;
-		int keySize = options.GetPrimary().GetKeySize();
+		int keySize = options.GetPrimary().GetBitLength();
 		inputSize = ComputeInputSize(keySize, encrypting);
 		outputSize = ComputeOutputSize(keySize, encrypting);
 	}
@@ -157,7 +157,7 @@ internal sealed class FailoverCipher : IRandomSource, IDisposable
 
 	protected IRandomSource CreatePrimaryCipher(bool encrypting, DualHandlerOptions options)
 	{
-		return PlatformCipherFactory.Create(encrypting, options);
+		return BlockCipher.Create(encrypting, options);
 	}
 
 	public void Dispose()

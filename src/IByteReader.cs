@@ -11,4 +11,8 @@ internal interface IByteReader : IDisposable
     /// Changes the caller's byte in place, using its position in the stream.
     /// </summary>
     void TransformByte(int position, ref byte value);
+
+    int GetLength();
+
+    void Clear();
 }

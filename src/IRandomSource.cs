@@ -2,9 +2,9 @@ using System.Security.Cryptography;
 
 internal interface IRandomSource
 {
-    int Next();
+    int GetInputSize();
 
     int GetLimit();
 
-    int Next(byte[] source, int offset, int count, byte[] target, int targetOffset, RandomNumberGenerator generator);
+    int Process(byte[] source, int offset, int count, byte[] target, int targetOffset, RandomNumberGenerator generator);
 }

@@ -35,7 +35,7 @@ internal sealed class RandomPaddingStream : IRandomSource, IDisposable
 
     private int ComputeInputSize()
     {
-        return this.cipher.__n9f44477ca92fadd0f77bf8f7();
+        return this.cipher.GetInputSize();
     }
 
     private int ComputeLimit()
@@ -44,7 +44,7 @@ internal sealed class RandomPaddingStream : IRandomSource, IDisposable
         return this.cipher.GetLimit() - 10;
     }
 
-    public int __n9f44477ca92fadd0f77bf8f7()
+    public int GetInputSize()
     {
         return this.inputSize;
     }
@@ -54,7 +54,7 @@ internal sealed class RandomPaddingStream : IRandomSource, IDisposable
         return this.limit;
     }
 
-    public int __n9f44477ca92fadd0f77bf8f7(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset, RandomNumberGenerator random)
+    public int Process(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset, RandomNumberGenerator random)
     {
         return this.Unpad(input, inputOffset, inputCount, output, outputOffset, random);
     }
@@ -65,7 +65,7 @@ internal sealed class RandomPaddingStream : IRandomSource, IDisposable
         byte[] block;
         int blockSize = this.cipher.GetLimit();
         block = this.buffer;
-        this.cipher.__n9f44477ca92fadd0f77bf8f7(input, inputOffset, inputCount, block, 0, random);
+        this.cipher.Process(input, inputOffset, inputCount, block, 0, random);
         byte marker = block[0];
         int length;
         // The first decrypted byte must be 2 and the zero separator must sit at index 9 or later,

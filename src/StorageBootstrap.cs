@@ -40,7 +40,7 @@ internal static class StorageBootstrap
             storage.TransformByte(index, ref value);
         }
 
-        if (storage.GetCount() != sample.Length)
+        if (storage.GetLength() != sample.Length)
             return false;
 
         for (int index = 0; index < sample.Length; index++)
@@ -52,7 +52,7 @@ internal static class StorageBootstrap
         }
 
         storage.Clear();
-        if (storage.GetCount() != 0)
+        if (storage.GetLength() != 0)
             return false;
 
         return true;
