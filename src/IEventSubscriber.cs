@@ -1,4 +1,5 @@
 using System;
+using App.Ui;
 
 internal interface IEventSubscriber
 {
@@ -6,15 +7,21 @@ internal interface IEventSubscriber
 
     void Unsubscribe(EventHandler<PayloadEventArgs> handler);
 
-    void Subscribe(bool value);
+    void Start(bool little);
 
     void Unsubscribe();
 
     void Connect();
 
-    void Disconnect();
+    void Stop();
 
     void Reset();
 
-    void Subscribe(string value);
+    void ReportFileStatus(string id);
+
+    string GetId();
+
+    float GetProgress();
+
+    DownloadState GetState();
 }

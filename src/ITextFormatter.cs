@@ -8,5 +8,5 @@ internal interface ITextFormatter
 
     void Flush();
 
-    void Complete();
+    void SwitchToAlternateLanguage();
 }

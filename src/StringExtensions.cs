@@ -5,14 +5,14 @@ public static class StringExtensions
   /// </summary>
   public static string Localize(this string str)
   {
-    return ServiceLocator2.GetLanguageManager().GetLanguageStringWithKeyValuePairs(str);
+    return ServiceLocator2.GetLanguageManager().Transform(str);
   }
 
   /// <summary>
-  /// Same key lookup, through the attributed-string variant.
+  /// The reverse lookup: maps localized text back to its key.
   /// </summary>
   public static string LocalizeAlternate(this string str)
   {
-    return ServiceLocator2.GetLanguageManager().GetLanguageAttributedStringWithKeyValuePairs(str);
+    return ServiceLocator2.GetLanguageManager().Format(str);
   }
 }

@@ -103,6 +103,31 @@ internal abstract class TransferQueue : IEventSubscriber
 
     public event EventHandler<PayloadEventArgs> SynchronizationStatusChanged;
 
+    public void Subscribe(EventHandler<PayloadEventArgs> handler)
+    {
+        SynchronizationStatusChanged += handler;
+    }
+
+    public void Unsubscribe(EventHandler<PayloadEventArgs> handler)
+    {
+        SynchronizationStatusChanged -= handler;
+    }
+
+    public string GetId()
+    {
+        return Name;
+    }
+
+    public float GetProgress()
+    {
+        return Progress;
+    }
+
+    public DownloadState GetState()
+    {
+        return BulkDownloaderState;
+    }
+
     public double TotalBytes()
     {
         return totalBytes;
@@ -166,7 +191,7 @@ internal abstract class TransferQueue : IEventSubscriber
         BulkDownloaderState = DownloadState.FAILED;
     }
 
-    public void Pause()
+    public void Stop()
     {
         if (BulkDownloaderState == DownloadState.RUNNING)
         {
@@ -175,7 +200,7 @@ internal abstract class TransferQueue : IEventSubscriber
             {
                 value.StopDownload();
             }
-            OnStatusChanged(LoadStatus.PAUSED);
+            OnStatusChanged(LoadStatus.Paused);
         }
     }
 
@@ -195,7 +220,7 @@ internal abstract class TransferQueue : IEventSubscriber
             }
             pendingItems.Clear();
             activeDownloads.Clear();
-            OnStatusChanged(LoadStatus.CANCELED);
+            OnStatusChanged(LoadStatus.Cancelled);
         }
     }
 
@@ -222,7 +247,7 @@ internal abstract class TransferQueue : IEventSubscriber
         {
             value.StartDownloadAsync();
         }
-        OnStatusChanged(LoadStatus.DOWNLOADING);
+        OnStatusChanged(LoadStatus.Downloading);
     }
 
     /// <summary>
@@ -283,7 +308,7 @@ internal abstract class TransferQueue : IEventSubscriber
             return;
         }
         await FetchItemsAsync();
-        OnStatusChanged(LoadStatus.COMPLETED);
+        OnStatusChanged(LoadStatus.Completed);
     }
 
     /// <summary>
@@ -297,7 +322,7 @@ internal abstract class TransferQueue : IEventSubscriber
         if (num - Progress > 0.01f)
         {
             SetProgress(num);
-            OnStatusChanged(LoadStatus.DOWNLOADING);
+            OnStatusChanged(LoadStatus.Downloading);
         }
     }
 
@@ -347,7 +372,7 @@ internal abstract class TransferQueue : IEventSubscriber
             }
             catch (UriFormatException)
             {
-                OnStatusChanged(LoadStatus.FAILED_DOWNLOAD);
+                OnStatusChanged(LoadStatus.Failed);
                 return;
             }
             FileDownloader downloader = new FileDownloader(requestUri.AbsoluteUri, tempPath, 1024);
@@ -385,12 +410,12 @@ internal abstract class TransferQueue : IEventSubscriber
                     // and nothing is left to try.
                     if (completedCount == 0 && pendingItems.Count == 0)
                     {
-                        OnStatusChanged(LoadStatus.FAILED_DOWNLOAD);
+                        OnStatusChanged(LoadStatus.Failed);
                         stopped = true;
                     }
                     else if (stopped)
                     {
-                        OnStatusChanged(LoadStatus.CANCELED);
+                        OnStatusChanged(LoadStatus.Cancelled);
                     }
                 }
             }

@@ -108,7 +108,7 @@ namespace App.Ui
 
             // The fraction is scaled by 1000 to match the bar's Maximum of 1000, so 0.4567 shows
             // as 456.
-            loadProgress.Value = (int)(arg.__n99ec3176cd311cedd1dbda3c() * 1000f);
+            loadProgress.Value = (int)(arg.GetProgress() * 1000f);
         }
 
         // Download finished callback

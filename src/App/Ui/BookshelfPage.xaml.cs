@@ -1241,15 +1241,15 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         // The same accessor supplies both the book ID compared below and the value scaled into a
         // percentage.
-        System.Console.WriteLine(StringTable.bti(-2033459191), subscriber.__n99ec3176cd311cedd1dbda3c(), subscriber.__n99ec3176cd311cedd1dbda3c());
+        System.Console.WriteLine(StringTable.bti(-2033459191), subscriber.GetId(), subscriber.GetProgress());
         // Only the first book of each active item is compared. A series item whose later books are
         // downloading gets no progress. The loop returns at the first match.
         foreach (ShelfItemViewModel item in viewModel.GetActiveItems())
         {
-            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.__n99ec3176cd311cedd1dbda3c())
+            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.GetId())
             {
                 // The value is multiplied by 100, so a reported 0.42 is shown as 42.
-                System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.DownloadPercent = subscriber.__n99ec3176cd311cedd1dbda3c() * 100f;
+                System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.DownloadPercent = subscriber.GetProgress() * 100f;
                 System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.DownloadState = DownloadState.RUNNING;
                 return;
             }
@@ -1263,7 +1263,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         foreach (ShelfItemViewModel item in viewModel.GetActiveItems())
         {
-            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.__n99ec3176cd311cedd1dbda3c())
+            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.GetId())
             {
                 System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.DownloadState = DownloadState.COMPLETED;
                 item.IsBookDownloadFinish = true;
@@ -1286,7 +1286,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         foreach (ShelfItemViewModel item in viewModel.GetActiveItems())
         {
-            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.__n99ec3176cd311cedd1dbda3c())
+            if (System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(item.Books)!.BookID == subscriber.GetId())
             {
                 // The percent is reset to 0 so a later restart does not begin from the old
                 // progress.

@@ -45,4 +45,25 @@ namespace App.Ui
         fit_width,
         fit_height,
     }
+
+    /// <summary>
+    /// The Windows theme the program follows.
+    /// </summary>
+    public enum ProcessState
+    {
+        Unknown,
+        None,
+        Light,
+        Dark,
+        HighContrast,
+    }
+
+    /// <summary>
+    /// What the web page opened from the login page is for.
+    /// </summary>
+    public enum PageMode
+    {
+        Register,
+        PasswordReset,
+    }
 }

@@ -1,0 +1,29 @@
+namespace valtara.DataAccess.WPF
+{
+    /// <summary>
+    /// Texts and formats the reader uses for its menus, bookmarks and book structure.
+    /// </summary>
+    internal static class ExternalStrings
+    {
+        internal static class lps
+        {
+            public const string BookMark = "Bookmark";
+            public const string ExitFullScreen = "Exit full screen";
+            public const string FullScreen = "Full screen";
+            public const string Image = "Image";
+            public const string Link = "Link";
+            public const string Media = "Media";
+            public const string Page = "Page";
+            public const string ReviewText = "Review";
+            public const string Share = "Share";
+            public const string TOC = "Contents";
+            public const string Video = "Video";
+            /// <summary>Joins a link to the language it is shown in.</summary>
+            public const string _ = "_";
+            /// <summary>The format of the reading dates the service and the bookmarks store.</summary>
+            public const string strdfLYydMdTHHmmssSZ = "yyyy-MM-dd'T'HH:mm:ss'Z'";
+            /// <summary>The structure code of a chapter entry.</summary>
+            public const string struc_chapter = "struc_chapter";
+        }
+    }
+}
