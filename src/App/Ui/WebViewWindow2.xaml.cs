@@ -1,5 +1,6 @@
 using Microsoft.Web.WebView2.Core;
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 
