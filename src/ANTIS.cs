@@ -97,7 +97,7 @@ internal sealed class ConsentViewModel : ObservableObject, IConsentView
 		}
 		else
 		{
-			stepRunner.__n950c806b5ceeb06415d74ac9();
+			stepRunner.Stop();
 		}
 	}
 
@@ -152,7 +152,7 @@ internal sealed class ConsentClient3
 	{
 		try
 		{
-			ServerResponse<object> response = await consentApi.__nf2410fa9faf97a60aedec1a2(request);
+			ServerResponse<object> response = await consentApi.SetConsent(request);
 			if (response.Status.success)
 			{
 				return Result.Ok(response.Data);

@@ -385,7 +385,11 @@ public static partial class AppHelpers
         }
     }
 
-    public static IEnumerable<T> FindDescendants<T>(DependencyObject depObj) where T : DependencyObject
+    /// <summary>
+    /// T has no DependencyObject constraint: a constraint on a WPF type makes loading AppHelpers
+    /// itself need WPF, which the non-UI code using this class runs without.
+    /// </summary>
+    public static IEnumerable<T> FindDescendants<T>(DependencyObject depObj)
     {
         if (depObj != null)
         {
@@ -394,7 +398,7 @@ public static partial class AppHelpers
                 DependencyObject child = VisualTreeHelper.GetChild(depObj, i);
                 if (child != null && child is T)
                 {
-                    yield return (T)child;
+                    yield return (T)(object)child;
                 }
 
                 foreach (T childOfChild in FindDescendants<T>(child))
@@ -548,6 +552,14 @@ public static partial class AppHelpers
         }
 
         return false;
+    }
+
+    /// <summary>
+    /// The client keys under the update key are named by their GUID.
+    /// </summary>
+    private static bool IsClientSubKey(string name)
+    {
+        return Guid.TryParse(name, out _);
     }
 
     public static bool IsUpToDate()

@@ -46,6 +46,11 @@ internal sealed class AppPaths
 	public static string ReservedPath = string.Empty;
 	public static string CachedDataFolder = string.Empty;
 
+	public static string GetAppName()
+	{
+		return ProductName;
+	}
+
 	public static int GetRetryCount()
 	{
 		return 2;

@@ -3,7 +3,7 @@ using FluentResults;
 using valtara.Business.MyBook.Model;
 
 /// <summary>
-/// Keeps opened books ready in memory and lets them go again.
+/// Keeps the books' cover images on disk for the shelf and the cloud list, and lets them go again.
 /// </summary>
 internal interface BookCacheService
 {

@@ -51,7 +51,7 @@ internal sealed class BookFileLoader : TransferQueue
         // downloadedCount stays 0, so this branch is always entered.
         if (encryptionKey == null || encryptionKey.Length == 0 || downloadedCount < expectedCount || book.HasNewEdition || book.IsNew)
         {
-            FluentResults.Result<PageUrlPair> urlResult = await bookStore.RequestPageUrlsAsync(bookId, useAlternate);
+            FluentResults.Result<PageUrlPair> urlResult = await bookStore.GetPageUrlsAsync(bookId, useAlternate);
             if (urlResult.IsSuccess)
             {
                 PageUrlPair urls = urlResult.Value;
@@ -167,7 +167,7 @@ internal sealed class BookFileLoader : TransferQueue
             // result back under the archive's name, then remove the extracted folder.
             if (await fileStore.ExtractArchiveAsync(extractPath, archivePath))
             {
-                await BookContentProcessor.ProcessAsync(extractPath, bookId);
+                await ProxyInvoker.InvokeAsync(extractPath, bookId);
                 await RemoteProxy.SendAsync(extractPath, bookId);
                 await RemoteProxy.SubmitAsync(extractPath, bookId);
                 await FileExistsAsync(archivePath);

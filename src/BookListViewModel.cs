@@ -453,7 +453,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         if (result.IsSuccess)
         {
             // Adds true to the book store before the list is cleared and reloaded.
-            bookStore.Add(true);
+            bookStore.HasBookChanges = true;
             ResultSearch = string.Format("\ue03c พบหนังสือ“{0}", "ห้องสมุดของฉัน".Localize());
             CloudList.Clear();
             PageNo = 1;
@@ -464,6 +464,42 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
             Console.WriteLine("\ue050 มีความผิดพลาดเรื่อง API (เว็บ library.example)");
         }
         SetLoading(false);
+    }
+
+    /// <summary>
+    /// Moves the item's books from the cloud list to the archive, where they join the shelf's
+    /// books, and takes the item off the list.
+    /// </summary>
+    public async void AppendBookItem(BookShelfItem item)
+    {
+        Result result = await cloudSync.ClearBooksAsync(item.SeriesID, item.BookList.Select(book => int.Parse(book.BookID)).ToArray());
+        if (result.IsSuccess)
+        {
+            bookStore.HasBookChanges = true;
+            CloudList.Remove(item);
+            UpdateResultSummary();
+        }
+        else
+        {
+            Console.WriteLine("\ue050 มีความผิดพลาดเรื่อง API (เว็บ library.example)");
+        }
+    }
+
+    /// <summary>
+    /// Removes the item's books from the cloud list, and the item from the shown list.
+    /// </summary>
+    public async void RemoveSeriesItem(BookShelfItem item)
+    {
+        Result result = await cloudSync.RemoveBooksAsync(item.BookList.Select(book => int.Parse(book.BookID)).ToArray());
+        if (result.IsSuccess)
+        {
+            CloudList.Remove(item);
+            UpdateResultSummary();
+        }
+        else
+        {
+            Console.WriteLine("\ue050 มีความผิดพลาดเรื่อง API (เว็บ library.example)");
+        }
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -490,7 +526,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         if (!string.IsNullOrEmpty(a))
         {
             string sortOrder = a;
-            userProfile.Load(sortOrder);
+            userProfile.SaveSortMyCloud(sortOrder);
             SortBookByTitle = sortOrder.Localize();
         }
     }

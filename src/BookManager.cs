@@ -27,8 +27,8 @@ internal sealed class BookManager : IBookStore
     private readonly MyBookDataAccess myBookDataAccess;
 
     /// <summary>
-    /// Holds the books by string key. Shown code never touches it outside the constructor hand-off,
-    /// so what the key holds is set by the dispatched routines.
+    /// Holds the books by string key. Only the dispatched routines fill it, so what the key holds is
+    /// set by them; BooksSaveToDb writes its values out.
     /// </summary>
     private IDictionary<string, Book> books;
 
@@ -41,7 +41,7 @@ internal sealed class BookManager : IBookStore
     private bool isSyncing;
 
     /// <summary>
-    /// Like IsSyncing, this is a plain unsynchronised flag. Any thread may set it through the
+    /// Like HasBookChanges, this is a plain unsynchronised flag. Any thread may set it through the
     /// setter.
     /// </summary>
     private bool isLoaded;
@@ -71,7 +71,7 @@ internal sealed class BookManager : IBookStore
         }
     }
 
-    public bool IsSyncing
+    public bool HasBookChanges
     {
         get
         {
@@ -83,7 +83,7 @@ internal sealed class BookManager : IBookStore
         }
     }
 
-    public bool IsLoaded
+    public bool HasSettingChanges
     {
         get
         {
@@ -110,7 +110,7 @@ internal sealed class BookManager : IBookStore
     }
 
     /// <summary>
-    /// Of the overloads named Add, this one and the two string-based ones return a Task, while the
+    /// Of the overloads named Add, this one and the string-based one return a Task, while the
     /// (int, int) one returns a Book synchronously. Pick by argument types with care, since the
     /// default value lets Add() bind here.
     /// </summary>
@@ -132,7 +132,7 @@ internal sealed class BookManager : IBookStore
     /// <summary>
     /// force is passed through as-is, and its default of false applies when callers omit it.
     /// </summary>
-    public Task<Result<bool>> SyncAsync(bool force = false)
+    public Task<Result<bool>> RefreshAsync(bool force = false)
     {
         return (Task<Result<bool>>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "k>\"fJ8OuLP", new object[] { this, force });
     }
@@ -142,22 +142,22 @@ internal sealed class BookManager : IBookStore
         return (Task<Result<bool>>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "$VsPn8OuKH", new object[] { this });
     }
 
-    public Task<Result> LoadTocAsync(List<string> bookIds)
+    public Task<Result> DeleteBooks(List<string> bookIds)
     {
         return (Task<Result>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "gJ:U?8OuK?", new object[] { this, bookIds });
     }
 
-    public Task<Result> Add(string firstText, string secondText, string thirdText, string fourthText)
+    public Task<Result> SaveItemReadingPlace(string firstText, string secondText, string thirdText, string fourthText)
     {
         return (Task<Result>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "`D99)8OuKY", new object[] { this, firstText, secondText, thirdText, fourthText });
     }
 
-    public Task<Result<UserOpenBookResponse>> OpenBookAsync(string bookId)
+    public Task<Result<UserOpenBookResponse>> IsNeedSyncReadingPlace(string bookId)
     {
         return (Task<Result<UserOpenBookResponse>>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "p.nIZ8OuKQ", new object[] { this, bookId });
     }
 
-    public Task<Result<PageUrlPair>> BuildBookUrl(string bookId, bool flag)
+    public Task<Result<PageUrlPair>> GetPageUrlsAsync(string bookId, bool flag)
     {
         return (Task<Result<PageUrlPair>>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "T2/6X8OuKg", new object[] { this, bookId, flag });
     }
@@ -186,7 +186,7 @@ internal sealed class BookManager : IBookStore
         ServiceBootstrap.CreateService().iss(ServiceBootstrap.GetResourceStream(), "HV@418OuJY", new object[] { this, book });
     }
 
-    public Task ProcessUsersAsync(List<string> bookIds)
+    public Task RemoveDownloadedBooks(List<string> bookIds)
     {
         return (Task)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "nk;hS8OuJ\\", new object[] { this, bookIds });
     }
@@ -205,7 +205,7 @@ internal sealed class BookManager : IBookStore
     /// The object returned for a bool is unboxed. A null result throws NullReferenceException, and
     /// a non-bool result throws InvalidCastException, instead of yielding false.
     /// </summary>
-    public bool IsBookAvailable(Book book)
+    public bool IsExpired(Book book)
     {
         return (bool)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "mn?MP8OuJn", new object[] { this, book });
     }
@@ -238,18 +238,18 @@ internal sealed class BookManager : IBookStore
         return (string)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "\"&)Kc8OuK&", new object[] { this, book });
     }
 
-    public Task<string> GetTocAsync(string bookId)
+    public Task<string> GetAllTableOfContentsPedia(string bookId)
     {
         return (Task<string>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "ND*,C8OuK-", new object[] { this, bookId });
     }
 
-    public Task<string> Update(string bookId)
+    public Task<string> GetBookStructure(string bookId)
     {
         return (Task<string>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "C.qDu8OuK8", new object[] { this, bookId });
     }
 
     /// <summary>
-    /// The same unboxing rule as IsBookAvailable applies. Only a boxed bool result is accepted.
+    /// The same unboxing rule as IsExpired applies. Only a boxed bool result is accepted.
     /// </summary>
     public bool Update(Book book)
     {
@@ -275,9 +275,26 @@ internal sealed class BookManager : IBookStore
         return (Task<Result>)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "^eIU\"8OuM>", new object[] { this, firstText, secondText, thirdText, number });
     }
 
-    public string ResolveId(string bookId)
+    public string GetKey(string bookId)
     {
         return (string)ServiceBootstrap.CreateService().eki(ServiceBootstrap.GetResourceStream(), "\"AMZe8OuMC", new object[] { this, bookId });
+    }
+
+    /// <summary>
+    /// The action writes every book the store holds to the signed-in user's rows of the book table.
+    /// </summary>
+    public Action BooksSaveToDb()
+    {
+        return () =>
+        {
+            string userName = userProfileService.GetCurrentUser().UserName;
+            List<MyBookDBTable> rows = new List<MyBookDBTable>();
+            foreach (Book book in books.Values)
+            {
+                rows.Add(new MyBookDBTable(userName, book));
+            }
+            myBookDataAccess.SaveBooks(rows);
+        };
     }
 
     private List<MyBookDBTable> GetTableRows()
@@ -924,8 +941,8 @@ internal sealed class BookManager : IBookStore
     }
 
     /// <summary>
-    /// Carries four strings across a single Result await. Its fields match the four-string Add
-    /// overload.
+    /// Carries four strings across a single Result await. Its fields match
+    /// SaveItemReadingPlace.
     /// </summary>
     [StructLayout(LayoutKind.Auto)]
     private struct UpdateBookStateMachine : IAsyncStateMachine
@@ -973,7 +990,7 @@ internal sealed class BookManager : IBookStore
 
     /// <summary>
     /// This machine holds the force flag plus the triple result, and it awaits both plain Task and
-    /// Result tasks. It completes with Result&lt;bool&gt;, the same type SyncAsync returns.
+    /// Result tasks. It completes with Result&lt;bool&gt;, the same type RefreshAsync returns.
     /// </summary>
     [StructLayout(LayoutKind.Auto)]
     private struct ProcessCollectionStateMachine : IAsyncStateMachine

@@ -2,11 +2,27 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// What opening an EPUB book gives the reader; fwg is its title.
+/// What opening an EPUB book gives the reader; fwg is its title. The book's id, the folder its
+/// content files were unpacked to, and its spine (the reading order, efm()) go with it.
 /// </summary>
 internal sealed class BookInfo
 {
     public string fwg;
+    public string BookID;
+    public string ContentFolder;
+    public List<EpubContentFile> Spine = new List<EpubContentFile>();
+
+    public List<EpubContentFile> efm() { return Spine; }
+}
+
+/// <summary>
+/// One file of an EPUB book's spine; bkf() is its href inside the book.
+/// </summary>
+internal sealed class EpubContentFile
+{
+    public string Href;
+
+    public string bkf() { return Href; }
 }
 
 /// <summary>

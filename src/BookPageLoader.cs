@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using App.Ui;
@@ -203,5 +204,14 @@ internal sealed partial class BookPageLoader : TransferQueue
 		public string folderPath;
 
 		public int existingCount;
+
+		/// <summary>
+		/// Counts the finished files in the book's folder; a missing folder holds none, and the
+		/// ".temp" files of unfinished transfers are not counted.
+		/// </summary>
+		public void CountExistingPages()
+		{
+			existingCount = Directory.Exists(folderPath) ? Directory.GetFiles(folderPath).Count(path => !path.EndsWith(".temp")) : 0;
+		}
 	}
 }

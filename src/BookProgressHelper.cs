@@ -130,7 +130,7 @@ public static class BookProgressHelper
 		{
 			AppPaths.GetDataFolder(),
 			StringTable.bti(-2033479443),
-			profileService.__nea54d216eef9ef267be571e9().UserName,
+			profileService.GetCurrentUser().UserName,
 			StringTable.bti(-2033479443),
 			book.BookID
 		}));
@@ -151,7 +151,7 @@ public static class BookProgressHelper
 		{
 			AppPaths.GetDataFolder(),
 			StringTable.bti(-2033479443),
-			profileService.__nea54d216eef9ef267be571e9().UserName,
+			profileService.GetCurrentUser().UserName,
 			StringTable.bti(-2033479443)
 		});
 

@@ -13,7 +13,7 @@ public sealed class BookReaderState
 	{
 		var profileService = ServiceLocator2.GetLogger();
 		var bookStore = ServiceLocator2.GetDataService();
-		CurrentBook(bookStore.__n2a1845956972ad1bc8e29ca7(text));
+		CurrentBook(bookStore.GetBook(text));
 		// BookNumber is the numeric BookID minus the book's offset; int.Parse throws if BookID is
 		// not a plain integer.
 		BookNumber(int.Parse(CurrentBook().BookID) - CurrentBook().BookIDOffset);
@@ -28,7 +28,7 @@ public sealed class BookReaderState
 		{
 			AppPaths.GetDataFolder(),
 			StringTable.bti(-2033479443),
-			profileService.__nea54d216eef9ef267be571e9().UserName,
+			profileService.GetCurrentUser().UserName,
 			StringTable.bti(-2033479443),
 			CurrentBook().BookID
 		});
@@ -77,27 +77,27 @@ public sealed class BookReaderState
 
 		BookCachePath(dir);
 		BookFolderPath(xmlDirectory);
-		ResourceTag(ServiceLocator2.GetDataService().__n2a1845956972ad1bc8e29ca7(CurrentBook()));
+		ResourceTag(ServiceLocator2.GetDataService().GetBookKey(CurrentBook()));
 		PackPageIndex(num);
 		PackKey(key);
 
 		// Scrolling is vertical (1) when the book reads vertically or the profile asks for
 		// vertical scroll; otherwise horizontal (0).
-		CurrentReadMode = (ScrollDirection)((!CurrentBook().IsVerticalReadDirection && profileService.__nea54d216eef9ef267be571e9().IsVerticalScroll != 1) ? 0 : 1);
+		CurrentReadMode = (ScrollDirection)((!CurrentBook().IsVerticalReadDirection && profileService.GetCurrentUser().IsVerticalScroll != 1) ? 0 : 1);
 		// Double-page mode is never on for vertically read books.
-		IsDoublePage(!CurrentBook().IsVerticalReadDirection && profileService.__nea54d216eef9ef267be571e9().DoublePageMode == 1);
+		IsDoublePage(!CurrentBook().IsVerticalReadDirection && profileService.GetCurrentUser().DoublePageMode == 1);
 
-		fitMode = HeaderParser.cqp(profileService.__nea54d216eef9ef267be571e9().IsPdfFitWidthMode);
-		IsFullScreen(profileService.__nea54d216eef9ef267be571e9().isFullScreenMode == 1);
+		fitMode = HeaderParser.ParseFitMode(profileService.GetCurrentUser().IsPdfFitWidthMode);
+		IsFullScreen(profileService.GetCurrentUser().isFullScreenMode == 1);
 		// This runs after the profile value is read so vertically read books always end up in
 		// fit-width mode.
 		if (CurrentBook().IsVerticalReadDirection)
 		{
 			fitMode = FitMode.fit_width;
 		}
-		CurrentTheme = ThemeHelper.ParseThemeName(profileService.__nea54d216eef9ef267be571e9().ColorMode);
+		CurrentTheme = ThemeHelper.ParseThemeName(profileService.GetCurrentUser().ColorMode);
 
-		IsTransitionEnabled(profileService.__nea54d216eef9ef267be571e9().EnableReaderTransition == 1);
+		IsTransitionEnabled(profileService.GetCurrentUser().EnableReaderTransition == 1);
 		CurrentBook(CurrentBook());
 	}
 

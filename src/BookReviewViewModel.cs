@@ -1,8 +1,10 @@
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using System.Windows;
 using App.Ui;
 using FluentResults;
 using valtara.Business.MyBook.Model;
+using valtara.DataAccess.WebService.MyBookAPI.Request;
 
 internal sealed class BookReviewViewModel : ObservableObject
 {
@@ -42,7 +44,7 @@ internal sealed class BookReviewViewModel : ObservableObject
         this.bookStore = ServiceLocator2.GetDataService();
         this.isEnableSendButton = true;
         this.host = host;
-        this.SetBook(this.bookStore.__n2a1845956972ad1bc8e29ca7(bookKey));
+        this.SetBook(this.bookStore.GetBook(bookKey));
         this.RaisePropertyChanged(StringTable.bti(-2033510315));
         this.InitializeUserInfo();
     }
@@ -207,14 +209,26 @@ internal sealed class BookReviewViewModel : ObservableObject
     }
 
     /// <summary>
+    /// Sends the comments as the book's review; the send button stays off while it is sent and
+    /// after it is kept.
+    /// </summary>
+    public async Task SubmitReview()
+    {
+        this.IsEnableSendButton = false;
+        Result result = await new BookReviewService().AddReviewAsync(new AddBookReviewRequest(this.userProfileService.GetAccessToken(), this.GetBook().BookID, this.Comments));
+        this.IsShowSuccessView = result.IsSuccess;
+        this.IsEnableSendButton = !result.IsSuccess;
+    }
+
+    /// <summary>
     /// Anonymous review setting 1 gives a wrapped localized title; any other value clears it.
     /// </summary>
     private void InitializeUserInfo()
     {
-        this.DisplayName = this.userProfileService.__nea54d216eef9ef267be571e9().DisplayName;
+        this.DisplayName = this.userProfileService.GetCurrentUser().DisplayName;
         // This timestamp is computed but not used.
         string text = DateHelper.GetUnixTimestampString();
-        if (this.userProfileService.__nea54d216eef9ef267be571e9().AnonyMousReview == 1)
+        if (this.userProfileService.GetCurrentUser().AnonyMousReview == 1)
         {
             this.AnonymousReviewTitle = StringTable.bti(-2033477250) + StringExtensions.Localize(StringTable.bti(-2033468809)) + StringTable.bti(-2033477258);
             return;

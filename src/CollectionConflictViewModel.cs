@@ -315,7 +315,7 @@ internal sealed class CollectionConflictViewModel : ObservableObject {
         await repo.Save(SelectedCollections,MergedSequence, false);
 
         // Runs only after the chosen collections are saved, so the reload sees the merged result.
-        await repo2.Load(AccountId);
+        await repo2.SetCollectionVersion(AccountId);
 
         // Clears the stored conflict data; not awaited, and the callback may run before it
         // completes.

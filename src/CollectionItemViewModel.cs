@@ -34,7 +34,7 @@ internal sealed class CollectionItemViewModel : ObservableObject
     /// </summary>
     public int CollectionCount
     {
-        get { return _collectionStore.Save(_collection.CollectionID).Count; }
+        get { return _collectionStore.GetCollectionBookIds(_collection.CollectionID).Count; }
         set
         {
             RaisePropertyChanged(StringTable.bti(-2033500984));

@@ -466,6 +466,14 @@ internal sealed partial class CollectionSyncService : BaseRepository
     }
 
     /// <summary>
+    /// Stores every column of the given rows, found by their collection id.
+    /// </summary>
+    public Task UpdateCollectionTables(List<CollectionDBTable> collections)
+    {
+        return Task.Run(() => UpdateMultipleRecords(collections));
+    }
+
+    /// <summary>
     /// Keeps a history row of each stored collection that the service knows by this id.
     /// </summary>
     public async Task SaveCollection(int collectionId)

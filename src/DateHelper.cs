@@ -47,7 +47,7 @@ internal sealed class DateHelper
     public static int GetAdjustedTimestamp()
     {
         int num = int.Parse(DateHelper.GetUnixTimestampString());
-        int timeStampDiff = ServiceLocator2.GetLogger().__nea54d216eef9ef267be571e9().TimeStampDiff;
+        int timeStampDiff = ServiceLocator2.GetLogger().GetCurrentUser().TimeStampDiff;
         return num + timeStampDiff;
     }
 }

@@ -21,7 +21,7 @@ internal sealed class DownloadManager
 
 	private DownloadEventHandler activatedHandlers;
 
-	private DownloadEventHandler pausedHandlers;
+	private DownloadEventHandler progressHandlers;
 
 	private object syncRoot = new object();
 
@@ -152,28 +152,28 @@ internal sealed class DownloadManager
 		while (current != previous);
 	}
 
-	public void SubscribePaused(DownloadEventHandler handler)
+	public void SubscribeProgress(DownloadEventHandler handler)
 	{
-		DownloadEventHandler current = pausedHandlers;
+		DownloadEventHandler current = progressHandlers;
 		DownloadEventHandler previous;
 		do
 		{
 			previous = current;
 			DownloadEventHandler value = (DownloadEventHandler)Delegate.Combine(previous, handler);
-			current = Interlocked.CompareExchange(ref pausedHandlers, value, previous);
+			current = Interlocked.CompareExchange(ref progressHandlers, value, previous);
 		}
 		while (current != previous);
 	}
 
-	public void UnsubscribePaused(DownloadEventHandler handler)
+	public void UnsubscribeProgress(DownloadEventHandler handler)
 	{
-		DownloadEventHandler current = pausedHandlers;
+		DownloadEventHandler current = progressHandlers;
 		DownloadEventHandler previous;
 		do
 		{
 			previous = current;
 			DownloadEventHandler value = (DownloadEventHandler)Delegate.Remove(previous, handler);
-			current = Interlocked.CompareExchange(ref pausedHandlers, value, previous);
+			current = Interlocked.CompareExchange(ref progressHandlers, value, previous);
 		}
 		while (current != previous);
 	}
@@ -299,11 +299,11 @@ internal sealed class DownloadManager
 			}
 			else
 			{
-				// A paused download keeps its entry in activeDownloads, so it still holds the only
-				// active slot.
-				if (e.GetPayload() == LoadStatus.Paused && pausedHandlers != null)
+				// Progress is handed on. A paused download keeps its entry in activeDownloads, so it
+				// still holds the only active slot.
+				if (e.GetPayload() == LoadStatus.Downloading && progressHandlers != null)
 				{
-					pausedHandlers(this, download);
+					progressHandlers(this, download);
 				}
 			}
 		}

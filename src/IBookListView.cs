@@ -3,27 +3,27 @@ using valtara.Business.MyBook.Model;
 
 internal interface IBookListView : IMessageView
 {
-    void Display();
+    void ShowCaptureModeMessage();
 
-    void Display(double first, double second);
+    void SetContentSize(double width, double height);
 
-    void Display(int index);
+    void JumpToPage(int index);
 
-    void Clear();
+    void RefreshReadMode();
 
     void ResetSelection();
 
-    void Display(Book book);
+    void ShowLoadError(Book book);
 
-    void Display(List<string> items);
+    void SetChapterTitles(List<string> titles);
 
-    void Display(int index, bool flag);
+    void ScrollToPage(int page, bool scrollOnly);
 
-    void Clear(List<string> items);
+    void SetChapterList(List<string> chapters);
 
-    void Display(string first, string second);
+    void ShowWebContent(string content, string statusText);
 
-    void Display(string first, string second, bool flag);
+    void OpenWebWindow(string url, string title, bool useFirstWindow);
 
-    void Display(List<BookmarkMenuItem> bookmarks);
+    void SetBookmarks(List<BookmarkMenuItem> bookmarks);
 }

@@ -4,13 +4,13 @@ using valtara.Business.MyCloud.Model;
 
 internal interface ICloudSync
 {
-    Task<Result<CloudResult>> Sync(int id, string value);
+    Task<Result<CloudResult>> LoadCloudListAsync(int page, string query);
 
-    Task<Result> Sync(int id, int[] ids);
+    Task<Result> ClearBooksAsync(int id, int[] ids);
 
-    Task<Result> Sync(int[] ids);
+    Task<Result> RemoveBooksAsync(int[] ids);
 
-    void Sync(string value);
+    void SetSortOrder(string value);
 
-    string Sync();
+    string GetSortOrder();
 }

@@ -5,6 +5,16 @@ using valtara.DataAccess.Database.CollectionDB;
 
 internal interface ICollectionStore
 {
+    List<CollectionDBTable> GetCollections();
+
+    List<string> GetCollectionBookIds(string collectionId);
+
+    Task LoadAsync();
+
+    object GetStartupNotice();
+
+    bool HasPendingChanges();
+
     void Save(bool value);
 
     void Save(CollectionSyncData data);
@@ -22,4 +32,8 @@ internal interface ICollectionStore
     Task Save(string key, List<string> values);
 
     Task Delete(string key, List<string> values);
+
+    Task Save(string name);
+
+    Task Save(string collectionId, string name);
 }

@@ -33,7 +33,7 @@ internal interface IEpubPageView : FlipviewPageChangeCallback
 
     void ApplyLayout();
 
-    void JumpTo(int page);
+    void DefaultChapter(int page);
 
     void RefreshPages();
 
@@ -45,9 +45,9 @@ internal interface IEpubPageView : FlipviewPageChangeCallback
 
     void Navigate(double x, double y);
 
-    void Select(bool value);
+    void fullScreen(bool value);
 
-    void Select(int value);
+    void DisplayZoom(int value);
 
     void ToggleOption(int value);
 
@@ -58,4 +58,24 @@ internal interface IEpubPageView : FlipviewPageChangeCallback
     void ResetLayout();
 
     void ToggleOption(bool value);
+
+    bool isFull();
+
+    int GetCurrentIndex();
+
+    void ZoomInPage();
+
+    bool isWebtoon();
+
+    bool isZoom();
+
+    bool IsShowMenuBar();
+
+    void AddBookmark();
+
+    void ToggleMenuBar();
+
+    void ToggleDoublePage();
+
+    void ResetPagesAll();
 }

@@ -8,21 +8,13 @@ internal interface IPageNavigator
 
     int TotalPage { get; set; }
 
-    void Load(BookInfo info);
-
-    void Load(Book book);
-
-    void Unload(Book book);
-
-    void Unload();
-
-    string Load(int page);
+    void RefreshProgress();
 
     BookInfo Load(string path, bool flag);
 
-    void MoveTo(int page);
+    void SaveReadMode(int mode);
 
-    void Unload(string path);
+    void SaveTheme(string name);
 
     void SetTotalPages(int totalPages);
 

@@ -4,5 +4,5 @@ using valtara.DataAccess.WebService.StoreAPI.Response;
 
 internal interface IUpdateChecker
 {
-    Task<Result<GetLatestAutoUpdateAppVerResponse>> CheckForUpdate(bool silent);
+    Task<Result<GetLatestAutoUpdateAppVerResponse>> GetLatestAutoUpdateAppVerAsync(bool silent);
 }

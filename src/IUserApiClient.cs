@@ -37,4 +37,6 @@ internal interface IUserApiClient
     Task<ServerResponse<UserGetLibPasswordStrengthResponse>> Send(UserGetLibPasswordStrengthRequest request);
 
     Task<ServerResponse<UserGetTokenWebResponse>> Send(UserGetTokenWebRequest request);
+
+    Task<ServerResponse<object>> Send(UserLogoutRequest request);
 }

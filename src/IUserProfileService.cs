@@ -1,66 +1,81 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using App.Ui;
 using FluentResults;
+using valtara.Business.User.Model;
 
+/// <summary>
+/// The signed-in user and the settings kept in that user's row.
+/// </summary>
 internal interface IUserProfileService
 {
-    Task Load(int id);
+    Task InitializeAsync();
 
-    Task Delete(int id);
+    UserModel GetCurrentUser();
 
-    Task Save(int id);
+    string GetAccessToken();
 
-    Task Remove(int id);
+    string GetLanguageResource();
 
-    Task Update(int id);
+    List<string> GetDownloadedBooks();
 
-    Task Save(string key);
+    Task<Result> LoginAsync(string username, string password);
 
-    Task Copy(int id);
+    Task<Result> RemoteLoginAsync(string username, string password);
 
-    Task Move(int id);
+    Task<Result> LoadUserAsync(string token);
 
-    Task Register(bool value);
+    Task RefreshTokenAsync();
 
-    Task Register(FitMode mode);
+    Task SaveEncTokenAsync(string encToken);
 
-    Task Rename(int id);
+    Task<string> GetWebTokenAsync();
 
-    Task Remove(string key);
+    Task<Result> SignOutAsync(object sender);
 
-    Task Update(string key);
+    Task<Result> UpdateProfileAsync(string token, string email, string firstName, string lastName, int gender, string birthday, string password, string displayName, int isHashPassword, string facebookToken, string lineAccessToken, string idToken, string code, string phone, int anonymousReview);
 
-    Task Check(int id);
+    Task<Result> UploadProfilePictureAsync(string token, string imageData);
 
-    Task Copy(string key);
+    Task<Result> ChangePasswordAsync(string oldPassword, string newPassword);
 
-    Task Move(string key);
+    Task<Result> RequestNewPasswordAsync(string email);
 
-    Task Open(int id);
+    Task<Result> AskUsernameAsync(string email);
 
-    Task Close(int id);
+    Task<Result> CreateUserAsync(string username, string email, string password);
 
-    Task Rename(string key);
+    Task<Result> VerifyUserAsync(string code, string email, string guid);
 
-    Task<Result> Register(string first, string second, string third, string fourth);
+    Task CopyBookAsync(int bookId);
 
-    Task<Result> Register(string first, string second);
+    void SetLanguageMode(int mode);
 
-    Task<Result> Load(string first, string second);
+    void SaveLanguageMode(int mode);
 
-    Task<Result> Register(string token, string email, string firstName, string lastName, int gender, string birthday, string password, string displayName, int isHashPassword, string facebookToken, string lineAccessToken, string idToken, string code, string phone, int anonymousReview);
+    void SetDataSource(string sortSeriesBy);
 
-    Task<Result> Register(string first, string second, string third, string fourth, int number);
+    void SaveSortBookBy(string sortBookBy);
 
-    Task<Result> Delete(string first, string second);
+    void SaveSortMyCloud(string sortMyCloud);
 
-    Task<Result> Register(string value1, string value2, string value3, string value4, string value5, int number1, string value6, string value7, int number2, string value8, string value9, int number3, string value10, string value11, int number4);
+    void SaveShelfMode(string shelfMode);
 
-    Task<Result> Register(string value1, string value2, string value3, string value4, string value5, string value6, string value7, string value8, string value9, bool flag);
+    void SetSystemTheme(string theme);
 
-    Task Load(bool value);
+    void SetPreferredReadingFormat(int format);
 
-    Task Register(bool first, bool second, bool third);
+    void SetDoublePageMode(bool value);
 
-    Task Check(string key);
+    void SetFitMode(FitMode mode);
+
+    void SetFullScreenMode(int value);
+
+    void SetColorMode(string colorMode);
+
+    void SetScrollMode(int mode);
+
+    void SetMigrateFlags(bool optkey, bool newOptkey, bool deviceId);
+
+    Task SetCollectionVersion(int version);
 }

@@ -285,3 +285,22 @@ internal sealed class JsonValueReader
     return this.json.ToString();
   }
 }
+
+/// <summary>
+/// The text a value the service leaves empty is sent as.
+/// </summary>
+internal sealed class JsonConfig
+{
+  private static JsonConfig instance;
+
+  public string NullValue = "null";
+
+  public static JsonConfig getInstance()
+  {
+    if (instance == null)
+    {
+      instance = new JsonConfig();
+    }
+    return instance;
+  }
+}

@@ -52,6 +52,32 @@ internal sealed partial class ReaderState
             bsd(pageHandle);
             bsd(pageIndex);
         }
+
+        /// <summary>
+        /// The renderer's document handle.
+        /// </summary>
+        public nint GetDocument()
+        {
+            return handle;
+        }
+
+        /// <summary>
+        /// The MemoryStreamStore id of the page file the document was opened from.
+        /// </summary>
+        public int GetStreamId()
+        {
+            return index;
+        }
+
+        private void bsd(IntPtr value)
+        {
+            handle = value;
+        }
+
+        private void bsd(int value)
+        {
+            index = value;
+        }
     }
 
     /// <summary>

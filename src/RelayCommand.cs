@@ -24,3 +24,24 @@ public sealed class RelayCommand : ICommand
     _executeHandler();
   }
 }
+
+/// <summary>
+/// Command that is always enabled and passes the command parameter to its action.
+/// </summary>
+public sealed class RelayCommand2 : ICommand
+{
+  private Action<object> _executeHandler;
+  public RelayCommand2(Action<object> action)
+  {
+    this._executeHandler = action;
+  }
+  public event EventHandler CanExecuteChanged = delegate { };
+  public bool CanExecute(object parameter)
+  {
+    return true;
+  }
+  public void Execute(object parameter)
+  {
+    _executeHandler(parameter);
+  }
+}

@@ -27,7 +27,7 @@ public sealed class ServiceLink
 
         string prefix = AppHelpers.InvokeRemoteMethod(null);
         string suffix = StringTable.bti(-2033455881);
-        string userId = ServiceLocator2.GetLogger().__nea54d216eef9ef267be571e9().UserID;
+        string userId = ServiceLocator2.GetLogger().GetCurrentUser().UserID;
         string url = CryptoHelper.ComputeMd5Hex(string.Concat(prefix, userId, suffix));
         string label = string.Format(StringTable.bti(-2033469112), DateHelper.GetAdjustedTimestamp());
 

@@ -1,4 +1,5 @@
 using valtara.Business.LocalizedString;
+using valtara.Business.MyCollection;
 
 /// <summary>
 /// Each getter creates its service on first call and returns the same instance afterwards. The

@@ -415,22 +415,22 @@ internal sealed class ShelfViewModel : ObservableObject, IBookShelfHost
   private void InitializeSettings()
   {
     this.SetFilterKey(FilterKeys.All);
-    if (string.IsNullOrEmpty(this.userProfileService.GetSettings().SortBookBy))
+    if (string.IsNullOrEmpty(this.userProfileService.GetCurrentUser().SortBookBy))
     {
       this.SetSortBookBy(StringConstants.Setting1);
     }
     else
     {
-      this.SetSortBookBy(this.userProfileService.GetSettings().SortBookBy);
+      this.SetSortBookBy(this.userProfileService.GetCurrentUser().SortBookBy);
     }
 
-    if (string.IsNullOrEmpty(this.userProfileService.GetSettings().ShelfMode))
+    if (string.IsNullOrEmpty(this.userProfileService.GetCurrentUser().ShelfMode))
     {
       this.SetShelfMode(ConfigValues.FirstValue);
       return;
     }
 
-    this.SetShelfMode(this.userProfileService.GetSettings().ShelfMode);
+    this.SetShelfMode(this.userProfileService.GetCurrentUser().ShelfMode);
   }
 
   public void LoadBooks()
@@ -567,13 +567,13 @@ internal sealed class ShelfViewModel : ObservableObject, IBookShelfHost
 
       // The series-order setting wins over the book sort; only when it matches neither value does
       // the book sort decide whether issues are put in ascending issue order.
-      if (this.userProfileService.GetSettings().SortSeriesBy == StringTable.Get(-2033460076))
+      if (this.userProfileService.GetCurrentUser().SortSeriesBy == StringTable.Get(-2033460076))
       {
         item.Books = new ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderByDescending(book => book.SeriesIssueID));
         continue;
       }
 
-      if (this.userProfileService.GetSettings().SortSeriesBy == StringTable.Get(-2033460060))
+      if (this.userProfileService.GetCurrentUser().SortSeriesBy == StringTable.Get(-2033460060))
       {
         item.Books = new ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderBy(book => book.SeriesIssueID));
         continue;

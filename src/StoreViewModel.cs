@@ -87,7 +87,7 @@ sealed class StoreViewModel : ObservableObject
 
     public void LoadUserProfile()
     {
-        var data = _UserControl_IUserProfileService.GetUserProfile();
+        var data = _UserControl_IUserProfileService.GetCurrentUser();
         Username = data.UserName;
         Thumbnail = "pack://application:,,,/style/assets/image/user-default.png";
     }
@@ -174,4 +174,13 @@ sealed class StoreViewModel : ObservableObject
         if (!IsEditMode)
             _UserControl_ICollectionStore.Clear();
     }
+}
+
+/// <summary>
+/// The sidebar's selection; ModeIonic is the all-books shelf, the default collection id the shelf
+/// and the main page start from.
+/// </summary>
+internal static class CurrentSidebarMenuMode
+{
+    public static string ModeIonic = StringTable.Get(-2033478618);
 }

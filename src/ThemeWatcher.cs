@@ -177,11 +177,50 @@ public sealed partial class ThemeWatcher
 		}
 	}
 
+	/// <summary>
+	/// Re-reads the theme for the user now signed in; the change is raised after the debounce.
+	/// </summary>
+	public void bpg()
+	{
+		RestartRefreshTimer();
+	}
+
+	/// <summary>
+	/// Loads the language the user has set, after it changed.
+	/// </summary>
+	public void ApplyLanguage()
+	{
+		ServiceLocator2.GetLanguageManager().Reset();
+	}
+
+	/// <summary>
+	/// Whether Windows runs in a traditional-Chinese display language, which adds that script to
+	/// the language choices.
+	/// </summary>
+	public bool HasTraditionalChinese
+	{
+		get
+		{
+			string name = System.Globalization.CultureInfo.InstalledUICulture.Name;
+			return name == "zh-TW" || name == "zh-HK" || name == "zh-MO" || name.StartsWith("zh-Hant");
+		}
+	}
+
 	public sealed partial class ThemeChangedEventArgs
 	{
 		private ProcessState CurrentTheme;
 		public ThemeChangedEventArgs()
 		{
+		}
+
+		public ProcessState GetState()
+		{
+			return CurrentTheme;
+		}
+
+		public void SetCurrentTheme(ProcessState theme)
+		{
+			CurrentTheme = theme;
 		}
 	}
 }

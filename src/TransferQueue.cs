@@ -376,6 +376,7 @@ internal abstract class TransferQueue : IEventSubscriber
                 return;
             }
             FileDownloader downloader = new FileDownloader(requestUri.AbsoluteUri, tempPath, 1024);
+            activeDownloads.Add(fileToDownload.FirstText(), downloader);
             cancellationTokenSource = new CancellationTokenSource();
             try
             {

@@ -276,4 +276,14 @@ internal sealed class UserApiClient : WebServiceCaller2, IUserApiClient
 			return Newtonsoft.Json.JsonConvert.DeserializeObject<ServerResponse<UserModel>>(responsecontent);
 		}
 	}
+
+	public async Task<ServerResponse<object>> Send(UserLogoutRequest request)
+	{
+		using (var client = this.CreateHttpClient(Common.d4cVersion, Common.d4cCredential, true, Common.d4cUserAgent))
+		{
+			var response = await client.PostAsJsonAsync(Path, request);
+			var responsecontent = await response.Content.ReadAsStringAsync();
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<ServerResponse<object>>(responsecontent);
+		}
+	}
 }

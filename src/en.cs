@@ -114,7 +114,7 @@ internal sealed class ConsentService
         {
             try
             {
-                var serverResponse = await consentApi.__nf2410fa9faf97a60aedec1a2(request);
+                var serverResponse = await consentApi.GetRegisterAgreementDescription(request);
                 if (serverResponse.Status.success)
                 {
                     return Result.Ok(serverResponse.Data);

@@ -28,6 +28,7 @@ public class CollectionStoreTests : IDisposable
         AppPaths.CachedDataFolder = folder;
         new SchemaMigrator().MigrateAsync().Wait();
         new UserDBRepository().SaveUser(new UserDBTable { user_name = "ann", enc_token = "token" });
+        ServiceLocator2.GetLogger().InitializeAsync().Wait();
     }
 
     public void Dispose()
@@ -96,7 +97,7 @@ public class CollectionStoreTests : IDisposable
         await service.InsertCollectionAsync(FromService("17", "Novels", 0, "b2", "b1"));
         string id = CollectionDBAccess.GetListCollectionDB().Single().collection_id;
 
-        await new MyCollectionService().initializeDataBase();
+        await new MyCollectionService().LoadAsync();
 
         Assert.Equal(new[] { "b2", "b1" }, Query<string>("SELECT book_id FROM \"clct_" + id + "\" ORDER BY order_id"));
         Assert.Equal(new[] { id }, Query<string>("SELECT collection_id FROM collection_sequence"));

@@ -34,6 +34,7 @@ static class LocalService
 /// <summary>
 /// Each client is made as ServiceLocator makes it: new X(AppPaths.ActiveServerName).
 /// </summary>
+[Collection("LocalDatabase")]
 public class WebServiceTests
 {
     private static StubData Data => LocalService.Stub.Data;

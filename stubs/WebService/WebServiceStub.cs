@@ -3,7 +3,8 @@
 // - WebServiceClient's form posts "?a=ACTION&m=METHOD" (body action=&method=&data=JSON), with the
 //   X-Signature/X-Timestamp/X-Nonce headers checked when sent, and its batch post (action x, method g);
 // - UserApiClient's JSON posts to /Account (the request class named in X-Request; none for the
-//   SendVerify post), the DELETE that ends a user's sessions and the GET that confirms an account;
+//   SendVerify post: sign-in, sign-out, profile and picture, passwords), the DELETE that ends a
+//   user's sessions and the GET that confirms an account;
 // - plain GET downloads of the files in the folder StubData.Files.
 // It keeps what it is sent in memory (StubData) and answers from that and from the seed. Mail that
 // the real service would send (usernames, new passwords, verification codes) goes to the mail
@@ -51,12 +52,21 @@ public sealed class StubData
     public List<JObject> Downloads = new List<JObject>();
     public List<JObject> Reviews = new List<JObject>();
     public List<JObject> Comments = new List<JObject>();
+    /// <summary>Book ids each user moved from the cloud list to the archive.</summary>
+    public Dictionary<string, List<string>> Archive = new Dictionary<string, List<string>>();
     public List<string[]> Outbox = new List<string[]>();
 }
 
 public sealed class WebServiceStub : IAsyncDisposable
 {
+    /// <summary>The profile fields SetUserInfoAlriniaRequest sends, and the user's keys they set.</summary>
+    private static readonly Dictionary<string, string> ProfileFields = new Dictionary<string, string>
+    {
+        ["email"] = "email", ["firstname"] = "user_firstname", ["lastname"] = "user_lastname", ["gender"] = "user_gender",
+        ["birthday"] = "user_birthday", ["display_name"] = "display_name", ["phone"] = "phone", ["anonymous_review"] = "anonymous_review",
+    };
     private static readonly string[] CollectionParts = { "blocks", "bookList", "tagList", "tagged", "collectionSequence" };
+    private const int CloudPageSize = 80;
     private readonly WebApplication app;
     private readonly Action<string> mail;
     private readonly Dictionary<string, Func<JObject, JObject>> calls;
@@ -72,11 +82,35 @@ public sealed class WebServiceStub : IAsyncDisposable
         this.mail = mail ?? (_ => { });
         calls = new Dictionary<string, Func<JObject, JObject>>
         {
-            ["/Logic/ UserSearchMyCloud"] = d => WithUser(d, u => Ok(new JObject
+            ["/Logic/ UserSearchMyCloud"] = d => WithUser(d, u =>
             {
-                ["TotalBookCount"] = BooksOf(u).Count,
-                ["TitleList"] = new JArray(BooksOf(u).Select(b => new JObject { ["BookList"] = new JArray(b) })),
-            })),
+                // The cloud list is the user's books less the archived ones, matched on name,
+                // author or publisher, in pages of CloudPageSize.
+                string keyword = (string)d["keyword"] ?? "";
+                var found = BooksOf(u).Where(b => !ArchiveOf(u).Contains((string)b["BookID"])
+                    && new[] { "BookName", "BookAuthor", "PublisherName" }.Any(f => ((string)b[f] ?? "").Contains(keyword, StringComparison.OrdinalIgnoreCase))).ToList();
+                if (found.Count == 0)
+                    return Fail(404, "invalid access: data not found");
+                int page = Math.Max((int?)d["page"] ?? 1, 1);
+                return Ok(new JObject
+                {
+                    ["TotalBookCount"] = found.Count,
+                    ["TitleList"] = new JArray(found.Skip((page - 1) * CloudPageSize).Take(CloudPageSize).Select(b => new JObject { ["BookList"] = new JArray(b) })),
+                });
+            }),
+            ["/Logic/ UserMoveBookFromMyCloudToArchive"] = d => WithUser(d, u =>
+            {
+                // A book_id of -1 archives the whole list, else the books of book_ids.
+                var ids = (string)d["book_id"] == "-1" ? BooksOf(u).Select(b => (string)b["BookID"]) : (d["book_ids"] ?? new JArray()).Select(id => (string)id);
+                ArchiveOf(u).AddRange(ids.Where(id => !ArchiveOf(u).Contains(id)).ToList());
+                return Ok(null);
+            }),
+            ["/Logic/ AddBrowsedFileToBookCloudLocation"] = d => WithUser(new JObject { ["token"] = d["bookKey"] }, u =>
+            {
+                var ids = d["browsedFiles"].Select(id => (string)id).ToList();
+                BooksOf(u).RemoveAll(b => ids.Contains((string)b["BookID"]));
+                return Ok(null);
+            }),
             ["BookLogic SyncMyBooks"] = d => WithUser(d, u => Ok(new JArray(BooksOf(u)))),
             ["BundleLogic UserGetBundleInformation"] = d => WithUser(d, u => Ok(new JObject { ["server_datetime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") })),
             ["/Logic/ UserOpenBook"] = d => WithBook(d, (u, b) =>
@@ -246,6 +280,29 @@ public sealed class WebServiceStub : IAsyncDisposable
                     user["password"] = d["new_password"];
                     return Ok(null);
                 });
+            case "UserLogoutRequest":
+                return WithUser(d, u =>
+                {
+                    Data.Tokens.Remove((string)d["token"]);
+                    return Ok(null);
+                });
+            case "SetUserInfoAlriniaRequest":
+                return WithUser(d, u =>
+                {
+                    var user = FindUser(u);
+                    string password = (string)user["password"];
+                    if ((string)d["password"] != ((int)d["is_hash_password"] == 1 ? Md5Hex(password) : password))
+                        return Fail(6, "wrong password");
+                    foreach (var field in ProfileFields)
+                        user[field.Value] = d[field.Key];
+                    return Ok(null);
+                });
+            case "UserEditProfilePictureRequest":
+                return WithUser(d, u =>
+                {
+                    FindUser(u)["user_logo_file_base64"] = d["user_logo_file_base64"];
+                    return Ok(null);
+                });
             case "AskUsernameRequest":
                 return Mail(FindUser(d["email"]), u => "Your username is " + u["username"]);
             case "RequestNewPasswordRequest":
@@ -332,6 +389,8 @@ public sealed class WebServiceStub : IAsyncDisposable
         BooksOf(u).Any(b => (string)b["BookID"] == (string)d["book_id"]) ? call(u, (string)d["book_id"]) : Fail(404, "no such book"));
 
     private List<JObject> BooksOf(string user) => Data.Books.TryGetValue(user, out var books) ? books : new List<JObject>();
+
+    private List<string> ArchiveOf(string user) => Data.Archive.TryGetValue(user, out var ids) ? ids : Data.Archive[user] = new List<string>();
 
     private JObject FindUser(JToken name) =>
         Data.Users.FirstOrDefault(u => (string)u["username"] == (string)name || (string)u["email"] == (string)name);

@@ -60,14 +60,14 @@ namespace App.Ui
 
             // Handlers are attached before the new loader is queued so the first progress or
             // completion event is not missed.
-            downloadManager.cvx(OnDownloadCompleted);
-            downloadManager.cwd(OnDownloadProgress);
+            downloadManager.SubscribeRemoved(OnDownloadCompleted);
+            downloadManager.SubscribeProgress(OnDownloadProgress);
 
             // currentBook still holds the previous book here, so this call runs for that earlier
             // ID before the field is overwritten below.
             if (currentBook != null)
             {
-                downloadManager.cvv(currentBook.BookID);
+                downloadManager.Remove(currentBook.BookID);
             }
 
             statusText.Text = StringExtensions.Localize(StringTable.bti(-2033471758)) + StringTable.bti(-2033503618);
@@ -78,7 +78,7 @@ namespace App.Ui
             currentType = type;
             bookNameText.Text = book.BookName;
 
-            var itemRequestPayload = AppPaths.GetDataFolder() + StringTable.bti(-2033479443) + userProfileService.__nea54d216eef9ef267be571e9().UserName + StringTable.bti(-2033479443);
+            var itemRequestPayload = AppPaths.GetDataFolder() + StringTable.bti(-2033479443) + userProfileService.GetCurrentUser().UserName + StringTable.bti(-2033479443);
 
             IEventSubscriber loader;
             // The type string picks the loader, and OnDownloadCompleted compares against the same
@@ -91,7 +91,7 @@ namespace App.Ui
             {
                 loader = new BookPageLoader(book.BookID, bookStore, itemRequestPayload);
             }
-            downloadManager.cvv(loader, true);
+            downloadManager.Activate(loader, true);
         }
 
         // Progress update callback
@@ -120,7 +120,7 @@ namespace App.Ui
 
             if (currentType.Equals(StringTable.bti(-2033455287)))
             {
-                var epubPage = new ReaderPage2(bookStore.__n2a1845956972ad1bc8e29ca7(currentBook.BookID, isDirectOpen), true);
+                var epubPage = new ReaderPage2(bookStore.GetBookInfo(currentBook.BookID, isDirectOpen), true);
                 ((MainWindow2)Application.Current.MainWindow).ContentFrame.NavigationService.Navigate(epubPage);
             }
             else
@@ -148,8 +148,8 @@ namespace App.Ui
             if (downloadManager != null)
             {
                 // This uses currentBook, which is null if ShowBook has not run yet.
-                downloadManager.cvv(currentBook.BookID);
-                downloadManager.cvw();
+                downloadManager.Remove(currentBook.BookID);
+                downloadManager.ResumeAll();
             }
 
             NavigationService.GoBack();
@@ -158,8 +158,8 @@ namespace App.Ui
         // Unsubscribe from download events
         private void UnsubscribeDownloadEvents()
         {
-            downloadManager.cvy(OnDownloadCompleted);
-            downloadManager.cwe(OnDownloadProgress);
+            downloadManager.UnsubscribeRemoved(OnDownloadCompleted);
+            downloadManager.UnsubscribeProgress(OnDownloadProgress);
         }
 
         // Retry button
@@ -183,7 +183,7 @@ namespace App.Ui
         // === FIELDS ===
         private IUserProfileService userProfileService = ServiceLocator2.GetLogger();
         private IBookStore bookStore = ServiceLocator2.GetDataService();
-        private DownloadManager downloadManager = DownloadManager.cvv();
+        private DownloadManager downloadManager = DownloadManager.GetInstance();
         private Book currentBook;
         private string currentType;
         private bool isDirectOpen;

@@ -117,6 +117,21 @@ namespace App.Ui
 		{
 		}
 
+		/// <summary>
+		/// A series opens in place: its books show in the sub list until Reset (ExitSeriesMode).
+		/// </summary>
+		private void OnBookItemClicked(object sender, MouseButtonEventArgs e)
+		{
+			BookShelfItem item = (sender as FrameworkElement).DataContext as BookShelfItem;
+			if (item != null && item.IsSeries && !viewModel.IsSeriesMode)
+			{
+				viewModel.SetSubBooks(item.BookList);
+				viewModel.IsSeriesMode = true;
+				CloudBookControl.Visibility = Visibility.Collapsed;
+				SubBookControl.Visibility = Visibility.Visible;
+			}
+		}
+
 		private async void OnSearch(object sender, RoutedEventArgs e)
 		{
 			string searchText = SearchTextBox.Text;

@@ -20,7 +20,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
 
     private ICollectionStore collectionStore = ServiceLocator2.GetClipboardService();
 
-    private DownloadManager downloadManager = DownloadManager.cvv();
+    private DownloadManager downloadManager = DownloadManager.GetInstance();
 
     private System.Windows.Controls.ContextMenu contextMenu = new System.Windows.Controls.ContextMenu();
 
@@ -110,9 +110,9 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     /// </summary>
     private void SubscribeDownloadEvents()
     {
-        downloadManager.cvx(new DownloadManager.DownloadEventHandler(OnDownloadCompleted));
-        downloadManager.cwd(new DownloadManager.DownloadEventHandler(OnDownloadProgress));
-        downloadManager.cvz(new DownloadManager.DownloadEventHandler(OnDownloadCanceled));
+        downloadManager.SubscribeRemoved(new DownloadManager.DownloadEventHandler(OnDownloadCompleted));
+        downloadManager.SubscribeProgress(new DownloadManager.DownloadEventHandler(OnDownloadProgress));
+        downloadManager.SubscribeFailed(new DownloadManager.DownloadEventHandler(OnDownloadCanceled));
     }
 
     /// <summary>
@@ -143,8 +143,8 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         // The store's callback is cleared first. It is then set to the current callback combined
         // with ReloadBooks, so ReloadBooks is added to whatever the store returns after the reset.
-        bookStore.Add((VoidCallback)null!);
-        bookStore.Add((VoidCallback)System.Delegate.Combine(bookStore.__n2a1845956972ad1bc8e29ca7(), new VoidCallback(ReloadBooks)));
+        bookStore.Callback = null!;
+        bookStore.Callback = (VoidCallback)System.Delegate.Combine(bookStore.Callback, new VoidCallback(ReloadBooks));
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
 
         // If the check succeeds with true, the view model is rebuilt. If it succeeds with false,
         // nothing happens.
-        FluentResults.Result<bool> logincheck = await bookStore!.__n2a1845956972ad1bc8e29ca7(isRetry);
+        FluentResults.Result<bool> logincheck = await bookStore!.RefreshAsync(isRetry);
         if (logincheck.IsSuccess)
         {
             if (logincheck.Value)
@@ -200,7 +200,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     public async Task<bool> RefreshIfNeededAsync()
     {
         // A failed check is reported as "no refresh needed" and the view model is kept.
-        FluentResults.Result<bool> refreshCheck = await bookStore.__n2a1845956972ad1bc8e29ca7();
+        FluentResults.Result<bool> refreshCheck = await bookStore.LoadBookDetailsAsync();
         if (refreshCheck.IsSuccess)
         {
             bool needsRefresh = refreshCheck.Value;
@@ -219,7 +219,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     /// </summary>
     public async void CheckAppUpdateAsync()
     {
-        FluentResults.Result<valtara.DataAccess.WebService.StoreAPI.Response.GetLatestAutoUpdateAppVerResponse> latestAppVer = await ServiceLocator2.GetFileService()!.__n02fd918f6aa5b6587f8908e6(false);
+        FluentResults.Result<valtara.DataAccess.WebService.StoreAPI.Response.GetLatestAutoUpdateAppVerResponse> latestAppVer = await ServiceLocator2.GetFileService()!.GetLatestAutoUpdateAppVerAsync(false);
 
         if (latestAppVer.IsSuccess)
         {
@@ -326,11 +326,11 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         // Later steps use the store's copy of the book, looked up by ID, not the passed instance.
         // A missing ID makes every later access fail.
-        valtara.Business.MyBook.Model.Book currentBook = bookStore.__n2a1845956972ad1bc8e29ca7(book.BookID)!;
+        valtara.Business.MyBook.Model.Book currentBook = bookStore.GetBook(book.BookID)!;
 
         // When this store check returns true, the book is left alone. No dialog, download or
         // navigation follows.
-        if (bookStore!.__n2a1845956972ad1bc8e29ca7(book))
+        if (bookStore!.IsExpired(book))
         {
             return;
         }
@@ -383,7 +383,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
             {
                 //多格式都存在，先判断系统是否设置了首选格式
                 //如果没有，则弹出按钮让用户选择
-                if (userProfileService.__nea54d216eef9ef267be571e9()!.PreferredReadingFormat == 1)
+                if (userProfileService.GetCurrentUser()!.PreferredReadingFormat == 1)
                 {
                     if (isRead)
                     {
@@ -394,7 +394,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
                         ShowBookDetail(currentBook, StringTable.bti(-2033475344));
                     }
                 }
-                else if (userProfileService.__nea54d216eef9ef267be571e9()!.PreferredReadingFormat == 2)
+                else if (userProfileService.GetCurrentUser()!.PreferredReadingFormat == 2)
                 {
                     if (isRead)
                     {
@@ -420,7 +420,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
                             // above. Saving one skips this dialog next time.
                             if (formatView.GetConsentGiven())
                             {
-                                userProfileService.Update(1);
+                                userProfileService.SetPreferredReadingFormat(1);
                             }
                             if (isRead)
                             {
@@ -435,7 +435,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
                         {
                             if (formatView.GetConsentGiven())
                             {
-                                userProfileService.Update(2);
+                                userProfileService.SetPreferredReadingFormat(2);
                             }
                             if (isRead)
                             {
@@ -496,9 +496,9 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     public void NavigateToBookDetail(valtara.Business.MyBook.Model.Book book)
     {
         // The download manager is called the same way before every navigation away from this page.
-        downloadManager.ioh();
+        downloadManager.UnsubscribeAll();
 
-        var eBookView = new ReaderPage2(bookStore!.__n2a1845956972ad1bc8e29ca7(book.BookID, false), false);
+        var eBookView = new ReaderPage2(bookStore!.GetBookInfo(book.BookID, false), false);
         MainWindow2 mainPage = (MainWindow2)Application.Current.MainWindow;
         mainPage.ContentFrame.NavigationService.Navigate(eBookView);
     }
@@ -512,7 +512,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
             return;
         }
 
-        downloadManager.ioh();
+        downloadManager.UnsubscribeAll();
 
         var audioView = new ReaderPage(new BookReaderState(book.BookID, false), false);
         MainWindow2 mainPage = (MainWindow2)Application.Current.MainWindow;
@@ -527,14 +527,14 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         // The order matters. Selection is cleared and the store call is awaited before the books
         // are loaded, so the shelf is built from updated data. Series are rebuilt before any
         // filter is applied on top.
-        downloadManager.cvw();
+        downloadManager.ResumeAll();
         viewModel.bookSelection.Clear();
         await bookStore.Add(0);
         viewModel.LoadBooks();
         viewModel.ShowSeriesFromSelection();
-        // A filter is applied again only when one is set and it is not the eex key. ApplyFilter
+        // A filter is applied again only when one is set and it is not the All key. ApplyFilter
         // receives null rather than a key.
-        if (!string.IsNullOrEmpty(viewModel.filterKey) && viewModel.filterKey != FilterKeys.eex)
+        if (!string.IsNullOrEmpty(viewModel.filterKey) && viewModel.filterKey != FilterKeys.All)
         {
             GetViewModel().ApplyFilter(null!);
         }
@@ -547,7 +547,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     /// <param name="fileType">Type of the file.</param>
     private void ShowBookDetail(valtara.Business.MyBook.Model.Book book, string fileType)
     {
-        downloadManager.ioh();
+        downloadManager.UnsubscribeAll();
 
         BookDetailPage overviewView = new BookDetailPage(false);
         overviewView.ShowBook(book, fileType);
@@ -708,7 +708,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
             {
                 // When a ValidThroughDate is set and the store check returns true, the menu keeps
                 // only the title, the separator and the remove entry.
-                if (bookStore.__n2a1845956972ad1bc8e29ca7(System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!))
+                if (bookStore.IsExpired(System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!))
                 {
                     contextMenu.Items.Clear();
                     contextMenu.Items.Add(defaultMI);
@@ -844,7 +844,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     private async void OnOpenBookFolderMenuClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
-        string path = await userProfileService!.__nea54d216eef9ef267be571e9()!;
+        string path = await userProfileService!.GetWebTokenAsync()!;
 
         System.Diagnostics.Process.Start(StringTable.bti(-2033457906) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookID + StringTable.bti(-2033457735) + path);
     }
@@ -857,7 +857,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     private async void OnOpenSeriesFolderMenuClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
-        string path = await userProfileService!.__nea54d216eef9ef267be571e9()!;
+        string path = await userProfileService!.GetWebTokenAsync()!;
 
         System.Diagnostics.Process.Start(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SeriesName + StringTable.bti(-2033457735) + path);
     }
@@ -870,7 +870,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     private async void OnOpenSubsFolderMenuClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
-        string path = await userProfileService!.__nea54d216eef9ef267be571e9()!;
+        string path = await userProfileService!.GetWebTokenAsync()!;
 
         System.Diagnostics.Process.Start(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SubsName + StringTable.bti(-2033457735) + path);
     }
@@ -883,7 +883,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     private async void OnOpenAuthorFolderMenuClick(object sender, System.Windows.RoutedEventArgs e)
     {
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
-        string path = await userProfileService!.__nea54d216eef9ef267be571e9()!;
+        string path = await userProfileService!.GetWebTokenAsync()!;
 
         System.Diagnostics.Process.Start(StringTable.bti(-2033457745) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookAuthor + StringTable.bti(-2033457735) + path);
     }
@@ -926,25 +926,25 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         contextMenu!.Style = theme;
         contextMenu.Items.Clear();
 
-        System.Windows.Controls.MenuItem binggoMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.eex), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem binggoMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.All), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(binggoMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem baiduMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.eey), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem baiduMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Expired), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(baiduMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem zhihuMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.eez), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem zhihuMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.NotExpired), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(zhihuMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem zhitieMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efa), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem zhitieMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Active), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(zhitieMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem shuyiMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efb), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem shuyiMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Inactive), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(shuyiMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem directMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efc), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem directMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Favorite), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(directMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem yidianMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efe), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem yidianMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.NeedUpdate), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(yidianMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem jresuitsMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.eff), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem jresuitsMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Available), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(jresuitsMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem baiduwikiMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efg), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem baiduwikiMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.Downloaded), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(baiduwikiMI, GetViewModel().filterDisplay);
-        System.Windows.Controls.MenuItem googleMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.efh), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
+        System.Windows.Controls.MenuItem googleMI = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(FilterKeys.NotDownloaded), new System.Windows.RoutedEventHandler(OnFilterMenuItemClick), null, null, true);
         AppHelpers.SetMenuIcon(googleMI, GetViewModel().filterDisplay);
 
         contextMenu.Items.Add(binggoMI);
@@ -1088,8 +1088,8 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         System.Windows.Controls.MenuItem subMI_2 = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(StringTable.bti(-2033470218)), null, selectedBooks, null, true);
 
         // The result of this first call is discarded. The loop below calls it again.
-        collectionStore!.__n47a608f3751d052507200ae8();
-        foreach (valtara.DataAccess.Database.CollectionDB.CollectionDBTable oneRecord in collectionStore.__n47a608f3751d052507200ae8())
+        collectionStore!.GetCollections();
+        foreach (valtara.DataAccess.Database.CollectionDB.CollectionDBTable oneRecord in collectionStore.GetCollections())
         {
             // This is false only for the collection now shown, and it is passed as the last
             // argument of the per-collection entries.
@@ -1207,7 +1207,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
 
         // This builds the user folder as the data folder, a separator, the user name and the same
         // separator again, giving a path ending in the separator.
-        string userFolder = string.Concat(AppPaths.GetDataFolder(), StringTable.bti(-2033479443), userProfileService!.__nea54d216eef9ef267be571e9().UserName, StringTable.bti(-2033479443));
+        string userFolder = string.Concat(AppPaths.GetDataFolder(), StringTable.bti(-2033479443), userProfileService!.GetCurrentUser().UserName, StringTable.bti(-2033479443));
         IEventSubscriber loader;
         // Only the format at key -2033455287 uses BookFileLoader. Every other format string,
         // including an unexpected one, goes to BookPageLoader.
@@ -1231,7 +1231,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         // The state is STARTING until the first progress event sets RUNNING. A cancel resets it to
         // CANCELED and a completion sets COMPLETED.
         book.DownloadState = DownloadState.STARTING;
-        downloadManager.cvw(loader, isRead);
+        downloadManager.Enqueue(loader, isRead);
     }
 
     /// <summary>
@@ -1332,7 +1332,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     {
         ShelfItemViewModel? model = ((System.Windows.Controls.Button)sender).DataContext as ShelfItemViewModel;
         // The cancel uses the first book's ID. An item with a null DataContext throws here.
-        downloadManager.cvv(System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model!.Books)!.BookID);
+        downloadManager.Remove(System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model!.Books)!.BookID);
     }
 
     /// <summary>
@@ -1400,12 +1400,12 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
                 // to the one-time prompt below. The rule matches the one in OpenBook.
                 if (newBook.isUseAlter == -1 && newBook.AlterIsAvailable)
                 {
-                    if (userProfileService.__nea54d216eef9ef267be571e9()!.PreferredReadingFormat == 1)
+                    if (userProfileService.GetCurrentUser()!.PreferredReadingFormat == 1)
                     {
                         StartDownload(newBook, StringTable.bti(-2033475344), false);
                         continue;
                     }
-                    if (userProfileService.__nea54d216eef9ef267be571e9()!.PreferredReadingFormat == 2)
+                    if (userProfileService.GetCurrentUser()!.PreferredReadingFormat == 2)
                     {
                         StartDownload(newBook, StringTable.bti(-2033455287), false);
                         continue;

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.ComponentModel;
+using System.Linq;
 using System.Net;
 using Microsoft.Web.WebView2.Core;
 using valtara.Business.Consent.Model;

@@ -26,6 +26,12 @@ namespace App.Ui
         public ReviewHost(string bookId)
         {
             InitializeComponent();
+            foreach (StyledButton star in new[] { Star1, Star2, Star3, Star4, Star5 })
+            {
+                star.Click += OnStarClick;
+                star.MouseEnter += OnStarMouseEnter;
+                star.MouseLeave += OnStarMouseLeave;
+            }
             LocalizeControls();
             viewModel = new BookReviewViewModel(bookId, this);
             this.DataContext = viewModel;
@@ -232,7 +238,7 @@ namespace App.Ui
                 return;
             }
             contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/AlvaTix;component/Utils/DownloadProgressDialog.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/AlvaTix;component/App/Ui/DownloadProgressDialog.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
         [System.Diagnostics.DebuggerNonUserCode()]

@@ -68,6 +68,19 @@ namespace App.Ui
                 }
             }
         }
+        /// <summary>
+        /// The button under the pointer inside this border, or null.
+        /// </summary>
+        private System.Windows.UIElement GetClickTarget()
+        {
+            System.Windows.DependencyObject element = System.Windows.Input.Mouse.DirectlyOver as System.Windows.Media.Visual;
+            while (element != null && element != this && !(element is System.Windows.Controls.Button))
+            {
+                element = System.Windows.Media.VisualTreeHelper.GetParent(element);
+            }
+            clickButton = element as System.Windows.Controls.Button;
+            return clickButton;
+        }
         private void HandleMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             // The scroll uses the offset recorded on mouse down plus the total pointer travel

@@ -70,9 +70,9 @@ namespace App.Ui
 			ApplyLocalizedText();
 			WelcomePanel.Visibility = Visibility.Visible;
 			LoginPanel.Visibility = Visibility.Collapsed;
-			if (userService.__nea54d216eef9ef267be571e9() != null)
+			if (userService.GetCurrentUser() != null)
 			{
-				int languageMode = userService.__nea54d216eef9ef267be571e9().LanguageMode;
+				int languageMode = userService.GetCurrentUser().LanguageMode;
 				UpdateLanguageTabs(languageMode == 0);
 			}
 			ApplyLocalizedText();
@@ -162,12 +162,12 @@ namespace App.Ui
 		{
 			SetBusy(true);
 			statusWindow.SetMessage(StringExtensions.Localize("à¸à¸³à¸¥à¸±à¸à¸à¸£à¸§à¸à¸ªà¸­à¸à¸­à¸µà¹à¸¡à¸¥à¹-à¸£à¸«à¸±à¸ªà¸à¹à¸²à¸..."));
-			var result = await userService.Register(UsernameBox.Text, PasswordInput.Password);
+			var result = await userService.LoginAsync(UsernameBox.Text, PasswordInput.Password);
 			Result result2 = result;
 			if (result2.IsSuccess)
 			{
 				statusWindow.SetMessage(StringExtensions.Localize("à¸à¸£à¸­à¸à¸à¹à¸­à¸¡à¸¹à¸¥à¸à¸¹à¹à¹à¸à¹à¸..."));
-				await bookStore.__n2a1845956972ad1bc8e29ca7(false);
+				await bookStore.RefreshAsync(false);
 				SetBusy(false);
 				CompleteLogin();
 				return;
@@ -175,8 +175,8 @@ namespace App.Ui
 			SetBusy(false);
 			if (((Failure)result2.Errors[0]).Code == Failure.ErrorCodes.CodeMinus101)
 			{
-				await userService.__nea54d216eef9ef267be571e9((string)null);
-				userService.__nea54d216eef9ef267be571e9();
+				await userService.SaveEncTokenAsync((string)null);
+				userService.GetAccessToken();
 				((MainWindow2)Application.Current.MainWindow).NavigateWithDialogAsync();
 				return;
 			}
@@ -277,18 +277,18 @@ namespace App.Ui
 
 		private void LanguageToggle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			if (userService.__nea54d216eef9ef267be571e9() != null)
+			if (userService.GetCurrentUser() != null)
 			{
-				if (userService.__nea54d216eef9ef267be571e9().LanguageMode == 0)
+				if (userService.GetCurrentUser().LanguageMode == 0)
 				{
-					userService.__nea54d216eef9ef267be571e9(1);
-					userService.Rename(1);
+					userService.SetLanguageMode(1);
+					userService.SaveLanguageMode(1);
 					UpdateLanguageTabs(false);
 				}
 				else
 				{
-					userService.__nea54d216eef9ef267be571e9(0);
-					userService.Rename(0);
+					userService.SetLanguageMode(0);
+					userService.SaveLanguageMode(0);
 					UpdateLanguageTabs(true);
 				}
 			}
@@ -329,6 +329,26 @@ namespace App.Ui
 			LoadStoredToken();
 		}
 
+		/// <summary>
+		/// Signs in again with the token this machine keeps, when it keeps one.
+		/// </summary>
+		private void LoadStoredToken()
+		{
+			InfoPage.DefaultTitle = userService.GetCurrentUser()?.EncToken;
+			if (!string.IsNullOrEmpty(InfoPage.DefaultTitle))
+			{
+				RestoreSessionAsync();
+			}
+		}
+
+		private void ServerInfoButton_Click(object sender, RoutedEventArgs e)
+		{
+			new MessageDialog(ServerInfoButton.Content as string, AppPaths.ServerRoot + "\n" + AppPaths.VersionString)
+			{
+				Owner = Window.GetWindow(this)
+			}.ShowDialog();
+		}
+
 		private void Page_Loaded(object sender, RoutedEventArgs e)
 		{
 			if (InfoPage.DefaultTitle != null && !InfoPage.DefaultTitle.Equals(string.Empty))
@@ -345,10 +365,10 @@ namespace App.Ui
 
 		private async void RestoreSessionAsync()
 		{
-			Result result = await userService.Load(InfoPage.DefaultTitle, null);
+			Result result = await userService.LoadUserAsync(InfoPage.DefaultTitle);
 			if (result.IsSuccess)
 			{
-				await bookStore.__n2a1845956972ad1bc8e29ca7(false);
+				await bookStore.RefreshAsync(false);
 				CompleteLogin();
 			}
 		}
@@ -386,7 +406,7 @@ namespace App.Ui
 
 		public async void CheckForUpdatesAsync(bool forceRefresh)
 		{
-			Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceLocator2.GetFileService().__n02fd918f6aa5b6587f8908e6(forceRefresh);
+			Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceLocator2.GetFileService().GetLatestAutoUpdateAppVerAsync(forceRefresh);
 			if (result.IsSuccess)
 			{
 				GetLatestAutoUpdateAppVerResponse value = result.Value;
@@ -405,7 +425,7 @@ namespace App.Ui
 			if (!_contentLoaded)
 			{
 				_contentLoaded = true;
-				Uri resourceLocator = new Uri("/valtara;component/è–ںà·¸/ili1iIllllI.xaml", UriKind.Relative);
+				Uri resourceLocator = new Uri("/AlvaTix;component/App/Ui/LoginPage.xaml", UriKind.Relative);
 				Application.LoadComponent(this, resourceLocator);
 			}
 		}

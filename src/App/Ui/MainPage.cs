@@ -80,7 +80,7 @@ namespace App.Ui
             if (bookshelfPage != null)
             {
                 await Task.Delay(1500);
-                if (await bookshelfPage.CheckForChangesAsync())
+                if (await bookshelfPage.RefreshIfNeededAsync())
                 {
                     ShowStartupNotice();
                     ReloadCollections();
@@ -115,9 +115,9 @@ namespace App.Ui
                 bookshelfPage = new BookshelfPage();
                 bookshelfPage.CheckAppUpdateAsync();
             }
-            else if (bookStore.HasBookChanges())
+            else if (bookStore.HasBookChanges)
             {
-                bookStore.Add(false);
+                bookStore.HasBookChanges = false;
                 await bookshelfPage.LoadBooksAsync(true);
             }
             contentFrame.Content = bookshelfPage;
@@ -148,9 +148,9 @@ namespace App.Ui
             {
                 optionsView = new OptionsView();
             }
-            else if (bookStore.HasSettingChanges())
+            else if (bookStore.HasSettingChanges)
             {
-                bookStore.Update(false);
+                bookStore.HasSettingChanges = false;
                 optionsView.Reload();
             }
             bookshelfPage.ExitSeries(null, null);
@@ -309,7 +309,7 @@ namespace App.Ui
             if (item != null)
             {
                 await ViewModel.DeleteCollectionAsync(item.Collection.CollectionID);
-                bookStore.Add(true);
+                bookStore.HasBookChanges = true;
                 collectionPage.InitializeViewModel(ViewModel.SelectedCollectionId);
             }
         }

@@ -76,11 +76,11 @@ namespace App.Ui
             {
                 // The encrypted token is stored only when encryption yields a non-empty value. The
                 // first-login flag is cleared either way, so this branch runs once.
-                string encTokenInCookie = await AppHelpers.EncryptContentAsync(userProfileService.GetProfile().EncToken);
+                string encTokenInCookie = await AppHelpers.EncryptContentAsync(userProfileService.GetCurrentUser().EncToken);
                 if (!string.IsNullOrEmpty(encTokenInCookie))
                 {
                     await userProfileService.SaveEncTokenAsync(encTokenInCookie);
-                    userProfileService.Register(true, true, false);
+                    userProfileService.SetMigrateFlags(true, true, false);
                     // This refresh is not awaited, and NavigateWithDialogAsync starts another
                     // refresh of its own.
                     userProfileService.RefreshTokenAsync();

@@ -56,7 +56,7 @@ namespace App.Ui
             this.webView.Source = new Uri(prefix + suffix);
         }
 
-        private string BuildViewerQuery() => string.Format("{0}{1}{2}{3}", this.userProfileService.Register(), "/?d=", AppPaths.VersionString, "&l=eng&t=0&g=0&b=0&p=#viewer.htm!!visible,sidebarno,vpad");
+        private string BuildViewerQuery() => string.Format("{0}{1}{2}{3}", this.userProfileService.GetAccessToken(), "/?d=", AppPaths.VersionString, "&l=eng&t=0&g=0&b=0&p=#viewer.htm!!visible,sidebarno,vpad");
 
         #region Event Handler
 

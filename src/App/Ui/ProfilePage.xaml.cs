@@ -252,7 +252,7 @@ public sealed partial class ProfilePage : Page
 			else if (data.Name == StringExtensions.Localize(StringTable.Get(-2033471103)))
 			{
 				BrowserPage oSetting = new BrowserPage(data.Name);
-				oSetting.NavigateAsync(AppPaths.DataFolderName + StringTable.Get(-2033507216) + oHkey.GetUserId(), string.Empty);
+				oSetting.NavigateAsync(AppPaths.DataFolderName + StringTable.Get(-2033507216) + oHkey.GetAccessToken(), string.Empty);
 				NavigationService.Navigate(oSetting);
 			}
 		}
@@ -273,7 +273,7 @@ public sealed partial class ProfilePage : Page
 				{
 					return;
 				}
-				oHkey.SetLanguage(oDlgLanguage.GetSelectedName());
+				oHkey.SaveSortBookBy(oDlgLanguage.GetSelectedName());
 				// Preference rows are addressed by position: 0 is language, 1 is data source, 2 is
 				// photo style. Reordering SettingsModel's preference items breaks these writes.
 				cellStackPanel.GetPreferenceItems()[0].Option = string.Format(StringTable.Get(-2033469112), oDlgLanguage.GetSelectedName());
@@ -315,7 +315,7 @@ public sealed partial class ProfilePage : Page
 					return;
 				}
 				int resultInt = LanguageOptions.GetIndex(oDlgChoosePhotoStyle.GetSelectedName());
-				oHkey.Update(resultInt);
+				oHkey.SetPreferredReadingFormat(resultInt);
 				cellStackPanel.GetPreferenceItems()[2].Option = string.Format(StringTable.Get(-2033469112), oDlgChoosePhotoStyle.GetSelectedName());
 			}
 			else if (data2.Name == StringExtensions.Localize(StringTable.Get(-2033472910)))
@@ -378,8 +378,8 @@ public sealed partial class ProfilePage : Page
 					storageMode = 1;
 					mypageBackupWord = StringTable.Get(-2033469553);
 				}
-				oHkey.SetStorageMode(storageMode);
-				oHkey.Rename(storageMode);
+				oHkey.SetLanguageMode(storageMode);
+				oHkey.SaveLanguageMode(storageMode);
 				// Index 0 of the option items is assumed to be the storage mode row.
 				cellStackPanel.GetOptionItems()[0].Option = string.Format(StringTable.Get(-2033469112), mypageBackupWord);
 				settingsList.Items.Refresh();
@@ -431,7 +431,7 @@ public sealed partial class ProfilePage : Page
 				{
 					trad = StringTable.Get(-2033470985);
 				}
-				oHkey.Remove(trad);
+				oHkey.SetSystemTheme(trad);
 				OptionItem oSetting = (from x in cellStackPanel.GetOptionItems()
 					where x.Name == StringExtensions.Localize(StringTable.Get(-2033474555))
 					select x).FirstOrDefault();
@@ -455,8 +455,8 @@ public sealed partial class ProfilePage : Page
 				_ = oHkey.GetCurrentUser().LanguageMode;
 				// Both folder sizes are computed before the dialog opens, so they appear in the
 				// option labels. Awaiting here lets a second click open another dialog meanwhile.
-				string dataSize = await TaskHelper.GetSizeAsync(new string[] { AppPaths.GetDataFolder() });
-				string cacheSize = await TaskHelper.GetSizeAsync(cellStackPanel.GetCachePaths());
+				string dataSize = await TaskHelper.GetTotalSizeAsync(new string[] { AppPaths.GetDataFolder() });
+				string cacheSize = await TaskHelper.GetTotalSizeAsync(cellStackPanel.GetCachePaths());
 				oDlgOfflineCache.LoadItems(new string[2]
 				{
 					StringExtensions.Localize(StringTable.Get(-2033469922)) + StringTable.Get(-2033507185) + dataSize,
@@ -481,7 +481,7 @@ public sealed partial class ProfilePage : Page
 				// outcome.
 				foreach (string deletePath in forDeletePath.ToArray())
 				{
-					if (TaskHelper.DeleteDirectory(deletePath))
+					if (TaskHelper.ClearDirectory(deletePath))
 					{
 						Console.WriteLine(StringTable.Get(-2033507199));
 					}
@@ -529,11 +529,11 @@ public sealed partial class ProfilePage : Page
 
 	public async void UploadAvatarAsync(string filePath)
 	{
-		string userId = oHkey.GetUserId();
+		string userId = oHkey.GetAccessToken();
 		string avatarData = BuildAvatarDataUrl(filePath);
 		// The avatar data URL is sent through oHkey.Delete, keyed by the current user id. On
 		// success, the profile rows are reloaded so the new image is bound.
-		Result result = await oHkey.Delete(userId, avatarData);
+		Result result = await oHkey.UploadProfilePictureAsync(userId, avatarData);
 		if (result.IsSuccess)
 		{
 			cellStackPanel.RefreshUserInfo();
@@ -558,7 +558,7 @@ public sealed partial class ProfilePage : Page
 		// taken from the file extension. The data URL therefore pairs the original file's type
 		// with whatever encoding the converter produces.
 		string strBase64Str = Convert.ToBase64String((byte[])new ImageConverter().ConvertTo(imgAvatar, typeof(byte[])));
-		string mimeType = System.Web.MimeMapping.GetMimeMapping(pathImage);
+		string mimeType = HeyRed.Mime.MimeTypesMap.GetMimeType(pathImage);
 		return string.Format(StringTable.Get(-2033506743), mimeType, strBase64Str);
 	}
 
@@ -597,8 +597,8 @@ public sealed partial class ProfilePage : Page
 
 	private async void RefreshUser()
 	{
-		string userId = oHkey.GetUserId();
-		await oHkey.Load(userId, null);
+		string userId = oHkey.GetAccessToken();
+		await oHkey.LoadUserAsync(userId);
 	}
 
 	/// <summary>

@@ -264,7 +264,7 @@ namespace App.Ui
         public void ReleaseResources()
         {
             viewModel.Navigate(true);
-            viewModel.IsFullScreen();
+            viewModel.ResetPagesAll();
             webView.Dispose();
             AppHelpers.SetWindowProtected(false, window);
         }
@@ -284,8 +284,8 @@ namespace App.Ui
             Focus();
             SetVerticalMode(readerState.CurrentReadMode == ScrollDirection.Vertical);
             UpdateChapterButtonVisibility();
-            ScrollToPage(viewModel.GetPageIndex() + 1, true);
-            if (viewModel.IsFullScreen())
+            ScrollToPage(viewModel.GetCurrentIndex() + 1, true);
+            if (viewModel.isFull())
             {
                 ApplyFullScreen(true);
             }
@@ -301,7 +301,7 @@ namespace App.Ui
             else
             {
                 e.Handled = true;
-                if (viewModel.AddBookmark())
+                if (viewModel.isWebtoon())
                 {
                     (FindScrollViewer(thumbnailListView) as ScrollViewer).IsEnabled = true;
                 }
@@ -317,7 +317,7 @@ namespace App.Ui
             else
             {
                 e.Handled = true;
-                if (viewModel.AddBookmark())
+                if (viewModel.isWebtoon())
                 {
                     if (e.Key == Key.Up)
                     {
@@ -368,7 +368,7 @@ namespace App.Ui
                     {
                         flipView.MovePreviousPage();
                     }
-                    if (viewModel.ToggleMenuBar())
+                    if (viewModel.isZoom())
                     {
                         if (e.Key == Key.Up)
                         {
@@ -380,7 +380,7 @@ namespace App.Ui
                         }
                     }
                 }
-                if (viewModel.IsFullScreen() && e.Key == Key.Escape)
+                if (viewModel.isFull() && e.Key == Key.Escape)
                 {
                     ToggleFullScreen();
                     ToggleMenu();
@@ -395,7 +395,7 @@ namespace App.Ui
                     {
                         ZoomIn();
                     }
-                    if (viewModel.AddBookmark())
+                    if (viewModel.isWebtoon())
                     {
                         (FindScrollViewer(thumbnailListView) as ScrollViewer).IsEnabled = false;
                     }
@@ -406,7 +406,7 @@ namespace App.Ui
         public void RefreshFlipViewSettings()
         {
             flipView.Callback = (WPF.FlipView.FlipviewPageChangeCallback)viewModel;
-            flipView.SelectedIndex = viewModel.GetPageIndex();
+            flipView.SelectedIndex = viewModel.GetCurrentIndex();
             flipView.isEnableTransition = viewModel.isEnableTransition;
         }
 
@@ -522,7 +522,7 @@ namespace App.Ui
 
         private void ZoomIn()
         {
-            viewModel.Navigate();
+            viewModel.ZoomInPage();
         }
 
         private void OnZoomOutClick(object sender, RoutedEventArgs e)
@@ -592,7 +592,7 @@ namespace App.Ui
         private void OnBackClick(object sender, RoutedEventArgs e)
         {
             NavigationService.GoBack();
-            if (viewModel.IsFullScreen())
+            if (viewModel.isFull())
             {
                 ApplyFullScreen(false);
             }
@@ -615,7 +615,7 @@ namespace App.Ui
 
         private void OnInfoClick(object sender, RoutedEventArgs e)
         {
-            new BookInfoDialog(readerState.CurrentBook().BookID)
+            new ReviewHost(readerState.CurrentBook().BookID)
             {
                 Owner = window
             }.ShowDialog();
@@ -681,14 +681,14 @@ namespace App.Ui
 
         private void ToggleFullScreen()
         {
-            if (!viewModel.IsFullScreen())
+            if (!viewModel.isFull())
             {
-                viewModel.SetFullScreen(true);
+                viewModel.fullScreen(true);
                 ApplyFullScreen(true);
             }
             else
             {
-                viewModel.SetFullScreen(false);
+                viewModel.fullScreen(false);
                 ApplyFullScreen(false);
             }
             Task.Delay(700).ContinueWith(OnFullScreenDelayElapsed);
@@ -747,7 +747,7 @@ namespace App.Ui
             fitPopup.IsOpen = false;
             chapterPopup.IsOpen = false;
             viewModel.ToggleMenuBar();
-            flipView.setShowNavigationButton(viewModel.ToggleDoublePage());
+            flipView.setShowNavigationButton(viewModel.IsShowMenuBar());
         }
 
         public void ShowCaptureModeMessage()
@@ -806,7 +806,7 @@ namespace App.Ui
         {
             if (viewModel.CurrentReadMode == ScrollDirection.Vertical)
             {
-                viewModel.GetPageIndex();
+                viewModel.GetCurrentIndex();
                 int num = page;
                 if (viewModel.CurrentReadMode == ScrollDirection.Vertical)
                 {
@@ -829,7 +829,7 @@ namespace App.Ui
         {
             bool isVertical = viewModel.CurrentReadMode == ScrollDirection.Vertical;
             SetVerticalMode(isVertical);
-            int pageIndex = viewModel.GetPageIndex() + 1;
+            int pageIndex = viewModel.GetCurrentIndex() + 1;
             UpdateChapterButtonVisibility();
             ScrollToPage(pageIndex, false);
             viewModel.Navigate(false);
@@ -958,7 +958,7 @@ namespace App.Ui
             int selectedIndex = listBox.SelectedIndex;
             if (key == backKey)
             {
-                viewModel.SelectChapter(selectedIndex);
+                viewModel.DefaultChapter(selectedIndex);
                 themePopup.IsOpen = false;
             }
             else if (key == skipKey)
@@ -1013,7 +1013,7 @@ namespace App.Ui
             chapterPopup.IsOpen = false;
             if (useFirstWindow)
             {
-                WebViewWindow webViewWindow = new WebViewWindow(title)
+                WebViewWindow2 webViewWindow = new WebViewWindow2(title)
                 {
                     Owner = Window.GetWindow(this)
                 };
@@ -1060,7 +1060,7 @@ namespace App.Ui
                     ZoomOut();
                 }
             }
-            else if (!viewModel.AddBookmark() && !viewModel.ToggleMenuBar() && (!viewModel.isFitWidthMode || IsPortrait()))
+            else if (!viewModel.isWebtoon() && !viewModel.isZoom() && (!viewModel.isFitWidthMode || IsPortrait()))
             {
                 if (!wheelTimer.IsEnabled)
                 {
@@ -1157,7 +1157,7 @@ namespace App.Ui
 
         private void OnFirstPageClick(object sender, RoutedEventArgs e)
         {
-            viewModel.SetPageIndex(0);
+            viewModel.DisplayZoom(0);
         }
 
         private void OnZoomSliderValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -1166,7 +1166,7 @@ namespace App.Ui
             int step = 1;
             int value = (int)(Math.Round(slider.Value / (double)step) * (double)step);
             slider.Value = value;
-            viewModel.SetPageIndex(value);
+            viewModel.DisplayZoom(value);
             RefreshPagesDelayed();
         }
 
@@ -1210,7 +1210,7 @@ namespace App.Ui
             if (!contentLoaded)
             {
                 contentLoaded = true;
-                Uri resourceLocator = new Uri("/MyComicDev;V2.0.30.0;component/reader/comicreader_page_2.xaml", UriKind.Relative);
+                Uri resourceLocator = new Uri("/AlvaTix;component/App/Ui/ReaderPage.xaml", UriKind.Relative);
 
                 Application.LoadComponent(this, resourceLocator);
             }
@@ -1519,6 +1519,14 @@ namespace App.Ui
             public double Width;
 
             public double Height;
+
+            /// <summary>
+            /// The page strip of scrolled (vertical) mode is as wide as a page.
+            /// </summary>
+            internal void Apply()
+            {
+                Page.thumbnailListView.Width = Width;
+            }
         }
 
         [Serializable]
@@ -1527,6 +1535,14 @@ namespace App.Ui
             public static Converter<string, BookmarkMenuItem> CachedConverter;
 
             public static readonly ConverterCache Instance = new ConverterCache();
+
+            /// <summary>
+            /// A table-of-contents title as a menu entry; it can be neither renamed nor deleted.
+            /// </summary>
+            internal BookmarkMenuItem ToMenuItem(string title)
+            {
+                return new BookmarkMenuItem(title, false, null, null);
+            }
         }
     }
 }

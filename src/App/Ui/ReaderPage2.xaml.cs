@@ -22,8 +22,8 @@ namespace App.Ui
         private WindowStyle fullBeforeWindowStyle;
         private ResizeMode fullBeforeResizeMode;
         private Window window;
-        public static BookInfo CurrentBook;
-        public ReaderViewModel ViewModel;
+        internal static BookInfo CurrentBook;
+        internal EpubReaderViewModel ViewModel;
         public BookGroup PageList;
         public BookGroup ChapterList;
         public string DisplayText;
@@ -39,7 +39,7 @@ namespace App.Ui
         private DispatcherTimer _timer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, 0, 300), IsEnabled = false };
         private bool _isGrid = true;
 
-        public ReaderPage2(BookInfo book, bool isBack = false)
+        internal ReaderPage2(BookInfo book, bool isBack = false)
         {
             InitializeComponent();
             InitializeViewModel();
@@ -72,7 +72,7 @@ namespace App.Ui
 
         private void InitializeViewModel()
         {
-            ViewModel = new ReaderViewModel();
+            ViewModel = new EpubReaderViewModel();
             ChapterList = new BookGroup(_chapterListName);
             PageList = new BookGroup(_pageListName);
             this.DataContext = ViewModel;
@@ -335,7 +335,7 @@ namespace App.Ui
                 {
                     data_path = ViewModel.CurrentFilePath.LastIndexOf(StringTable.bti(-2033479443));
                 }
-                var temp = new LocalBookWindow(
+                var temp = new ImageViewerWindow(
                                string.Concat(ViewModel.CurrentFilePath.Substring(0, data_path) + StringTable.bti(-2033468243),
                                              e.Uri.ToString().Replace(StringTable.bti(-2033510971), string.Empty))
                                      .Replace(StringTable.bti(-2033477730), StringTable.bti(-2033477744))
@@ -550,7 +550,7 @@ namespace App.Ui
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // The dialog is modal and owned by the reader's window.
-            BookInfoDialog contents = new BookInfoDialog(ViewModel.CurrentBook.BookID) { Owner = window };
+            ReviewHost contents = new ReviewHost(ViewModel.CurrentBook.BookID) { Owner = window };
             contents.ShowDialog();
         }
 
@@ -688,7 +688,7 @@ namespace App.Ui
                 {
                     if (WebView.CoreWebView2 != null)
                     {
-                        ViewModel.Load(ReaderViewModel.ForwardStep, false);
+                        ViewModel.Load(EpubReaderViewModel.ForwardStep, false);
                     }
                 }
             }
@@ -712,7 +712,7 @@ namespace App.Ui
                 {
                     if (WebView.CoreWebView2 != null)
                     {
-                        ViewModel.Load(ReaderViewModel.BackwardStep, true);
+                        ViewModel.Load(EpubReaderViewModel.BackwardStep, true);
                     }
                 }
             }
@@ -890,7 +890,7 @@ namespace App.Ui
             string a = ((MenuItem)sender).Header.ToString();
 
             ViewModel.CurrentTheme = ThemeHelper.ParseTheme(((MenuItem)sender).Header.ToString());
-            ViewModel.__nc044eadbeb3269eb2122600d(StringExtensions.LocalizeAlternate(a));
+            ViewModel.SaveTheme(StringExtensions.LocalizeAlternate(a));
 
             PushSettingsAsync();
             SetContextMenuBackgroundColor();
@@ -901,7 +901,7 @@ namespace App.Ui
             await ViewModel.Load(false);
             ScrollDirection val = ViewModel.CurrentReadMode == ScrollDirection.Vertical ? ScrollDirection.Rows : ScrollDirection.Vertical;
             ViewModel.CurrentReadMode = val;
-            ViewModel.__n6eb1c502f994caed0ecb1630((int)val);
+            ViewModel.SaveReadMode((int)val);
             SaveProgress(ViewModel.CurrentPackIndex, ViewModel.CurrentBook.CurrentPage);
         }
 

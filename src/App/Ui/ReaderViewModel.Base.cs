@@ -322,7 +322,7 @@ namespace App.Ui
                 isDoublePage = value;
                 RaisePropertyChanged(nameof(IsDoublePageMode));
                 if (bookState != null && !bookState.CurrentBook().IsVerticalReadDirection)
-                    profileService.Register(isDoublePage);
+                    profileService.SetDoublePageMode(isDoublePage);
             }
         }
 
@@ -343,7 +343,7 @@ namespace App.Ui
                 else isFitWidthMode = value == FitMode.fit_width;
                 RaisePropertyChanged(nameof(fitMode));
                 if (bookState != null && !bookState.CurrentBook().IsVerticalReadDirection)
-                    profileService.Register(currentFitMode);
+                    profileService.SetFitMode(currentFitMode);
             }
         }
 
@@ -355,7 +355,7 @@ namespace App.Ui
                 fullScreenMode = value;
                 RaisePropertyChanged(nameof(isFullScreen));
                 RaisePropertyChanged(nameof(FullScreenDisplay));
-                profileService.Open(value ? 1 : 0);
+                profileService.SetFullScreenMode(value ? 1 : 0);
             }
         }
 
@@ -394,7 +394,7 @@ namespace App.Ui
             set
             {
                 theme = value;
-                profileService.Update(theme.ToString());
+                profileService.SetColorMode(theme.ToString());
                 RaisePropertyChanged(nameof(CurrentTheme));
                 bookState.CurrentTheme = theme;
             }
@@ -426,9 +426,9 @@ namespace App.Ui
                 readMode = value;
                 RaisePropertyChanged(nameof(CurrentReadMode));
                 RaisePropertyChanged(nameof(AlwaysShowNavigationButton));
-                profileService.Move((int)readMode);
+                profileService.SetScrollMode((int)readMode);
                 if (view != null)
-                    view.AdjustHeightReadingModeBar();
+                    view.RefreshReadMode();
             }
         }
 
@@ -731,7 +731,7 @@ namespace App.Ui
         public async Task Navigate(BookReaderState state)
         {
             int page = state.CurrentPageIndex();
-            if (profileService.GetMemoHistory().IsSyncReadingPage == 1)
+            if (profileService.GetCurrentUser().IsSyncReadingPage == 1)
             {
                 Result<UserOpenBookResponse> r = await bookStore.IsNeedSyncReadingPlace(state.CurrentBook().BookID);
                 if (r.IsSuccess)
@@ -849,7 +849,7 @@ namespace App.Ui
         {
             if (readerState.GetInvertReadDirection())
             {
-                view.ShowMessageBookmarks();
+                view.ShowCaptureModeMessage();
             }
             else
             {
@@ -865,7 +865,7 @@ namespace App.Ui
             }
             else
             {
-                view.ShowMessageBookmarks();
+                view.ShowCaptureModeMessage();
             }
         }
 
@@ -875,7 +875,7 @@ namespace App.Ui
         /// </summary>
         private void shift_next_book()
         {
-            Book book = bookStore.Add(readerState.GetBook().BookID);
+            Book book = bookStore.GetBook(readerState.GetBook().BookID);
             Book book1 = bookStore.Add(book.SeriesID, book.SeriesIssueID + 1);
             if (book1 == null)
             {
@@ -884,7 +884,7 @@ namespace App.Ui
             }
             else
             {
-                view.ChangeBook(book1);
+                view.ShowLoadError(book1);
             }
         }
 
@@ -925,7 +925,7 @@ namespace App.Ui
             // Each page is its own file in the temp folder, named by its key. The stream is keyed
             // by a hash derived from the book.
             int streamId = MemoryStreamStore.Store(File.OpenRead(Path.Combine(readerState.GetSourcePath(), ".mebook_pdf_temp", index.ToString())),
-                HashFormatter.ComputeKey(bookStore.Add(readerState.GetBook().BookID.ToString())));
+                HashFormatter.ComputeKey(bookStore.GetBook(readerState.GetBook().BookID.ToString())));
             nint document = renderer.OpenDocument((IntPtr)streamId, readerState.zoomLevel.ToString(), index.ToString(), readerState.GetPassword(),
                 readerState.GetLanguage(), MemoryStreamStore.Get(streamId).Length);
             // If a handle for this key already exists, Add throws. That is tolerated, and the

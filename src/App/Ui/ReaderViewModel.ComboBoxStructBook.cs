@@ -69,7 +69,7 @@ namespace App.Ui
 
             if (!strs.IsEmpty())
                 HasStruct = true;
-            view.SetMenuItemSx(strs);
+            view.SetChapterList(strs);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace App.Ui
         {
             if (bookState == null)
                 return false;
-            Book book = bookStore.Add(bookState.CurrentBook().BookID);
+            Book book = bookStore.GetBook(bookState.CurrentBook().BookID);
             book.HasNewEdition = false;
             int page = currentPage;
             if (IsDoublePageMode)
@@ -137,7 +137,7 @@ namespace App.Ui
 
         private void LoadBookmark()
         {
-            view.SetComboBoxBookmark(readerState.GetBookmarks().ConvertAll<BookmarkMenuItem>(ToMenuItem));
+            view.SetBookmarks(readerState.GetBookmarks().ConvertAll<BookmarkMenuItem>(ToMenuItem));
         }
 
         private bool EditBookmark(string aa, string bb)
@@ -200,16 +200,16 @@ namespace App.Ui
                 {
                     if (b.GetDetail().Kind == ExternalStrings.lps.Image)
                     {
-                        view.JumpImageAsync(structureData.Version + b.GetDetail().Source, b.GetDetail().Source, true);
+                        view.OpenWebWindow(structureData.Version + b.GetDetail().Source, b.GetDetail().Source, true);
                     }
                     else if (b.GetDetail().Kind == ExternalStrings.lps.Video)
                     {
-                        view.JumpImageAsync(structureData.Version + b.GetDetail().Source, b.GetDetail().Source);
+                        view.ShowWebContent(structureData.Version + b.GetDetail().Source, b.GetDetail().Source);
                     }
                     else if (b.GetDetail().Kind == ExternalStrings.lps.Link)
                     {
                         string href = b.GetDetail().Url + ExternalStrings.lps._ + profileService.GetLanguageResource();
-                        view.JumpImageAsync(href, string.Empty, false);
+                        view.OpenWebWindow(href, string.Empty, false);
                     }
                 }
             }
@@ -220,7 +220,7 @@ namespace App.Ui
             if (a >= 0 && a < readerState.GetBookmarks().Count)
             {
                 int page = readerState.GetBookmarks()[a].pageNumber;
-                view.SetCurrentBook(page, false);
+                view.ScrollToPage(page, false);
             }
         }
 

@@ -24,7 +24,7 @@ namespace App.Ui
                         titles.Add(item.Title);
                     }
                     HasToc = true;
-                    view.SetMenuItemSource(titles);
+                    view.SetChapterTitles(titles);
                 }
             }
         }
@@ -34,7 +34,7 @@ namespace App.Ui
         public void DefaultChapter(int a)
         {
             PdfToc model = tocEntries[a];
-            view.SetCurrentBook(model.PageNumber, false);
+            view.ScrollToPage(model.PageNumber, false);
         }
     }
 }

@@ -97,15 +97,15 @@ namespace App.Ui
 
                 if (CurrentReadMode != ScrollDirection.Vertical)
                 {
-                    view.UpdateSizeBitmap(PageWidth, PageHeight);
+                    view.SetContentSize(PageWidth, PageHeight);
                 }
                 else if (IsDoublePageMode && isFitWidthMode)
                 {
-                    view.UpdateSizeBitmap(PageWidth, PageHeight / 2);
+                    view.SetContentSize(PageWidth, PageHeight / 2);
                 }
                 else
                 {
-                    view.UpdateSizeBitmap(PageWidth, PageHeight);
+                    view.SetContentSize(PageWidth, PageHeight);
                 }
             }
             AppHelpers.ConvertToPixels(PageWidth, PageHeight, out pageWidth, out pageHeight);
@@ -257,7 +257,7 @@ namespace App.Ui
             Navigate(bookState, view);
             RaisePropertyChanged(nameof(fitMode));
             RaisePropertyChanged(nameof(Pages));
-            view.SetCurrentBook(currentPage, false);
+            view.ScrollToPage(currentPage, false);
         }
     }
 }

@@ -171,6 +171,22 @@ namespace App.Ui
             set => RaisePropertyChanged(StringTable.bti(-2033458108));
         }
 
+        // The filters below read the first book, as the download filters do.
+        public bool IsNeedUpdate
+        {
+            get => books.Count > 0 && books[0].HasNewEdition;
+        }
+
+        public bool IsAvailable
+        {
+            get => books.Count > 0 && books[0].AlterIsAvailable;
+        }
+
+        /// <summary>
+        /// Book carries no favourite mark, so nothing sets this yet.
+        /// </summary>
+        public bool IsFavorite { get; set; }
+
         public bool IsManageBook
         {
             get => manageState;

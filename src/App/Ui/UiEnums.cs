@@ -14,6 +14,9 @@ namespace App.Ui
     {
         Horizontal,
         Vertical,
+        // The paged mode under the names the EPUB reader (Rows) and the PDF reader (Book) use.
+        Rows = Horizontal,
+        Book = Horizontal,
     }
 
     public enum ReadingTheme
@@ -37,6 +40,7 @@ namespace App.Ui
         RECOVERING,
         FAILED,
         SUCCEEDED,
+        NotDownloaded,
     }
 
     public enum FitMode
@@ -44,6 +48,7 @@ namespace App.Ui
         fit_auto,
         fit_width,
         fit_height,
+        auto = fit_auto,
     }
 
     /// <summary>

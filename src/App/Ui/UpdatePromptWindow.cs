@@ -43,7 +43,7 @@ namespace App.Ui
         {
             // The link is built only after the token has been fetched, so it cannot open before
             // the fetch finishes.
-            string accesstoken = await ServiceLocator2.GetLogger().__nea54d216eef9ef267be571e9();
+            string accesstoken = await ServiceLocator2.GetLogger().GetWebTokenAsync();
             System.Diagnostics.Process.Start(AppPaths.ServerRoot + StringTable.bti(-2033506518) + accesstoken + StringTable.bti(-2033506440) + AppPaths.VersionString + StringTable.bti(-2033506456) + StringTable.bti(-2033475362) + StringTable.bti(-2033506471) + StringTable.bti(-2033452988));
         }
 

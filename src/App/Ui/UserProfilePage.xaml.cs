@@ -92,8 +92,8 @@ namespace App.Ui
 		private async void RefreshUser()
 		{
 			ContentPanel.Visibility = Visibility.Hidden;
-			string userId = userService.GetUserId();
-			var result = await userService.Load(userId, null);
+			string userId = userService.GetAccessToken();
+			var result = await userService.LoadUserAsync(userId);
 			if (result.IsSuccess)
 			{
 				ShowUser();
@@ -196,6 +196,14 @@ namespace App.Ui
 		{
 			try
 			{
+				valtara.Business.User.Model.UserModel userModel = userService.GetCurrentUser();
+				userModel.Email = EmailTextBox.Text;
+				userModel.DisplayName = DisplayNameTextBox.Text;
+				userModel.FirstName = FirstNameTextBox.Text;
+				userModel.LastName = LastNameTextBox.Text;
+				userModel.Phone = PhoneTextBox.Text;
+				userModel.Gender = GetSelectedGender();
+				userModel.AnonyMousReview = GetAnonymousReview();
 				var result = await new AccountService().Submit(secret);
 				if (result.IsSuccess)
 				{

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Microsoft.Web.WebView2.Core;
 
 namespace App.Ui
 {
@@ -34,6 +35,15 @@ namespace App.Ui
             {
                 MessageBox.Show(StringTable.bti(-2033514683));
             }
+        }
+
+        /// <summary>
+        /// Keeps the address the browser is going to, and marks a load under way.
+        /// </summary>
+        private void OnNavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs e)
+        {
+            LastUrl = e.Uri;
+            IsLoadPending = true;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

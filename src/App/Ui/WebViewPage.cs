@@ -74,10 +74,10 @@ public sealed partial class WebViewPage : Page
 				// both values stay empty and are still passed to Register.
 				secondValue = uri.Substring(uri.IndexOf(StringTable.bti(-2033509236)) + 10);
 			}
-			Result result = await userProfileService.Register(firstValue, secondValue);
+			Result result = await userProfileService.RemoteLoginAsync(firstValue, secondValue);
 			if (result.IsSuccess)
 			{
-				await bookStore.Add(false);
+				await bookStore.RefreshAsync(false);
 				// Goes back before navigating, so the new MainPage does not sit on top of this
 				// page.
 				OnBackClicked(null, null);
@@ -86,8 +86,8 @@ public sealed partial class WebViewPage : Page
 			}
 			else if (((Failure)result.Errors[0]).Code == Failure.ErrorCodes.CodeMinus101)
 			{
-				await userProfileService.Register((string)null);
-				userProfileService.Register();
+				await userProfileService.SaveEncTokenAsync((string)null);
+				userProfileService.GetAccessToken();
 				((MainWindow2)Application.Current.MainWindow).NavigateWithDialogAsync();
 			}
 			else

@@ -22,7 +22,7 @@ namespace valtara.Business.LocalizedString
         public void Reset()
         {
             // LanguageMode 0 selects the first culture; any other value selects the second.
-            int languageMode = ServiceLocator2.GetLogger().__nea54d216eef9ef267be571e9().LanguageMode;
+            int languageMode = ServiceLocator2.GetLogger().GetCurrentUser().LanguageMode;
             currentLanguage = (languageMode == 0)
                 ? StringTable.bti(-2033469034)
                 : StringTable.bti(-2033469025);
@@ -92,7 +92,7 @@ namespace valtara.Business.LocalizedString
             // The stored setting is 0 for the first language and 1 otherwise, matching the check
             // in Reset; the key argument is not used.
             int val = value == StringTable.bti(-2033469034) ? 0 : 1;
-            dataStore.Rename(val);
+            dataStore.SaveLanguageMode(val);
         }
 
         private sealed partial class KeyFilter
@@ -101,6 +101,11 @@ namespace valtara.Business.LocalizedString
 
             public KeyFilter()
             {
+            }
+
+            public bool iie(DictionaryEntry entry)
+            {
+                return searchValue.Equals(entry.Value);
             }
         }
     }

@@ -25,7 +25,7 @@ namespace valtara.Business.MyCollection
         public MyCollectionService()
         {
             this._collectionSyncService = new CollectionSyncService();
-            this._list_CollectionDBTable = openCollectionDB();
+            this._list_CollectionDBTable = GetCollections();
 
 
         }
@@ -45,7 +45,7 @@ namespace valtara.Business.MyCollection
 
 
 
-        public List<CollectionDBTable> openCollectionDB()
+        public List<CollectionDBTable> GetCollections()
         {
             return CollectionDBAccess.GetListCollectionDB();
 
@@ -53,7 +53,7 @@ namespace valtara.Business.MyCollection
 
 
 
-        public async Task initializeDataBase()
+        public async Task LoadAsync()
         {
             if (this._list_CollectionDBTable.Count > 0)
             {
@@ -63,7 +63,7 @@ namespace valtara.Business.MyCollection
         }
 
 
-        public List<string> GetListOfBookTagIDs(string AlriniaID)
+        public List<string> GetCollectionBookIds(string AlriniaID)
         {
             return CollectionDBAccess.GetListBookTagIDs(AlriniaID);
         }
@@ -78,7 +78,7 @@ namespace valtara.Business.MyCollection
         {
 
 
-            _list_CollectionDBTable = openCollectionDB();
+            _list_CollectionDBTable = GetCollections();
             bool resultcompare = await this.downloadCollectionUpdate(_list_CollectionDBTable, CurrentSelectedCollection);
 
             if (resultcompare == true)
@@ -213,6 +213,8 @@ namespace valtara.Business.MyCollection
 
         public async Task Save(List<CollectionDBTable> list_CollectionDBTable, List<CollectionSequenceModel> list_CollectionSequenceModel, bool isupdate)
         {
+            // The rows are kept as given first, so a version picked in a conflict is the one stored.
+            await _collectionSyncService.UpdateCollectionTables(list_CollectionDBTable);
             foreach (CollectionDBTable collectionDBTable in list_CollectionDBTable)
             {
                 List<CollectionSequenceModel> tableSequences = list_CollectionSequenceModel ?? await collectionDBTable.GetCollectionSequenceDB();
@@ -240,7 +242,7 @@ namespace valtara.Business.MyCollection
 
             if (this._list_CollectionDBTable.Count > 0)
             {
-                _list_CollectionDBTable = openCollectionDB();
+                _list_CollectionDBTable = GetCollections();
 
                 foreach (CollectionDBTable collectionDBTable in _list_CollectionDBTable)
                 {
@@ -267,7 +269,73 @@ namespace valtara.Business.MyCollection
         public async Task Delete(string alriniaID)
         {
             await _collectionSyncService.removeCollection(alriniaID);
-            _list_CollectionDBTable = openCollectionDB();
+            _list_CollectionDBTable = GetCollections();
+        }
+
+        public object GetStartupNotice()
+        {
+            return SyncData;
+        }
+
+        public bool HasPendingChanges()
+        {
+            return IsUpdatable;
+        }
+
+        public void Save(bool value)
+        {
+            IsUpdatable = value;
+        }
+
+        public void Save(CollectionSyncData data)
+        {
+            SyncData = data;
+        }
+
+        /// <summary>
+        /// A new, empty collection of the signed-in user, placed after the others.
+        /// </summary>
+        public async Task Save(string name)
+        {
+            await _collectionSyncService.InsertCollectionAsync(new CollectionDBTable(new Collections { CollectionName = name, SequenceNo = GetCollections().Count + 1 }));
+            _list_CollectionDBTable = GetCollections();
+        }
+
+        public async Task Save(string collectionId, string name)
+        {
+            await UpdateCollection(collectionId, collection => collection.collection_name = name);
+        }
+
+        public async Task Save(string collectionId, List<string> bookIds)
+        {
+            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", GetCollectionBookIds(collectionId).Union(bookIds)));
+        }
+
+        public async Task Delete(string collectionId, List<string> bookIds)
+        {
+            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", GetCollectionBookIds(collectionId).Except(bookIds)));
+        }
+
+        /// <summary>
+        /// Keeps the collections in the order of the menu.
+        /// </summary>
+        public async Task Save(List<CollectionItemViewModel> items)
+        {
+            List<CollectionDBTable> collections = GetCollections();
+            foreach (CollectionDBTable collection in collections)
+            {
+                collection.order_id = items.FindIndex(item => item.Collection.CollectionID == collection.collection_id) + 1;
+            }
+            await _collectionSyncService.UpdateCollectionTables(collections);
+            _list_CollectionDBTable = GetCollections();
+        }
+
+        private async Task UpdateCollection(string collectionId, Action<CollectionDBTable> change)
+        {
+            List<CollectionDBTable> collections = GetCollections().FindAll(collection => collection.collection_id == collectionId);
+            collections.ForEach(change);
+            await _collectionSyncService.UpdateCollectionTables(collections);
+            _list_CollectionDBTable = GetCollections();
         }
 
 

@@ -8,7 +8,7 @@ namespace valtara.UI.Epub
     public class ScriptingObject
     {
         private ReaderPage2 epubReader;
-        private ReaderViewModel epubViewModel;
+        private EpubReaderViewModel epubViewModel;
         private int MouseWheelDownCount;
         private int MouseWheelUpCount;
         private int TempOffset;
@@ -99,7 +99,7 @@ namespace valtara.UI.Epub
                     if (this.MouseWheelDownCount > 5)
                     {
                         this.MouseWheelDownCount = 0;
-                        this.epubReader.ApplyPageChange(ReaderViewModel.ForwardStep, false);
+                        this.epubReader.ApplyPageChange(EpubReaderViewModel.ForwardStep, false);
                     }
                 }
                 else if (num <= 0.0 && direction == StringTable.bti(-2033511181))
@@ -109,7 +109,7 @@ namespace valtara.UI.Epub
                     if (this.MouseWheelUpCount > 5)
                     {
                         this.MouseWheelUpCount = 0;
-                        this.epubReader.ApplyPageChange(ReaderViewModel.BackwardStep, true);
+                        this.epubReader.ApplyPageChange(EpubReaderViewModel.BackwardStep, true);
                     }
                 }
             }
@@ -122,13 +122,13 @@ namespace valtara.UI.Epub
                 var num = Math.Ceiling(offsetX);
                 if (num + clientWidth >= totalWidth && direction == StringTable.bti(-2033511170))
                 {
-                    this.epubReader.ApplyPageChange(ReaderViewModel.ForwardStep, false);
+                    this.epubReader.ApplyPageChange(EpubReaderViewModel.ForwardStep, false);
                     return;
                 }
 
                 if (num <= 0.0 && direction == StringTable.bti(-2033511181))
                 {
-                    this.epubReader.ApplyPageChange(ReaderViewModel.BackwardStep, true);
+                    this.epubReader.ApplyPageChange(EpubReaderViewModel.BackwardStep, true);
                 }
             }
         }

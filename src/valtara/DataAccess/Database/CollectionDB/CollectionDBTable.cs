@@ -27,7 +27,7 @@ namespace valtara.DataAccess.Database.CollectionDB
             this.collection_id = collection.CollectionID;
             // The row is tagged with whoever is logged in at that moment, not taken from the
             // collection.
-            this.user_name = this.userManager.GetCurrentLoggedInUser().UserName;
+            this.user_name = this.userManager.GetCurrentUser().UserName;
             this.collection_name = collection.CollectionName;
             this.server_collection_id = collection.CollectionID;
             // Book ids are stored comma-joined, e.g. ["12","34"] becomes "12,34"; a null list is

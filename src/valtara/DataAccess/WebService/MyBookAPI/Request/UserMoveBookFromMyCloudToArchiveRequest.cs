@@ -16,5 +16,8 @@ namespace valtara.DataAccess.WebService.MyBookAPI.Request
 
         [JsonProperty("book_id")]
         public string BookId { get; set; }
+
+        [JsonProperty("book_ids")]
+        public int[] BookIds { get; set; }
     }
 }

@@ -12,5 +12,14 @@ namespace valtara.DataAccess.WebService.MyBookAPI.Request
 
         [JsonProperty("token")]
         public string Token { get; set; }
+
+        [JsonProperty("page")]
+        public int Page { get; set; }
+
+        [JsonProperty("keyword")]
+        public string Keyword { get; set; }
+
+        [JsonProperty("sort_by")]
+        public string SortBy { get; set; }
     }
 }

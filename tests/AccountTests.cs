@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using valtara.Business;
+using valtara.DataAccess.Database.UserDB;
+using Xunit;
+
+/// <summary>
+/// The account service as ServiceLocator2 hands it out, against the stand-in service, with the
+/// database in a temporary data folder.
+/// </summary>
+[Collection("LocalDatabase")]
+public class AccountTests : IDisposable
+{
+    private static StubData Data => LocalService.Stub.Data;
+    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    private readonly IUserProfileService account = ServiceLocator2.GetLogger();
+    private readonly string name = "a" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    /// <summary>
+    /// LoginState keeps its file under the local application data folder; on Linux that follows
+    /// XDG_DATA_HOME, so the test run keeps it in a temporary folder.
+    /// </summary>
+    [ModuleInitializer]
+    internal static void KeepTheLoginStateInATemporaryFolder() =>
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
+
+    public AccountTests()
+    {
+        Directory.CreateDirectory(folder);
+        AppPaths.CachedDataFolder = folder;
+        new SchemaMigrator().MigrateAsync().Wait();
+        lock (Data)
+        {
+            Data.Users.Add(new JObject { ["username"] = name, ["email"] = name + "@mail.test", ["password"] = "pw", ["user_id"] = name });
+        }
+        account.InitializeAsync().Wait();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    private string NewToken()
+    {
+        string token = Guid.NewGuid().ToString("N");
+        lock (Data)
+        {
+            Data.Tokens[token] = name;
+        }
+        return token;
+    }
+
+    private string LastMail() => Data.Outbox.Last(mail => mail[0] == name + "@mail.test")[1];
+
+    private JObject StubUser() => Data.Users.Single(user => (string)user["username"] == name);
+
+    [Fact]
+    public async Task SignInWithATokenThenTheCurrentUserIsReadAndThePasswordLoginReachesAForwardedRoutine()
+    {
+        string token = NewToken();
+        Assert.True((await account.LoadUserAsync(token)).IsSuccess);
+        Assert.Equal(name, account.GetCurrentUser().UserName);
+        Assert.Equal(name + "@mail.test", account.GetCurrentUser().Email);
+        Assert.Equal(token, account.GetAccessToken());
+        Assert.Equal(name, new UserDBRepository().GetCurrentLoggedInUser().user_name);
+
+        // The password logins make their service link first (ServiceLink.CreateLinkAsync); with the
+        // device registered and its id hash kept, that reaches a forwarded routine.
+        await DeviceIdentifier.GetInstance().CheckRegisteredAsync();
+        await DeviceIdentifier.GetCachedIdAsync();
+        var forwarded = await Assert.ThrowsAsync<NotSupportedException>(() => account.LoginAsync(name, "pw"));
+        Assert.Contains("-VR<28OuL#", forwarded.Message);
+    }
+
+    [Fact]
+    public async Task FailedSignInReportsTheServiceFailureAndKeepsTheSignedInUser()
+    {
+        string token = NewToken();
+        await account.LoadUserAsync(token);
+
+        var failed = await account.LoadUserAsync("unknown");
+        Assert.Equal(401, ((Failure)failed.Errors.Single()).Code);
+        Assert.Equal(token, account.GetAccessToken());
+        Assert.Equal(token, new UserDBRepository().GetCurrentLoggedInUser().enc_token);
+    }
+
+    [Fact]
+    public async Task SignOutEndsTheSessionAndClearsTheStoredUserButKeepsTheRow()
+    {
+        string token = NewToken();
+        await account.LoadUserAsync(token);
+
+        Assert.True((await account.SignOutAsync(null)).IsSuccess);
+        Assert.False(Data.Tokens.ContainsKey(token));
+        Assert.Null(new UserDBRepository().GetCurrentLoggedInUser());
+        Assert.NotNull(new UserDBRepository().GetUser(name));
+        Assert.Contains(name, account.GetDownloadedBooks());
+        Assert.Null(account.GetAccessToken());
+        Assert.Null(new UserAuthClient().GetCurrentUser().UserName);
+    }
+
+    [Fact]
+    public async Task SettingsSurviveANewClientAndASecondSignIn()
+    {
+        await account.LoadUserAsync(NewToken());
+        account.SaveSortBookBy(StringConstants.Setting3);
+        account.SaveShelfMode("list");
+        account.SetDataSource(Theme.Resource.SortByNewFirst);
+        account.SaveLanguageMode(1);
+        account.SetFitMode(App.Ui.FitMode.fit_height);
+
+        var stored = new UserAuthClient().GetCurrentUser();
+        Assert.Equal(StringConstants.Setting3, stored.SortBookBy);
+        Assert.Equal("list", stored.ShelfMode);
+        Assert.Equal(Theme.Resource.SortByNewFirst, stored.SortSeriesBy);
+        Assert.Equal(1, stored.LanguageMode);
+        Assert.Equal((int)App.Ui.FitMode.fit_height, stored.IsPdfFitWidthMode);
+
+        await account.SignOutAsync(null);
+        await account.LoadUserAsync(NewToken());
+        Assert.Equal("list", account.GetCurrentUser().ShelfMode);
+        Assert.Equal(1, new UserAuthClient().GetCurrentUser().LanguageMode);
+    }
+
+    [Fact]
+    public async Task TokenIsRefreshedAndARefusedOneIsCleared()
+    {
+        string token = NewToken();
+        await account.LoadUserAsync(token);
+
+        await account.RefreshTokenAsync();
+        string fresh = account.GetAccessToken();
+        Assert.NotEqual(token, fresh);
+        Assert.Equal(name, Data.Tokens[fresh]);
+        Assert.Equal(fresh, new UserDBRepository().GetCurrentLoggedInUser().enc_token);
+
+        await account.SaveEncTokenAsync("refused");
+        await account.RefreshTokenAsync();
+        Assert.Null(account.GetAccessToken());
+        Assert.Null(new UserDBRepository().GetCurrentLoggedInUser());
+    }
+
+    [Fact]
+    public async Task PasswordIsChangedOnlyWithTheRightOldOne()
+    {
+        await account.LoadUserAsync(NewToken());
+
+        var wrong = await account.ChangePasswordAsync("nope", "next");
+        Assert.Equal(6, ((Failure)wrong.Errors.Single()).Code);
+        Assert.Equal("pw", (string)StubUser()["password"]);
+
+        Assert.True((await account.ChangePasswordAsync("pw", "next")).IsSuccess);
+        Assert.Equal("next", (string)StubUser()["password"]);
+    }
+
+    [Fact]
+    public async Task ProfileAndPictureAreChangedAndTheProfileIsReadBack()
+    {
+        string token = NewToken();
+        await account.LoadUserAsync(token);
+
+        var wrong = await account.UpdateProfileAsync(token, name + "@mail.test", "Ann", "Lee", 2, "2000-01-02", "nope", "Annie", 0, null, null, null, null, "0800", 1);
+        Assert.Equal(6, ((Failure)wrong.Errors.Single()).Code);
+        Assert.True((await account.UpdateProfileAsync(token, name + "@mail.test", "Ann", "Lee", 2, "2000-01-02", "pw", "Annie", 0, null, null, null, null, "0800", 1)).IsSuccess);
+        var user = new UserAuthClient().GetCurrentUser();
+        Assert.Equal(new object[] { "Ann", "Lee", 2, "Annie", "0800", 1 }, new object[] { user.FirstName, user.LastName, user.Gender, user.DisplayName, user.Phone, user.AnonyMousReview });
+
+        Assert.True((await account.UploadProfilePictureAsync(account.GetAccessToken(), "data:image/png;base64,AA==")).IsSuccess);
+        Assert.Equal("data:image/png;base64,AA==", (string)StubUser()["user_logo_file_base64"]);
+    }
+
+    [Fact]
+    public async Task AccountIsCreatedAndVerifiedAndTheUsernameAndANewPasswordAreMailed()
+    {
+        string other = "c" + name;
+        Assert.True((await account.CreateUserAsync(other, other + "@mail.test", "pw")).IsSuccess);
+        Assert.True((await account.CreateUserAsync(other, other + "@mail.test", "pw")).IsFailed);
+        string[] words = Data.Outbox.Last(mail => mail[0] == other + "@mail.test")[1].Split(' ');
+        Assert.True((await account.VerifyUserAsync(words[^2], other + "@mail.test", words[^1].Trim('(', ')'))).IsSuccess);
+
+        Assert.True((await account.AskUsernameAsync(name + "@mail.test")).IsSuccess);
+        Assert.EndsWith(name, LastMail());
+        Assert.True((await account.RequestNewPasswordAsync(name + "@mail.test")).IsSuccess);
+        Assert.EndsWith((string)StubUser()["password"], LastMail());
+        Assert.Equal(404, ((Failure)(await account.AskUsernameAsync("nobody@mail.test")).Errors.Single()).Code);
+    }
+
+    [Fact]
+    public async Task DeviceIsRegisteredOnceAndItsIdHashIsKept()
+    {
+        await LoginState.GetInstance().addDefaultDeviceId(null);
+        var device = DeviceIdentifier.GetInstance();
+
+        Assert.True(await device.RegisterDeviceAsync());
+        Assert.Equal(device.GetMacAddress(), device.GetStoredId());
+        Assert.False(await device.RegisterDeviceAsync());
+
+        string id = await DeviceIdentifier.GetCachedIdAsync();
+        Assert.Equal(CryptoHelper.ComputeMd5Hex(id), LoginState.GetInstance().GetDeviceHash());
+        Assert.True(await AppHelpers.IsRemoteVersionMatchAsync());
+    }
+}

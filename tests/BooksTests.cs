@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FluentResults;
+using Newtonsoft.Json.Linq;
+using valtara.Business;
+using valtara.Business.MyBook.Model;
+using valtara.Business.MyCloud.Model;
+using valtara.DataAccess.Database.UserDB;
+using Xunit;
+
+/// <summary>
+/// The book side as ServiceLocator2 and DownloadManager hand it out, against the stand-in service,
+/// with the database and the downloads in a temporary folder.
+/// </summary>
+[Collection("LocalDatabase")]
+public class BooksTests : IDisposable
+{
+    private static StubData Data => LocalService.Stub.Data;
+    private readonly string folder = Directory.CreateTempSubdirectory().FullName;
+    private readonly string name = "k" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    public BooksTests()
+    {
+        AppPaths.CachedDataFolder = folder;
+        new SchemaMigrator().MigrateAsync().Wait();
+        lock (Data)
+        {
+            Data.Files = folder;
+        }
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>
+    /// Signs the user in as the account service keeps a sign-in: a stored row holding the token.
+    /// </summary>
+    private void SignIn(params string[] books)
+    {
+        string token = Guid.NewGuid().ToString("N");
+        lock (Data)
+        {
+            Data.Tokens[token] = name;
+            Data.Books[name] = books.Select(b => new JObject { ["BookID"] = b.Split(':')[0], ["BookName"] = b.Split(':')[1], ["BookAuthor"] = "Ann", ["PublisherName"] = "Press" }).ToList();
+        }
+        new UserDBRepository().SaveUser(new UserDBTable { user_name = name, enc_token = token });
+        ServiceLocator2.GetLogger().InitializeAsync().Wait();
+    }
+
+    [Fact]
+    public void BookStoreShelfAndCloudListStopAtTheForwardedBookManagerConstructor()
+    {
+        // BookManager's constructor hands its fields to a forwarded routine, so the store, and the
+        // shelf view model that takes it, cannot be built; the shelf's search, filter and sort
+        // rules run only inside that view model.
+        string key = "'i%P\"8OuMM";
+        Assert.Contains(key, Assert.Throws<NotSupportedException>(() => ServiceLocator2.GetDataService()).Message);
+        Assert.Contains(key, Assert.Throws<NotSupportedException>(() => new ShelfViewModel("all")).Message);
+    }
+
+    [Fact]
+    public async Task CloudListIsSearchedArchivedAndRemoved()
+    {
+        SignIn("101:First", "102:Second", "103:Third");
+        ICloudSync cloud = ServiceLocator2.GetNetworkService();
+
+        Result<CloudResult> all = await cloud.LoadCloudListAsync(1, "");
+        Assert.Equal(3, all.Value.TotalBookCount);
+        Result<CloudResult> found = await cloud.LoadCloudListAsync(1, "seco");
+        Assert.Equal("102", Assert.Single(found.Value.TitleList).BookList.Single().BookID);
+
+        Assert.True((await cloud.ClearBooksAsync(7, new[] { 101 })).IsSuccess);
+        Assert.True((await cloud.RemoveBooksAsync(new[] { 102 })).IsSuccess);
+        Assert.Equal(new[] { "101" }, Data.Archive[name]);
+        Assert.DoesNotContain(Data.Books[name], b => (string)b["BookID"] == "102");
+        Assert.Equal("103", (await cloud.LoadCloudListAsync(1, "")).Value.TitleList.Single().BookList.Single().BookID);
+
+        Assert.True((await cloud.ClearBooksAsync(-1, new int[0])).IsSuccess);
+        Failure empty = (Failure)(await cloud.LoadCloudListAsync(1, "")).Errors.Single();
+        Assert.Equal("invalid access: data not found", empty.Message);
+    }
+
+    [Fact]
+    public async Task CloudCallsOfAnUnknownSessionFailWithTheServiceCode()
+    {
+        SignIn("101:First");
+        lock (Data)
+        {
+            foreach (string token in Data.Tokens.Where(t => t.Value == name).Select(t => t.Key).ToList())
+            {
+                Data.Tokens.Remove(token);
+            }
+        }
+        ICloudSync cloud = ServiceLocator2.GetNetworkService();
+        Assert.Equal(401, ((Failure)(await cloud.LoadCloudListAsync(1, "")).Errors.Single()).Code);
+        Assert.Equal(401, ((Failure)(await cloud.RemoveBooksAsync(new[] { 101 })).Errors.Single()).Code);
+        Assert.Equal(401, ((Failure)(await cloud.ClearBooksAsync(-1, new int[0])).Errors.Single()).Code);
+    }
+
+    [Fact]
+    public async Task CoverIsCachedFromTheServiceAndReleased()
+    {
+        BookCacheService cache = ServiceLocator2.GetLocalStorage();
+        Book missing = new Book { BookID = "201", BookThumbnailPath = LocalService.Stub.Url + "no-such-cover.jpg" };
+        Assert.True((await cache.CacheBookAsync(missing)).IsFailed);
+        Assert.False(cache.IsBookCached(missing));
+
+        File.WriteAllText(Path.Combine(folder, "cover.jpg"), "jpeg");
+        Book book = new Book { BookID = "202", BookThumbnailPath = LocalService.Stub.Url + "cover.jpg" };
+        Assert.Equal("202", (await cache.CacheBookAsync(book)).Value);
+        Assert.True(cache.IsBookCached(book));
+        Assert.Equal("jpeg", File.ReadAllText(book.ThumbPath));
+
+        cache.ReleaseBook(book);
+        Assert.False(cache.IsBookCached(book));
+        Assert.False(File.Exists(book.ThumbPath));
+    }
+
+    /// <summary>
+    /// A transfer of named files from the stand-in service into the temporary folder, listed as
+    /// BookFileLoader lists a book's file.
+    /// </summary>
+    private sealed class FileTransfer : TransferQueue
+    {
+        private readonly string[] files;
+        private readonly string target;
+
+        public FileTransfer(string id, string target, params string[] files)
+            : base(id)
+        {
+            this.files = files;
+            this.target = target;
+        }
+
+        protected override async Task<LinkedList<RequestInfo>> FetchItemsAsync(bool little)
+        {
+            LinkedList<RequestInfo> requests = new LinkedList<RequestInfo>();
+            foreach (string file in files)
+            {
+                RequestInfo request = new RequestInfo();
+                request.SetFirstText(LocalService.Stub.Url + file);
+                request.SetSecondText(string.Empty);
+                request.SetThirdText(target);
+                request.SetFourthText(file);
+                request.SetFifthText(GetId());
+                requests.AddLast(request);
+            }
+            UpdateProgress(0, files.Length);
+            return await Task.FromResult(requests);
+        }
+
+        protected override Task FetchItemsAsync()
+        {
+            return Task.CompletedTask;
+        }
+    }
+
+    private static string WriteFile(string folder, string name, int size)
+    {
+        byte[] data = new byte[size];
+        new Random(size).NextBytes(data);
+        File.WriteAllBytes(Path.Combine(folder, name), data);
+        return Path.Combine(folder, name);
+    }
+
+    [Fact]
+    public async Task BookFilesAreDownloadedWithProgressUntilCompletion()
+    {
+        string target = Directory.CreateDirectory(Path.Combine(folder, "book")).FullName;
+        string first = WriteFile(folder, "p0.pack", 3000);
+        string second = WriteFile(folder, "p1.pack", 200000);
+        DownloadManager manager = DownloadManager.GetInstance();
+        List<float> progress = new List<float>();
+        TaskCompletionSource<IEventSubscriber> completed = new TaskCompletionSource<IEventSubscriber>();
+        DownloadManager.DownloadEventHandler onProgress = (sender, download) => progress.Add(download.GetProgress());
+        DownloadManager.DownloadEventHandler onCompleted = (sender, download) => completed.TrySetResult(download);
+        manager.SubscribeProgress(onProgress);
+        manager.SubscribeRemoved(onCompleted);
+        try
+        {
+            FileTransfer transfer = new FileTransfer("b301", target, "p0.pack", "p1.pack");
+            manager.Enqueue(transfer, false);
+            Assert.Same(transfer, await completed.Task.WaitAsync(TimeSpan.FromSeconds(20)));
+        }
+        finally
+        {
+            manager.UnsubscribeProgress(onProgress);
+            manager.UnsubscribeRemoved(onCompleted);
+        }
+        Assert.Equal(new[] { 0.5f, 1f }, progress);
+        Assert.Equal(File.ReadAllBytes(first), File.ReadAllBytes(Path.Combine(target, "p0.pack")));
+        Assert.Equal(File.ReadAllBytes(second), File.ReadAllBytes(Path.Combine(target, "p1.pack")));
+        Assert.False(manager.Contains("b301"));
+    }
+
+    [Fact]
+    public async Task CancelledDownloadStopsItsRunningFileAndIsReportedAsFailed()
+    {
+        string target = Directory.CreateDirectory(Path.Combine(folder, "book")).FullName;
+        WriteFile(folder, "big.pack", 64 * 1024 * 1024);
+        string temp = Path.Combine(target, "big.pack.temp");
+        DownloadManager manager = DownloadManager.GetInstance();
+        TaskCompletionSource<IEventSubscriber> failed = new TaskCompletionSource<IEventSubscriber>();
+        DownloadManager.DownloadEventHandler onFailed = (sender, download) => failed.TrySetResult(download);
+        manager.SubscribeFailed(onFailed);
+        try
+        {
+            FileTransfer transfer = new FileTransfer("b302", target, "big.pack");
+            manager.Activate(transfer, true);
+            while (!File.Exists(temp) || new FileInfo(temp).Length == 0)
+            {
+                await Task.Delay(10);
+            }
+            manager.Remove("b302");
+            Assert.Same(transfer, await failed.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.Equal(App.Ui.DownloadState.CANCELED, transfer.GetState());
+        }
+        finally
+        {
+            manager.UnsubscribeFailed(onFailed);
+        }
+        // The stopped transfer writes no more: its file stays partial and never gets its name.
+        await Task.Delay(300);
+        long written = new FileInfo(temp).Length;
+        await Task.Delay(500);
+        Assert.Equal(written, new FileInfo(temp).Length);
+        Assert.True(written < 64 * 1024 * 1024);
+        Assert.False(File.Exists(Path.Combine(target, "big.pack")));
+    }
+}

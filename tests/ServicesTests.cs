@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using valtara.Business.Consent.Model;
+using valtara.Business.MyCollection;
+using valtara.Business.MyCollection.Model;
+using valtara.DataAccess.Database;
+using valtara.DataAccess.Database.CollectionDB;
+using valtara.DataAccess.Database.UserDB;
+using valtara.DataAccess.WebService.MyBookAPI.Request;
+using Xunit;
+
+/// <summary>
+/// The collection, consent, update, review and language services as ServiceLocator2 hands them out,
+/// against the stand-in service, with a signed-in user in a temporary data folder.
+/// </summary>
+[Collection("LocalDatabase")]
+public class ServicesTests : IDisposable
+{
+    private static StubData Data => LocalService.Stub.Data;
+    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    private readonly string user = "s" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    private readonly string token = Guid.NewGuid().ToString("N");
+    private readonly ICollectionStore store;
+
+    public ServicesTests()
+    {
+        Directory.CreateDirectory(folder);
+        AppPaths.CachedDataFolder = folder;
+        new SchemaMigrator().MigrateAsync().Wait();
+        lock (Data)
+        {
+            Data.Tokens[token] = user;
+        }
+        new UserDBRepository().SaveUser(new UserDBTable { user_name = user, enc_token = token });
+        ServiceLocator2.GetLogger().InitializeAsync().Wait();
+        ServiceLocator2.clipboardService = null;
+        store = ServiceLocator2.GetClipboardService();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    private string[] Names()
+    {
+        return store.GetCollections().Select(collection => collection.collection_name).ToArray();
+    }
+
+    private static async Task Within(Task task)
+    {
+        Assert.Same(task, await Task.WhenAny(task, Task.Delay(10000)));
+        await task;
+    }
+
+    [Fact]
+    public async Task CollectionIsCreatedRenamedAndDeleted()
+    {
+        await store.Save("Novels");
+        await store.Save("Comics");
+        Assert.Equal(new[] { "Novels", "Comics" }, Names());
+        Assert.Equal(new[] { 1, 2 }, store.GetCollections().Select(collection => collection.order_id));
+        string novels = store.GetCollections()[0].collection_id;
+
+        await store.Save(novels, "Stories");
+        Assert.Equal(new[] { "Stories", "Comics" }, Names());
+
+        await store.Delete(novels);
+        Assert.Equal(new[] { "Comics" }, Names());
+        Assert.Empty(store.GetCollectionBookIds(novels));
+    }
+
+    [Fact]
+    public async Task BooksAreAddedRemovedAndCountedAndTheOrderIsKept()
+    {
+        await store.Save("Novels");
+        await store.Save("Comics");
+        string novels = store.GetCollections()[0].collection_id;
+
+        await store.Save(novels, new List<string> { "b1", "b2" });
+        await store.Save(novels, new List<string> { "b2", "b3" });
+        await store.Delete(novels, new List<string> { "b1" });
+        Assert.Equal(new[] { "b2", "b3" }, store.GetCollectionBookIds(novels));
+        List<CollectionItemViewModel> menu = store.GetCollections().Select(collection => new CollectionItemViewModel(collection, false)).ToList();
+        Assert.Equal(new[] { 2, 0 }, menu.Select(item => item.CollectionCount));
+        // The shelf refreshes each collection's picture after an edit.
+        await store.Clear();
+        Assert.True(File.Exists(Path.Combine(folder, "collection_" + novels)));
+
+        menu.Reverse();
+        await store.Save(menu);
+        Assert.Equal(new[] { "Comics", "Novels" }, Names());
+        Assert.Equal(new[] { "b2", "b3" }, store.GetCollectionBookIds(novels));
+    }
+
+    [Fact]
+    public async Task CollectionsGoUpToTheServiceAndItsCopyComesBack()
+    {
+        await store.Save("Novels");
+        await store.Save("Comics");
+        string novels = store.GetCollections()[0].collection_id;
+
+        var sent = await new CollectionSyncService().updateCollections(CollectionPropertyHelper.getLastCollectionUpdates());
+        Assert.True(sent.IsSuccess);
+        Assert.Equal(store.GetCollections().Select(collection => collection.collection_id), sent.Value.collectionSequence.Select(sequence => sequence.CollectionID));
+
+        var service = (MyCollectionService)store;
+        var synced = await service.FindCollectionAsync(token, "1");
+        Assert.Equal(int.Parse(novels), synced.Value.CollectionId);
+        Assert.True(synced.Value.Status.success);
+        // The download runs in an async void method, which clears the pending flag when done.
+        store.Save(true);
+        service.updateCollectionDBFromNio(synced.Value);
+        await Within(Task.Run(async () =>
+        {
+            while (store.HasPendingChanges())
+                await Task.Delay(50);
+        }));
+        using (var connection = BaseRepository.CreateConnection())
+        {
+            // Each stored collection keeps the service's block of the synced one.
+            Assert.Equal(new[] { novels, novels }, Dapper.SqlMapper.Query<string>(connection, "SELECT collection_id FROM collection_index"));
+        }
+
+        Assert.False((await new CollectionSyncService().updateCollections(new valtara.DataAccess.WebService.CollectionAPI.Request.UpdateCollectionRequest("no-such-token", null))).IsSuccess);
+    }
+
+    [Fact]
+    public async Task ConflictIsResolvedWithThePickedVersion()
+    {
+        await store.Save("Novels");
+        string novels = store.GetCollections().Single().collection_id;
+        await store.Save(novels, new List<string> { "b1", "b2" });
+        CollectionDBTable local = store.GetCollections().Single();
+        CollectionDBTable server = new CollectionDBTable(new Collections(local) { BookIDList = new List<string> { "b3" }, EditDate = "2030-01-02" });
+
+        store.Save(new CollectionSyncData(new List<CollectionDBTable> { local }, new List<CollectionDBTable> { server },
+            new List<CollectionSequenceModel> { new CollectionSequenceModel { CollectionID = novels, SequenceNo = 1 } }, 5));
+        var conflict = new CollectionConflictViewModel(store.GetStartupNotice());
+        Assert.Equal("( 2 )", conflict.LocalBookCount.Substring(conflict.LocalBookCount.Length - 5));
+        Assert.Equal("2030-01-02", conflict.ServerEditDate);
+
+        var resolved = new TaskCompletionSource();
+        conflict.AddCompletion(() => resolved.SetResult());
+        conflict.SelectServerCommand.Execute(null);
+        await Within(resolved.Task);
+
+        Assert.Equal(new[] { "b3" }, store.GetCollectionBookIds(novels));
+        Assert.Null(store.GetStartupNotice());
+        Assert.Equal(5, ServiceLocator2.GetLogger().GetCurrentUser().MyCollectionVersion);
+    }
+
+    [Fact]
+    public async Task ConsentsAreReadAndAcceptedAndAgreementsListed()
+    {
+        // The same seed as WebServiceTests, which shares the stand-in service.
+        Data.Consents = new List<JObject> { new JObject { ["consent_id"] = 1, ["consent_name"] = "News", ["accept_status"] = 0 } };
+        Data.Agreements = new List<JObject> { new JObject { ["agreement_id"] = 2, ["agreement_name"] = "Terms" } };
+        IConsentService consents = ServiceLocator2.GetNotificationService();
+
+        ConsentModel read = (await consents.GetConsent(0)).Value;
+        Assert.Equal(0, read.ConsentList.Single().AcceptStatus);
+        read.ConsentList[0].AcceptStatus = 1;
+        Assert.True((await consents.SubmitConsents(read.ConsentList.Select(consent => new ConsentStatusModel(consent)).ToList())).IsSuccess);
+        Assert.Equal(1, (await consents.GetConsent(0)).Value.ConsentList.Single().AcceptStatus);
+
+        Assert.Equal("Terms", (await consents.GetAgreements("-1")).Value.Single().agreement_name);
+        Assert.Empty((await consents.GetAgreements("1")).Value);
+    }
+
+    [Fact]
+    public async Task UpdateCheckFindsANewerVersionOnlyWhenTheServiceHasOne()
+    {
+        IUpdateChecker updates = ServiceLocator2.GetFileService();
+        Data.AppVersion = "999.0";
+        Data.AppUrl = LocalService.Stub.Url + "AlvaTix.zip";
+        var newer = (await updates.GetLatestAutoUpdateAppVerAsync(false)).Value;
+        Assert.Equal(("999.0", true, Data.AppUrl), (newer.UWPAutoUpdateAppVer, newer.UWPNeedUpdateApp, newer.UWPAutoUpdateAppUrl));
+
+        Data.AppVersion = AppPaths.VersionString;
+        var same = (await updates.GetLatestAutoUpdateAppVerAsync(false)).Value;
+        Assert.Equal((AppPaths.VersionString, false), (same.UWPAutoUpdateAppVer, same.UWPNeedUpdateApp));
+
+        Data.AppVersion = null;
+        Assert.Equal(404, ((valtara.Business.Failure)(await updates.GetLatestAutoUpdateAppVerAsync(true)).Errors.Single()).Code);
+    }
+
+    [Fact]
+    public async Task ReviewIsSubmittedForAnOwnedBookOnly()
+    {
+        Data.Books[user] = new List<JObject> { new JObject { ["BookID"] = "r1" } };
+        var reviews = new BookReviewService();
+
+        Assert.True((await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r1", "Fine"))).IsSuccess);
+        Assert.Contains(Data.Reviews, review => (string)review["username"] == user && (string)review["text"] == "Fine");
+        Assert.Equal(404, ((valtara.Business.Failure)(await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r2", "No"))).Errors.Single()).Code);
+    }
+
+    [Fact]
+    public void LanguageSwitchStoresTheChoice()
+    {
+        ITextFormatter language = ServiceLocator2.GetLanguageManager();
+        // The culture names are hidden strings, so setting the culture fails, each time after the
+        // choice is stored.
+        Assert.Throws<CultureNotFoundException>(() => language.Reset());
+        Assert.Throws<CultureNotFoundException>(() => language.SwitchToAlternateLanguage());
+        Assert.Equal(1, new UserDBRepository().GetCurrentLoggedInUser().language_mode);
+        Assert.Throws<CultureNotFoundException>(() => language.Flush());
+        Assert.Equal(0, new UserDBRepository().GetCurrentLoggedInUser().language_mode);
+    }
+}
