@@ -32,14 +32,14 @@ static class LocalService
 }
 
 /// <summary>
-/// Each client is made as ServiceLocator makes it: new X(AppPaths.ActiveServerName).
+/// Each client is the one ServiceLocator hands out.
 /// </summary>
 [Collection("LocalDatabase")]
 public class WebServiceTests
 {
     private static StubData Data => LocalService.Stub.Data;
-    private static readonly UserApiClient Users = new UserApiClient(AppPaths.ActiveServerName);
-    private static readonly MyBookServiceClient Library = new MyBookServiceClient(AppPaths.ActiveServerName);
+    private static readonly UserApiClient Users = (UserApiClient)ServiceLocator.GetUserService();
+    private static readonly MyBookServiceClient Library = (MyBookServiceClient)ServiceLocator.GetLibraryService();
 
     private static string NewUser(string password = "secret")
     {
@@ -167,7 +167,7 @@ public class WebServiceTests
     [Fact]
     public async Task CollectionsAreUpdatedAndSynced()
     {
-        var client = new CollectionSyncClient(AppPaths.ActiveServerName);
+        var client = ServiceLocator.GetReaderService();
         string token = await SignInAsync(NewUser());
         var updates = new UpdateCollectionsData
         {
@@ -189,7 +189,7 @@ public class WebServiceTests
     [Fact]
     public async Task ConsentsAreReadAndSetAndAgreementsDescribed()
     {
-        var client = new ConsentClient(AppPaths.ActiveServerName);
+        var client = ServiceLocator.GetStorageService();
         Data.Consents = new List<JObject> { new JObject { ["consent_id"] = 1, ["consent_name"] = "News", ["accept_status"] = 0 } };
         Data.Agreements = new List<JObject> { new JObject { ["agreement_id"] = 2, ["agreement_name"] = "Terms" } };
         string token = await SignInAsync(NewUser());
@@ -207,7 +207,7 @@ public class WebServiceTests
     [Fact]
     public async Task AppVersionIsComparedWithTheRunningOne()
     {
-        var client = new AppUpdateClient(AppPaths.ActiveServerName);
+        var client = ServiceLocator.GetNotificationService();
         Data.AppVersion = "999.0";
         Data.AppUrl = LocalService.Stub.Url + "AlvaTix.zip";
         var newer = (await client.GetLatestVersion(new GetLatestAutoUpdateAppVerRequest())).Data;
@@ -239,7 +239,7 @@ public class WebServiceTests
     {
         string name = NewUser();
         Data.Books[name] = new List<JObject> { new JObject { ["BookID"] = "c1" } };
-        var client = new CommentServiceClient(AppPaths.ActiveServerName);
+        var client = ServiceLocator.GetAccountService();
         var sent = await client.AddComment(new UserAddCommentRequest(await SignInAsync(name), "c1", "Nice"));
         Assert.True(sent.Status.success);
         Assert.Contains(Data.Comments, c => (string)c["username"] == name && (string)c["text"] == "Nice");
