@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using FluentResults;
-using valtara.Business;
 using valtara.DataAccess.WebService.StoreAPI.Request;
 
 /// <summary>
@@ -16,9 +15,6 @@ internal sealed class Activate
 
     public async Task<Result<string>> GetAppUpdateEndpoint()
     {
-        var response = await ServiceLocator.GetNotificationService().GetLatestVersion(new GetLatestAutoUpdateAppVerRequest());
-        if (response.Status == null || !response.Status.success)
-            return Result.Fail(new Failure(response.Status?.code ?? Failure.ErrorCodes.CodeMinus99, response.Status?.message));
-        return Result.Ok(response.Data.UWPAutoUpdateAppUrl);
+        return (await new AppUpdateChecker().CheckLatestVersionAsync(new GetLatestAutoUpdateAppVerRequest())).Map(response => response.UWPAutoUpdateAppUrl);
     }
 }
