@@ -308,12 +308,12 @@ namespace valtara.Business.MyCollection
 
         public async Task Save(string collectionId, List<string> bookIds)
         {
-            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", GetCollectionBookIds(collectionId).Union(bookIds)));
+            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", new Collections(collection).BookIDList.Union(bookIds)));
         }
 
         public async Task Delete(string collectionId, List<string> bookIds)
         {
-            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", GetCollectionBookIds(collectionId).Except(bookIds)));
+            await UpdateCollection(collectionId, collection => collection.books = string.Join(",", new Collections(collection).BookIDList.Except(bookIds)));
         }
 
         /// <summary>
