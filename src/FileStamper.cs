@@ -12,14 +12,16 @@ internal static class FileStamper
     /// </summary>
     public static void Stamp(string path, string key)
     {
-        byte[] data = File.ReadAllBytes(path);
+        byte[] head = new byte[4];
         byte[] stamp = Encoding.ASCII.GetBytes(key);
-        using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Write))
+        using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
         {
+            stream.ReadExactly(head, 0, 4);
+            stream.Seek(0, SeekOrigin.Begin);
             stream.Write(stamp, 0, 4);
             stream.Seek(0, SeekOrigin.End);
             stream.WriteByte(10);
-            stream.Write(data, 0, 4);
+            stream.Write(head, 0, 4);
         }
     }
 
