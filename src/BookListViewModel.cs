@@ -472,17 +472,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     /// </summary>
     public async void AppendBookItem(BookShelfItem item)
     {
-        Result result = await cloudSync.ClearBooksAsync(item.SeriesID, item.BookList.Select(book => int.Parse(book.BookID)).ToArray());
-        if (result.IsSuccess)
-        {
-            bookStore.HasBookChanges = true;
-            CloudList.Remove(item);
-            UpdateResultSummary();
-        }
-        else
-        {
-            Console.WriteLine("\ue050 มีความผิดพลาดเรื่อง API (เว็บ library.example)");
-        }
+        TakeOffList(item, await cloudSync.ClearBooksAsync(item.SeriesID, item.BookList.Select(book => int.Parse(book.BookID)).ToArray()), true);
     }
 
     /// <summary>
@@ -490,9 +480,17 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     /// </summary>
     public async void RemoveSeriesItem(BookShelfItem item)
     {
-        Result result = await cloudSync.RemoveBooksAsync(item.BookList.Select(book => int.Parse(book.BookID)).ToArray());
+        TakeOffList(item, await cloudSync.RemoveBooksAsync(item.BookList.Select(book => int.Parse(book.BookID)).ToArray()), false);
+    }
+
+    private void TakeOffList(BookShelfItem item, Result result, bool booksChanged)
+    {
         if (result.IsSuccess)
         {
+            if (booksChanged)
+            {
+                bookStore.HasBookChanges = true;
+            }
             CloudList.Remove(item);
             UpdateResultSummary();
         }
