@@ -22,7 +22,7 @@ namespace App.Ui
 
 		private IUserProfileService userService = ServiceLocator2.GetLogger();
 		private IBookStore bookStore = ServiceLocator2.GetDataService();
-		private StatusWindow statusWindow = new StatusWindow();
+		private ProgressWindow statusWindow = new ProgressWindow();
 		private int timeSyncAttempts;
 		private int resetClickCount;
 		private SchemaMigrator schemaMigrator = ServiceLocator.GetNavigationService();
@@ -161,12 +161,12 @@ namespace App.Ui
 		private async void LoginButton_Click(object sender, RoutedEventArgs e)
 		{
 			SetBusy(true);
-			statusWindow.SetMessage(StringExtensions.Localize("à¸à¸³à¸¥à¸±à¸à¸à¸£à¸§à¸à¸ªà¸­à¸à¸­à¸µà¹à¸¡à¸¥à¹-à¸£à¸«à¸±à¸ªà¸à¹à¸²à¸..."));
+			statusWindow.SetDetailText(StringExtensions.Localize("à¸à¸³à¸¥à¸±à¸à¸à¸£à¸§à¸à¸ªà¸­à¸à¸­à¸µà¹à¸¡à¸¥à¹-à¸£à¸«à¸±à¸ªà¸à¹à¸²à¸..."));
 			var result = await userService.LoginAsync(UsernameBox.Text, PasswordInput.Password);
 			Result result2 = result;
 			if (result2.IsSuccess)
 			{
-				statusWindow.SetMessage(StringExtensions.Localize("à¸à¸£à¸­à¸à¸à¹à¸­à¸¡à¸¹à¸¥à¸à¸¹à¹à¹à¸à¹à¸..."));
+				statusWindow.SetDetailText(StringExtensions.Localize("à¸à¸£à¸­à¸à¸à¹à¸­à¸¡à¸¹à¸¥à¸à¸¹à¹à¹à¸à¹à¸..."));
 				await bookStore.RefreshAsync(false);
 				SetBusy(false);
 				CompleteLogin();
@@ -194,9 +194,9 @@ namespace App.Ui
 			}
 			else if (failure.Code == 12)
 			{
-				ConfirmDialog2 confirm = new ConfirmDialog2("à¹à¸à¸à¸²à¸£à¹à¸à¹à¹à¸à¸£à¸«à¸±à¸ª", StringExtensions.Localize("à¹à¸à¸£à¸à¸£à¸°à¸à¸¸à¸­à¸µà¹à¸¡à¸¥à¹à¸?"));
+				ConfirmDialog confirm = new ConfirmDialog("à¹à¸à¸à¸²à¸£à¹à¸à¹à¹à¸à¸£à¸«à¸±à¸ª", StringExtensions.Localize("à¹à¸à¸£à¸à¸£à¸°à¸à¸¸à¸­à¸µà¹à¸¡à¸¥à¹à¸?"));
 				bool? flag = confirm.ShowDialog();
-				if (flag.GetValueOrDefault() && confirm.Choice == 0)
+				if (flag.GetValueOrDefault() && confirm.IsConfirmed)
 				{
 					string tempToken = failure.GetValue().TempToken;
 					string path = string.Format("https://store.example/en/sc/forgot-password?emailOrPhone={0}&ap={1}&av={2}&pf=mini", tempToken, "valtara", AppPaths.VersionString, "3");
