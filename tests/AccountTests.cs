@@ -1,48 +1,26 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using valtara.Business;
 using valtara.DataAccess.Database.UserDB;
 using Xunit;
+using static TestFixtures;
 
 /// <summary>
 /// The account service as ServiceLocator2 hands it out, against the stand-in service, with the
 /// database in a temporary data folder.
 /// </summary>
 [Collection("LocalDatabase")]
-public class AccountTests : IDisposable
+public class AccountTests : TemporaryDataFolder
 {
-    private static StubData Data => LocalService.Stub.Data;
-    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     private readonly IUserProfileService account = ServiceLocator2.GetLogger();
-    private readonly string name = "a" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-    /// <summary>
-    /// LoginState keeps its file under the local application data folder; on Linux that follows
-    /// XDG_DATA_HOME, so the test run keeps it in a temporary folder.
-    /// </summary>
-    [ModuleInitializer]
-    internal static void KeepTheLoginStateInATemporaryFolder() =>
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
+    private readonly string name;
 
     public AccountTests()
     {
-        Directory.CreateDirectory(folder);
-        AppPaths.CachedDataFolder = folder;
-        new SchemaMigrator().MigrateAsync().Wait();
-        lock (Data)
-        {
-            Data.Users.Add(new JObject { ["username"] = name, ["email"] = name + "@mail.test", ["password"] = "pw", ["user_id"] = name });
-        }
+        name = AddStubUser("a");
         account.InitializeAsync().Wait();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(folder, true);
     }
 
     private string NewToken()
@@ -159,16 +137,9 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
-    public async Task ProfileAndPictureAreChangedAndTheProfileIsReadBack()
+    public async Task ProfilePictureIsUploaded()
     {
-        string token = NewToken();
-        await account.LoadUserAsync(token);
-
-        var wrong = await account.UpdateProfileAsync(token, name + "@mail.test", "Ann", "Lee", 2, "2000-01-02", "nope", "Annie", 0, null, null, null, null, "0800", 1);
-        Assert.Equal(6, ((Failure)wrong.Errors.Single()).Code);
-        Assert.True((await account.UpdateProfileAsync(token, name + "@mail.test", "Ann", "Lee", 2, "2000-01-02", "pw", "Annie", 0, null, null, null, null, "0800", 1)).IsSuccess);
-        var user = new UserAuthClient().GetCurrentUser();
-        Assert.Equal(new object[] { "Ann", "Lee", 2, "Annie", "0800", 1 }, new object[] { user.FirstName, user.LastName, user.Gender, user.DisplayName, user.Phone, user.AnonyMousReview });
+        await account.LoadUserAsync(NewToken());
 
         Assert.True((await account.UploadProfilePictureAsync(account.GetAccessToken(), "data:image/png;base64,AA==")).IsSuccess);
         Assert.Equal("data:image/png;base64,AA==", (string)StubUser()["user_logo_file_base64"]);

@@ -8,48 +8,36 @@ using Newtonsoft.Json.Linq;
 using valtara.Business;
 using valtara.Business.MyBook.Model;
 using valtara.Business.MyCloud.Model;
-using valtara.DataAccess.Database.UserDB;
 using Xunit;
+using static TestFixtures;
 
 /// <summary>
 /// The book side as ServiceLocator2 and DownloadManager hand it out, against the stand-in service,
 /// with the database and the downloads in a temporary folder.
 /// </summary>
 [Collection("LocalDatabase")]
-public class BooksTests : IDisposable
+public class BooksTests : TemporaryDataFolder
 {
-    private static StubData Data => LocalService.Stub.Data;
-    private readonly string folder = Directory.CreateTempSubdirectory().FullName;
     private readonly string name = "k" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     public BooksTests()
     {
-        AppPaths.CachedDataFolder = folder;
-        new SchemaMigrator().MigrateAsync().Wait();
         lock (Data)
         {
             Data.Files = folder;
         }
     }
 
-    public void Dispose()
-    {
-        Directory.Delete(folder, true);
-    }
-
     /// <summary>
-    /// Signs the user in as the account service keeps a sign-in: a stored row holding the token.
+    /// Signs the user in, owning the given books ("id:name") on the stand-in service.
     /// </summary>
     private void SignIn(params string[] books)
     {
-        string token = Guid.NewGuid().ToString("N");
         lock (Data)
         {
-            Data.Tokens[token] = name;
             Data.Books[name] = books.Select(b => new JObject { ["BookID"] = b.Split(':')[0], ["BookName"] = b.Split(':')[1], ["BookAuthor"] = "Ann", ["PublisherName"] = "Press" }).ToList();
         }
-        new UserDBRepository().SaveUser(new UserDBTable { user_name = name, enc_token = token });
-        ServiceLocator2.GetLogger().InitializeAsync().Wait();
+        SignInStoredUser(name);
     }
 
     [Fact]

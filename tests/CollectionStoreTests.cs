@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
@@ -9,7 +6,6 @@ using valtara.Business.MyCollection;
 using valtara.Business.MyCollection.Model;
 using valtara.DataAccess.Database;
 using valtara.DataAccess.Database.CollectionDB;
-using valtara.DataAccess.Database.UserDB;
 using Xunit;
 
 /// <summary>
@@ -17,28 +13,18 @@ using Xunit;
 /// user.
 /// </summary>
 [Collection("LocalDatabase")]
-public class CollectionStoreTests : IDisposable
+public class CollectionStoreTests : TemporaryDataFolder
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     private readonly CollectionSyncService service = new CollectionSyncService();
 
     public CollectionStoreTests()
     {
-        Directory.CreateDirectory(folder);
-        AppPaths.CachedDataFolder = folder;
-        new SchemaMigrator().MigrateAsync().Wait();
-        new UserDBRepository().SaveUser(new UserDBTable { user_name = "ann", enc_token = "token" });
-        ServiceLocator2.GetLogger().InitializeAsync().Wait();
+        TestFixtures.SignInStoredUser("ann");
     }
 
-    public void Dispose()
+    private static List<T> Query<T>(string sql)
     {
-        Directory.Delete(folder, true);
-    }
-
-    private List<T> Query<T>(string sql)
-    {
-        using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, AppPaths.DatabaseFileName)))
+        using (var connection = BaseRepository.CreateConnection())
         {
             return connection.Query<T>(sql).ToList();
         }

@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
@@ -12,24 +9,16 @@ using Xunit;
 /// The program's SQLite file, in a temporary data folder.
 /// </summary>
 [Collection("LocalDatabase")]
-public class LocalDatabaseTests : IDisposable
+public class LocalDatabaseTests : TemporaryDataFolder
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
     public LocalDatabaseTests()
+        : base(migrate: false)
     {
-        Directory.CreateDirectory(folder);
-        AppPaths.CachedDataFolder = folder;
     }
 
-    public void Dispose()
+    private static List<string> Tables()
     {
-        Directory.Delete(folder, true);
-    }
-
-    private List<string> Tables()
-    {
-        using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, AppPaths.DatabaseFileName)))
+        using (var connection = BaseRepository.CreateConnection())
         {
             return connection.Query<string>("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name").ToList();
         }
@@ -81,7 +70,7 @@ public class LocalDatabaseTests : IDisposable
     [Fact]
     public async Task FileWithoutTheSchemaIsDeletedAndBuiltAnew()
     {
-        using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, AppPaths.DatabaseFileName)))
+        using (var connection = BaseRepository.CreateConnection())
         {
             connection.Execute("CREATE TABLE old (id INTEGER)");
         }

@@ -1,35 +1,23 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using valtara.Business;
 using Xunit;
+using static TestFixtures;
 
 /// <summary>
 /// The profile page's edit job (UserProfilePage → AccountService) as ServiceLocator2 wires it,
 /// against the stand-in service, with the database in a temporary data folder.
 /// </summary>
 [Collection("LocalDatabase")]
-public class ReadersTests : IDisposable
+public class ReadersTests : TemporaryDataFolder
 {
-    private static StubData Data => LocalService.Stub.Data;
-    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    private readonly string name = "r" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    private readonly string name;
 
     public ReadersTests()
     {
-        Directory.CreateDirectory(folder);
-        AppPaths.CachedDataFolder = folder;
-        new SchemaMigrator().MigrateAsync().Wait();
-        lock (Data)
-        {
-            Data.Users.Add(new JObject { ["username"] = name, ["email"] = name + "@mail.test", ["password"] = "pw", ["user_id"] = name });
-        }
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(folder, true);
+        name = AddStubUser("r");
     }
 
     [Fact]
@@ -42,13 +30,15 @@ public class ReadersTests : IDisposable
         }
         IUserProfileService account = ServiceLocator2.GetLogger();
         Assert.True((await account.LoadUserAsync(token)).IsSuccess);
-        account.GetCurrentUser().DisplayName = "Edited";
-        account.GetCurrentUser().Phone = "0800";
+        var edited = account.GetCurrentUser();
+        (edited.FirstName, edited.LastName, edited.Gender, edited.DisplayName, edited.Phone, edited.AnonyMousReview) = ("Ann", "Lee", 2, "Edited", "0800", 1);
 
-        Assert.True((await new AccountService().Submit("nope")).IsFailed);
+        Assert.Equal(6, ((Failure)(await new AccountService().Submit("nope")).Errors.Single()).Code);
         Assert.True((await new AccountService().Submit("pw")).IsSuccess);
         JObject stored = Data.Users.Single(user => (string)user["username"] == name);
         Assert.Equal("Edited", account.GetCurrentUser().DisplayName);
         Assert.Contains("Edited", stored.ToString());
+        var user = new UserAuthClient().GetCurrentUser();
+        Assert.Equal(new object[] { "Ann", "Lee", 2, "Edited", "0800", 1 }, new object[] { user.FirstName, user.LastName, user.Gender, user.DisplayName, user.Phone, user.AnonyMousReview });
     }
 }

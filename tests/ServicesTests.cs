@@ -13,49 +13,29 @@ using valtara.DataAccess.Database.CollectionDB;
 using valtara.DataAccess.Database.UserDB;
 using valtara.DataAccess.WebService.MyBookAPI.Request;
 using Xunit;
+using static TestFixtures;
 
 /// <summary>
 /// The collection, consent, update, review and language services as ServiceLocator2 hands them out,
 /// against the stand-in service, with a signed-in user in a temporary data folder.
 /// </summary>
 [Collection("LocalDatabase")]
-public class ServicesTests : IDisposable
+public class ServicesTests : TemporaryDataFolder
 {
-    private static StubData Data => LocalService.Stub.Data;
-    private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     private readonly string user = "s" + Guid.NewGuid().ToString("N").Substring(0, 8);
-    private readonly string token = Guid.NewGuid().ToString("N");
+    private readonly string token;
     private readonly ICollectionStore store;
 
     public ServicesTests()
     {
-        Directory.CreateDirectory(folder);
-        AppPaths.CachedDataFolder = folder;
-        new SchemaMigrator().MigrateAsync().Wait();
-        lock (Data)
-        {
-            Data.Tokens[token] = user;
-        }
-        new UserDBRepository().SaveUser(new UserDBTable { user_name = user, enc_token = token });
-        ServiceLocator2.GetLogger().InitializeAsync().Wait();
+        token = SignInStoredUser(user);
         ServiceLocator2.clipboardService = null;
         store = ServiceLocator2.GetClipboardService();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(folder, true);
     }
 
     private string[] Names()
     {
         return store.GetCollections().Select(collection => collection.collection_name).ToArray();
-    }
-
-    private static async Task Within(Task task)
-    {
-        Assert.Same(task, await Task.WhenAny(task, Task.Delay(10000)));
-        await task;
     }
 
     [Fact]
@@ -116,11 +96,11 @@ public class ServicesTests : IDisposable
         // The download runs in an async void method, which clears the pending flag when done.
         store.Save(true);
         service.updateCollectionDBFromNio(synced.Value);
-        await Within(Task.Run(async () =>
+        await Task.Run(async () =>
         {
             while (store.HasPendingChanges())
                 await Task.Delay(50);
-        }));
+        }).WaitAsync(TimeSpan.FromSeconds(10));
         using (var connection = BaseRepository.CreateConnection())
         {
             // Each stored collection keeps the service's block of the synced one.
@@ -148,7 +128,7 @@ public class ServicesTests : IDisposable
         var resolved = new TaskCompletionSource();
         conflict.AddCompletion(() => resolved.SetResult());
         conflict.SelectServerCommand.Execute(null);
-        await Within(resolved.Task);
+        await resolved.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.Equal(new[] { "b3" }, store.GetCollectionBookIds(novels));
         Assert.Null(store.GetStartupNotice());
@@ -158,7 +138,6 @@ public class ServicesTests : IDisposable
     [Fact]
     public async Task ConsentsAreReadAndAcceptedAndAgreementsListed()
     {
-        // The same seed as WebServiceTests, which shares the stand-in service.
         Data.Consents = new List<JObject> { new JObject { ["consent_id"] = 1, ["consent_name"] = "News", ["accept_status"] = 0 } };
         Data.Agreements = new List<JObject> { new JObject { ["agreement_id"] = 2, ["agreement_name"] = "Terms" } };
         IConsentService consents = ServiceLocator2.GetNotificationService();
