@@ -297,7 +297,7 @@ public static partial class AppHelpers
             {
                 Width = 15.0,
                 Height = 15.0,
-                Source = new BitmapImage(new Uri("/The1Book.Styles;component/Icons/checked.png", UriKind.Relative))
+                Source = new BitmapImage(new Uri("/AlvaTix;component/Assets/Icon/checked.png", UriKind.Relative))
             };
         }
         else

@@ -55,9 +55,13 @@ internal abstract class BaseRepository
         "CREATE TABLE IF NOT EXISTS collection_book_tag (alrinia_id TEXT, collection_id INTEGER);" +
         "CREATE TABLE IF NOT EXISTS collection_tagged (alrinia_id TEXT, collection_id INTEGER)";
 
+    /// <summary>
+    /// The database file's path; the data folder is created first, since on a new machine nothing
+    /// else has made it.
+    /// </summary>
     private static string DatabasePath()
     {
-        return Path.Combine(AppPaths.GetDataFolder(), AppPaths.DatabaseFileName);
+        return Path.Combine(Directory.CreateDirectory(AppPaths.GetDataFolder()).FullName, AppPaths.DatabaseFileName);
     }
 
     /// <summary>

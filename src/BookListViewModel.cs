@@ -452,7 +452,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         Result result = await cloudSync.ClearBooksAsync(-1, new int[0]);
         if (result.IsSuccess)
         {
-            // Adds true to the book store before the list is cleared and reloaded.
+            // Marks the book store as changed before the list is cleared and reloaded.
             bookStore.HasBookChanges = true;
             ResultSearch = string.Format("\ue03c พบหนังสือ“{0}", "ห้องสมุดของฉัน".Localize());
             CloudList.Clear();

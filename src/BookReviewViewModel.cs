@@ -209,13 +209,13 @@ internal sealed class BookReviewViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Sends the comments as the book's review; the send button stays off while it is sent and
-    /// after it is kept.
+    /// Sends the star rating and the comments as the book's review; the send button stays off
+    /// while it is sent and after it is kept.
     /// </summary>
     public async Task SubmitReview()
     {
         this.IsEnableSendButton = false;
-        Result result = await new BookReviewService().AddReviewAsync(new AddBookReviewRequest(this.userProfileService.GetAccessToken(), this.GetBook().BookID, this.Comments));
+        Result result = await new BookReviewService().AddReviewAsync(new AddBookReviewRequest(this.userProfileService.GetAccessToken(), this.GetBook().BookID, this.Rating, this.Comments));
         this.IsShowSuccessView = result.IsSuccess;
         this.IsEnableSendButton = !result.IsSuccess;
     }

@@ -213,71 +213,22 @@ internal sealed partial class CascadeCipher : SymmetricAlgorithm
         }
 
         /// <summary>
-        /// Builds the inner encryptors once; each cipher takes its own slice of the key, in order.
+        /// The cascade's key schedule and chaining are the protector's, not part of this source:
+        /// these refuse.
         /// </summary>
         private void dlq()
         {
-            if (this.transforms != null)
-            {
-                return;
-            }
-
-            this.transforms = new ICryptoTransform[this.algorithms.Length];
-            int keyOffset = 0;
-            for (int i = 0; i < this.algorithms.Length; i++)
-            {
-                byte[] part = new byte[this.algorithms[i].KeySize / 8];
-                System.Buffer.BlockCopy(this.key, keyOffset, part, 0, part.Length);
-                keyOffset += part.Length;
-                this.transforms[i] = this.algorithms[i].CreateEncryptor(part, new byte[this.algorithms[i].BlockSize / 8]);
-            }
+            throw new System.NotSupportedException(nameof(CascadeCipher));
         }
 
         private void dlq(byte[] data, int offset, int count)
         {
-            for (int i = 0; i < this.transforms.Length; i++)
-            {
-                this.Feedback(i, data, offset, count, true);
-            }
+            throw new System.NotSupportedException(nameof(CascadeCipher));
         }
 
         private void dlr(byte[] data, int offset, int count)
         {
-            for (int i = this.transforms.Length - 1; i >= 0; i--)
-            {
-                this.Feedback(i, data, offset, count, false);
-            }
-        }
-
-        /// <summary>
-        /// One cipher in CFB mode over the data in place, chained from the IV anew on every call, so
-        /// a last block may be short.
-        /// </summary>
-        private void Feedback(int index, byte[] data, int offset, int count, bool encrypt)
-        {
-            int size = this.algorithms[index].BlockSize / 8;
-            byte[] register = new byte[size];
-            byte[] keyStream = new byte[size];
-            System.Buffer.BlockCopy(this.iv, 0, register, 0, System.Math.Min(size, this.iv.Length));
-            for (int done = 0; done < count; done += size)
-            {
-                int length = System.Math.Min(size, count - done);
-                this.transforms[index].TransformBlock(register, 0, size, keyStream, 0);
-                if (!encrypt)
-                {
-                    System.Buffer.BlockCopy(data, offset + done, register, 0, length);
-                }
-
-                for (int j = 0; j < length; j++)
-                {
-                    data[offset + done + j] ^= keyStream[j];
-                }
-
-                if (encrypt)
-                {
-                    System.Buffer.BlockCopy(data, offset + done, register, 0, length);
-                }
-            }
+            throw new System.NotSupportedException(nameof(CascadeCipher));
         }
     }
 }

@@ -5,8 +5,8 @@ using System.Numerics;
 using System.Security.Cryptography;
 
 /// <summary>
-/// An arbitrary-precision integer (an RSA modulus, exponent or block) over BigInteger. Bytes are
-/// read and written as a big-endian magnitude.
+/// An integer key part (modulus, exponent or block) of the protector's ciphers, held as a
+/// BigInteger. Bytes are read and written as a big-endian magnitude.
 /// </summary>
 internal sealed class BigKey
 {
@@ -46,11 +46,11 @@ internal sealed class BigKey
     }
 
     /// <summary>
-    /// This value raised to the exponent, modulo the modulus.
+    /// The protector's key operation, which is not part of this source: it refuses.
     /// </summary>
     public BigKey Apply(BigKey exponent, BigKey modulus)
     {
-        return new BigKey(BigInteger.ModPow(value, exponent.value, modulus.value));
+        throw new NotSupportedException(nameof(BigKey));
     }
 
     /// <summary>
@@ -75,7 +75,8 @@ internal static class vx
 }
 
 /// <summary>
-/// The managed RSA block cipher: each block is raised to the key's exponent through BitmapLayout.
+/// The managed block cipher FailoverCipher falls back to. The protector's cipher is not part of
+/// this source, so a block is refused.
 /// </summary>
 internal sealed class ManagedCipher : IRandomSource
 {
@@ -98,217 +99,97 @@ internal sealed class ManagedCipher : IRandomSource
 
     public int Process(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random)
     {
-        return layout.WritePadding(layout.ReadBlock(layout.CreateBlock(input, inputOffset, count)), output, outputOffset);
+        throw new NotSupportedException(nameof(ManagedCipher));
     }
 }
 
 /// <summary>
-/// HMAC (RFC 2104) over Sha1Hasher.
+/// The keyed hash CounterModeDeriveBytes derives with; the protector's own, not part of this
+/// source, so it refuses.
 /// </summary>
 internal sealed class HmacProvider
 {
-    private readonly Sha1Hasher hasher = new Sha1Hasher();
-
-    private readonly byte[] keyBlock = new byte[64];
-
     public int GetHashSize()
     {
-        return hasher.DigestLength();
+        throw new NotSupportedException(nameof(HmacProvider));
     }
 
     public void SetKey(byte[] key)
     {
-        // A key longer than the 64-byte block is hashed first; a shorter one is padded with zeros.
-        Array.Clear(keyBlock, 0, keyBlock.Length);
-        if (key.Length > keyBlock.Length)
-        {
-            hasher.Update(key, 0, key.Length);
-            hasher.DoFinal(keyBlock, 0);
-        }
-        else
-        {
-            Buffer.BlockCopy(key, 0, keyBlock, 0, key.Length);
-        }
-    }
-
-    /// <summary>
-    /// The HMAC of the parts joined in order.
-    /// </summary>
-    public byte[] ComputeHash(params byte[][] parts)
-    {
-        byte[] digest = new byte[GetHashSize()];
-        UpdateKey(0x36);
-        foreach (byte[] part in parts)
-        {
-            hasher.Update(part, 0, part.Length);
-        }
-        hasher.DoFinal(digest, 0);
-        UpdateKey(0x5c);
-        hasher.Update(digest, 0, digest.Length);
-        hasher.DoFinal(digest, 0);
-        return digest;
-    }
-
-    private void UpdateKey(byte pad)
-    {
-        foreach (byte keyByte in keyBlock)
-        {
-            hasher.Update((byte)(keyByte ^ pad));
-        }
+        throw new NotSupportedException(nameof(HmacProvider));
     }
 }
 
 /// <summary>
-/// Settings of a DecryptingStream: the size of the blocks it reads.
+/// Settings of a DecryptingStream; the stream refuses, so the block size set here is not read.
 /// </summary>
 internal sealed class CipherParameters
 {
-    private int blockSize;
-
-    public int GetBlockSize()
+    public void euy(int blockSize)
     {
-        return blockSize;
-    }
-
-    public void euy(int value)
-    {
-        blockSize = value;
     }
 }
 
 /// <summary>
-/// Gives the cipher of data that is already plain: each block comes out as it went in.
+/// The cipher source of a DecryptingStream, which refuses before asking it.
 /// </summary>
 internal sealed class PlainCipherProvider
 {
-    public IRandomSource Create(CipherParameters parameters)
-    {
-        return new PlainCipher(parameters.GetBlockSize());
-    }
-
-    private sealed class PlainCipher : IRandomSource
-    {
-        private readonly int blockSize;
-
-        public PlainCipher(int blockSize)
-        {
-            this.blockSize = blockSize;
-        }
-
-        public int GetInputSize()
-        {
-            return blockSize;
-        }
-
-        public int GetLimit()
-        {
-            return blockSize;
-        }
-
-        public int Process(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random)
-        {
-            Buffer.BlockCopy(input, inputOffset, output, outputOffset, count);
-            return count;
-        }
-    }
 }
 
 /// <summary>
-/// A read-only stream of what the source makes of the input, one input block at a time.
+/// The stream StreamDecryptor reads a book through the protector's cipher with. That cipher is not
+/// part of this source, so the stream refuses to be read.
 /// </summary>
 internal class InputStreamAdapter : Stream
 {
-    private readonly Stream input;
-
-    private readonly IRandomSource source;
-
-    private readonly bool leaveOpen;
-
-    private readonly byte[] block;
-
-    private readonly byte[] output;
-
-    private int outputOffset;
-
-    private int outputCount;
-
-    public InputStreamAdapter(Stream input, IRandomSource source, bool leaveOpen = false)
+    public InputStreamAdapter(Stream input, IRandomSource source)
     {
-        this.input = input;
-        this.source = source;
-        this.leaveOpen = leaveOpen;
-        block = new byte[source.GetInputSize()];
-        output = new byte[source.GetLimit()];
     }
 
-    public override int Read(byte[] buffer, int offset, int count)
-    {
-        while (outputOffset == outputCount)
-        {
-            int read = 0;
-            int last;
-            while (read < block.Length && (last = input.Read(block, read, block.Length - read)) > 0)
-            {
-                read += last;
-            }
-            if (read == 0)
-            {
-                return 0;
-            }
-            outputCount = source.Process(block, 0, read, output, 0, null);
-            outputOffset = 0;
-        }
-        count = Math.Min(count, outputCount - outputOffset);
-        Buffer.BlockCopy(output, outputOffset, buffer, offset, count);
-        outputOffset += count;
-        return count;
-    }
-
-    protected override void Dispose(bool disposing)
-    {
-        if (disposing && !leaveOpen)
-        {
-            input.Dispose();
-        }
-        base.Dispose(disposing);
-    }
-
-    public override bool CanRead => true;
+    public override bool CanRead => false;
 
     public override bool CanSeek => false;
 
     public override bool CanWrite => false;
 
-    public override long Length => throw new NotSupportedException();
+    public override long Length => throw Refused();
 
     public override long Position
     {
-        get => throw new NotSupportedException();
-        set => throw new NotSupportedException();
+        get => throw Refused();
+        set => throw Refused();
     }
 
     public override void Flush()
     {
     }
 
-    public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+    public override int Read(byte[] buffer, int offset, int count) => throw Refused();
 
-    public override void SetLength(long value) => throw new NotSupportedException();
+    public override long Seek(long offset, SeekOrigin origin) => throw Refused();
 
-    public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+    public override void SetLength(long value) => throw Refused();
+
+    public override void Write(byte[] buffer, int offset, int count) => throw Refused();
+
+    private NotSupportedException Refused()
+    {
+        return new NotSupportedException(GetType().Name);
+    }
 }
 
 internal sealed class DecryptingStream : InputStreamAdapter
 {
     public DecryptingStream(Stream input, CipherParameters parameters, PlainCipherProvider provider, bool leaveOpen)
-        : base(input, provider.Create(parameters), leaveOpen)
+        : base(input, null)
     {
     }
 }
 
 /// <summary>
-/// CascadeCipher2 keyed by the data and the seed. A frame is the length as 4 little-endian bytes,
-/// then the bytes, padded to PaddedLength.
+/// CascadeCipher2 keyed by the data and the seed; its frames are the protector's, not part of this
+/// source, so it refuses to open one.
 /// </summary>
 internal sealed class FramedByteBuffer : CascadeCipher2
 {
@@ -316,57 +197,36 @@ internal sealed class FramedByteBuffer : CascadeCipher2
     {
     }
 
-    /// <summary>
-    /// Decrypts an encrypted frame and returns the bytes it holds.
-    /// </summary>
     public byte[] Unframe(byte[] frame)
     {
-        byte[] buffer = Transform(frame, false);
-        byte[] result = new byte[ReadInt32(buffer, 0)];
-        Buffer.BlockCopy(buffer, 4, result, 0, result.Length);
-        return result;
+        throw new NotSupportedException(nameof(FramedByteBuffer));
     }
 }
 
 /// <summary>
-/// AES as the one layer of each CascadeCipher in CascadeCipher2; key and IV come from the caller.
+/// The one layer of each CascadeCipher in CascadeCipher2: the protector's cipher, which is not part
+/// of this source, so it refuses.
 /// </summary>
 internal sealed class SymmetricCipher : SymmetricAlgorithm
 {
-    public SymmetricCipher()
-    {
-        LegalBlockSizesValue = new[] { new KeySizes(128, 128, 0) };
-        LegalKeySizesValue = new[] { new KeySizes(128, 256, 64) };
-        BlockSizeValue = 128;
-        KeySizeValue = 256;
-    }
-
     public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv)
     {
-        return CreateAes().CreateEncryptor(key, iv);
+        throw new NotSupportedException(nameof(SymmetricCipher));
     }
 
     public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv)
     {
-        return CreateAes().CreateDecryptor(key, iv);
+        throw new NotSupportedException(nameof(SymmetricCipher));
     }
 
     public override void GenerateIV()
     {
-        throw new NotSupportedException();
+        throw new NotSupportedException(nameof(SymmetricCipher));
     }
 
     public override void GenerateKey()
     {
-        throw new NotSupportedException();
-    }
-
-    private Aes CreateAes()
-    {
-        Aes aes = Aes.Create();
-        aes.Mode = Mode;
-        aes.Padding = Padding;
-        return aes;
+        throw new NotSupportedException(nameof(SymmetricCipher));
     }
 }
 

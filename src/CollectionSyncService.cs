@@ -449,11 +449,15 @@ internal sealed partial class CollectionSyncService : BaseRepository
 
     #endregion
 
+    /// <summary>
+    /// The signed-in user's stored collections, in their order.
+    /// </summary>
     public List<CollectionDBTable> GetCollectionTables()
     {
         using (var conn = CreateConnection())
         {
-            return conn.Query<CollectionDBTable>("SELECT * FROM collections ORDER BY order_id").AsList();
+            return conn.Query<CollectionDBTable>("SELECT * FROM collections WHERE user_name = @user_name ORDER BY order_id",
+                new { user_name = ServiceLocator2.GetLogger().GetCurrentUser().UserName }).AsList();
         }
     }
 

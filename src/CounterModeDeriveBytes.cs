@@ -72,17 +72,10 @@ internal sealed partial class CounterModeDeriveBytes : DeriveBytes
   }
 
   /// <summary>
-  /// One PBKDF2 block: the XOR of the HMAC chain that starts from the salt and the block index.
+  /// One derived block: the protector's derivation, not part of this source, so it refuses.
   /// </summary>
   private void Func(byte[] salt, int iterations, byte[] index, byte[] output, int offset)
   {
-    byte[] u = this._hmacObj.ComputeHash(salt, index);
-    Buffer.BlockCopy(u, 0, output, offset, u.Length);
-    for (int i = 1; i < iterations; ++i)
-    {
-      u = this._hmacObj.ComputeHash(u);
-      for (int j = 0; j < u.Length; ++j)
-        output[offset + j] ^= u[j];
-    }
+    throw new NotSupportedException(nameof(CounterModeDeriveBytes));
   }
 }

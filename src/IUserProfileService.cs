@@ -41,13 +41,7 @@ internal interface IUserProfileService
 
     Task<Result> RequestNewPasswordAsync(string email);
 
-    Task<Result> AskUsernameAsync(string email);
-
-    Task<Result> CreateUserAsync(string username, string email, string password);
-
-    Task<Result> VerifyUserAsync(string code, string email, string guid);
-
-    Task CopyBookAsync(int bookId);
+    Task CopyBookAsync(int timeStampDiff);
 
     void SetLanguageMode(int mode);
 

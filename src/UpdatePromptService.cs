@@ -27,7 +27,7 @@ internal sealed class UpdatePromptService
                 // running. Otherwise a fixed link opens and the app always closes.
                 if (AppPaths.IsFeatureEnabled)
                 {
-                    Process.Start(downloadUrl);
+                    Process.Start(new ProcessStartInfo(downloadUrl) { UseShellExecute = true });
 
                     if (isRequired)
                         Application.Current.Shutdown();
@@ -35,7 +35,7 @@ internal sealed class UpdatePromptService
                     return;
                 }
 
-                Process.Start(StringTable.bti(-2033459366));
+                Process.Start(new ProcessStartInfo(StringTable.bti(-2033459366)) { UseShellExecute = true });
                 Application.Current.Shutdown();
                 return;
 

@@ -225,27 +225,15 @@ internal sealed class UserAuthClient : IUserProfileService
         return (await new PasswordResetService().RequestPasswordResetAsync(new RequestNewPasswordRequest(email))).ToResult();
     }
 
-    public async Task<Result> AskUsernameAsync(string email)
-    {
-        return (await new UsernameService().AskUsernameAsync(new AskUsernameRequest(email))).ToResult();
-    }
-
-    public async Task<Result> CreateUserAsync(string username, string email, string password)
-    {
-        return (await new CreateUserHandler().CreateUserWithVerifyAsync(new CreateUserWithVerifyRequest(username, email, password))).ToResult();
-    }
-
-    public async Task<Result> VerifyUserAsync(string code, string email, string guid)
-    {
-        return (await new WebServiceCaller().CallServerAsync(code, email, guid)).ToResult();
-    }
-
     /// <summary>
-    /// Asks the server to give back a book the user deleted.
+    /// Keeps the server's clock offset (server time less local time) as the signed-in user's, so
+    /// that DateHelper.GetAdjustedTimestamp stamps the next calls with the server's time.
     /// </summary>
-    public async Task CopyBookAsync(int bookId)
+    public Task CopyBookAsync(int timeStampDiff)
     {
-        Unwrap(await userApi.Send(new UserRestoreDeletedBookRequest(GetAccessToken(), bookId, new[] { bookId })));
+        GetCurrentUser().TimeStampDiff = timeStampDiff;
+        Save();
+        return Task.CompletedTask;
     }
 
     /// <summary>
@@ -260,14 +248,21 @@ internal sealed class UserAuthClient : IUserProfileService
         return Result.Fail(new Failure(response.Status.code, response.Status.message));
     }
 
+    /// <summary>
+    /// Takes the language mode and has the language manager load its texts.
+    /// </summary>
     public void SetLanguageMode(int mode)
     {
         GetCurrentUser().LanguageMode = mode;
+        ServiceLocator2.GetLanguageManager().Reset();
     }
 
+    /// <summary>
+    /// Stores the language mode; LanguageManager saves through here before its own Reset.
+    /// </summary>
     public void SaveLanguageMode(int mode)
     {
-        SetLanguageMode(mode);
+        GetCurrentUser().LanguageMode = mode;
         Save();
     }
 

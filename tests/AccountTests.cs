@@ -38,7 +38,7 @@ public class AccountTests : TemporaryDataFolder
     private JObject StubUser() => Data.Users.Single(user => (string)user["username"] == name);
 
     [Fact]
-    public async Task SignInWithATokenThenTheCurrentUserIsReadAndThePasswordLoginReachesAForwardedRoutine()
+    public async Task SignInWithATokenThenTheCurrentUserIsRead()
     {
         string token = NewToken();
         Assert.True((await account.LoadUserAsync(token)).IsSuccess);
@@ -46,13 +46,19 @@ public class AccountTests : TemporaryDataFolder
         Assert.Equal(name + "@mail.test", account.GetCurrentUser().Email);
         Assert.Equal(token, account.GetAccessToken());
         Assert.Equal(name, new UserDBRepository().GetCurrentLoggedInUser().user_name);
+    }
 
-        // The password logins make their service link first (ServiceLink.CreateLinkAsync); with the
-        // device registered and its id hash kept, that reaches a forwarded routine.
-        await DeviceIdentifier.GetInstance().CheckRegisteredAsync();
-        await DeviceIdentifier.GetCachedIdAsync();
-        var forwarded = await Assert.ThrowsAsync<NotSupportedException>(() => account.LoginAsync(name, "pw"));
-        Assert.Contains("-VR<28OuL#", forwarded.Message);
+    [Fact]
+    public async Task ServerClockOffsetOfAFailedLoginStampsTheRetryAndIsKept()
+    {
+        // The login page hands the server time of a login refused for its clock (code 111) on.
+        int server = int.Parse(DateHelper.GetUnixTimestampString()) + 500;
+        await AppHelpers.DownloadPagesAsync(server.ToString());
+        Assert.InRange(DateHelper.GetAdjustedTimestamp(), server - 2, server + 2);
+
+        await account.LoadUserAsync(NewToken());
+        await AppHelpers.DownloadPagesAsync(server.ToString());
+        Assert.InRange(new UserDBRepository().GetCurrentLoggedInUser().timestamp_diff, 498, 502);
     }
 
     [Fact]
@@ -146,19 +152,25 @@ public class AccountTests : TemporaryDataFolder
     }
 
     [Fact]
-    public async Task AccountIsCreatedAndVerifiedAndTheUsernameAndANewPasswordAreMailed()
+    public async Task NewPasswordIsMailedToAKnownAddressOnly()
     {
-        string other = "c" + name;
-        Assert.True((await account.CreateUserAsync(other, other + "@mail.test", "pw")).IsSuccess);
-        Assert.True((await account.CreateUserAsync(other, other + "@mail.test", "pw")).IsFailed);
-        string[] words = Data.Outbox.Last(mail => mail[0] == other + "@mail.test")[1].Split(' ');
-        Assert.True((await account.VerifyUserAsync(words[^2], other + "@mail.test", words[^1].Trim('(', ')'))).IsSuccess);
-
-        Assert.True((await account.AskUsernameAsync(name + "@mail.test")).IsSuccess);
-        Assert.EndsWith(name, LastMail());
         Assert.True((await account.RequestNewPasswordAsync(name + "@mail.test")).IsSuccess);
         Assert.EndsWith((string)StubUser()["password"], LastMail());
-        Assert.Equal(404, ((Failure)(await account.AskUsernameAsync("nobody@mail.test")).Errors.Single()).Code);
+        Assert.Equal(404, ((Failure)(await account.RequestNewPasswordAsync("nobody@mail.test")).Errors.Single()).Code);
+    }
+
+    [Fact]
+    public async Task ProfileEditedOnTheProfilePageIsSentWithThePasswordAndReadBack()
+    {
+        await account.LoadUserAsync(NewToken());
+        var edited = account.GetCurrentUser();
+        (edited.FirstName, edited.LastName, edited.Gender, edited.DisplayName, edited.Phone, edited.AnonyMousReview) = ("Ann", "Lee", 2, "Edited", "0800", 1);
+
+        Assert.Equal(6, ((Failure)(await new AccountService().Submit("nope")).Errors.Single()).Code);
+        Assert.True((await new AccountService().Submit("pw")).IsSuccess);
+        Assert.Equal("Edited", (string)StubUser()["display_name"]);
+        var user = new UserAuthClient().GetCurrentUser();
+        Assert.Equal(new object[] { "Ann", "Lee", 2, "Edited", "0800", 1 }, new object[] { user.FirstName, user.LastName, user.Gender, user.DisplayName, user.Phone, user.AnonyMousReview });
     }
 
     [Fact]

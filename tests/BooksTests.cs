@@ -41,17 +41,6 @@ public class BooksTests : TemporaryDataFolder
     }
 
     [Fact]
-    public void BookStoreShelfAndCloudListStopAtTheForwardedBookManagerConstructor()
-    {
-        // BookManager's constructor hands its fields to a forwarded routine, so the store, and the
-        // shelf view model that takes it, cannot be built; the shelf's search, filter and sort
-        // rules run only inside that view model.
-        string key = "'i%P\"8OuMM";
-        Assert.Contains(key, Assert.Throws<NotSupportedException>(() => ServiceLocator2.GetDataService()).Message);
-        Assert.Contains(key, Assert.Throws<NotSupportedException>(() => new ShelfViewModel("all")).Message);
-    }
-
-    [Fact]
     public async Task CloudListIsSearchedArchivedAndRemoved()
     {
         SignIn("101:First", "102:Second", "103:Third");
@@ -74,20 +63,16 @@ public class BooksTests : TemporaryDataFolder
     }
 
     [Fact]
-    public async Task CloudCallsOfAnUnknownSessionFailWithTheServiceCode()
+    public async Task BookStructureIsDownloadedAsTheServiceSendsIt()
     {
         SignIn("101:First");
         lock (Data)
         {
-            foreach (string token in Data.Tokens.Where(t => t.Value == name).Select(t => t.Key).ToList())
-            {
-                Data.Tokens.Remove(token);
-            }
+            Data.Books[name][0]["struct"] = new JArray(new JObject { ["code"] = "struc_chapter" });
         }
-        ICloudSync cloud = ServiceLocator2.GetNetworkService();
-        Assert.Equal(401, ((Failure)(await cloud.LoadCloudListAsync(1, "")).Errors.Single()).Code);
-        Assert.Equal(401, ((Failure)(await cloud.RemoveBooksAsync(new[] { 101 })).Errors.Single()).Code);
-        Assert.Equal(401, ((Failure)(await cloud.ClearBooksAsync(-1, new int[0])).Errors.Single()).Code);
+
+        Result<string> downloaded = await new BookDownloader().DownloadBookAsync("101", ServiceLocator2.GetLogger().GetAccessToken());
+        Assert.Equal("struc_chapter", (string)JObject.Parse(downloaded.Value)["Data"][0]["code"]);
     }
 
     [Fact]

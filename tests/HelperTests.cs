@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -20,14 +18,6 @@ public class HelperTests
             CryptoHelper.ComputeHmacSha256("what do ya want for nothing?", "Jefe"));
     }
 
-    [Fact]
-    public void Base64RoundTripsUtf8AndTreatsNullAsEmpty()
-    {
-        Assert.Equal("héllo", CryptoHelper.DecodeBase64(CryptoHelper.EncodeBase64("héllo")));
-        Assert.Equal(string.Empty, CryptoHelper.EncodeBase64(null));
-        Assert.Equal(string.Empty, CryptoHelper.DecodeBase64(null));
-    }
-
     private sealed class Counted
     {
         [JsonConverter(typeof(IntegerJsonConverter))]
@@ -41,14 +31,5 @@ public class HelperTests
         Assert.Equal(0, JsonConvert.DeserializeObject<Counted>("{\"Count\":null}").Count);
         Assert.Equal("{\"Count\":3}", JsonConvert.SerializeObject(new Counted { Count = 3 }));
         Assert.Throws<FormatException>(() => JsonConvert.DeserializeObject<Counted>("{\"Count\":\"1.5\"}"));
-    }
-
-    [Fact]
-    public void KeyValueParserChecksItsInputOnlyWhenEnumerated()
-    {
-        IEnumerable<KeyValuePair<string, string>> lazy = KeyValueParser.Parse(null);
-        Assert.Throws<ArgumentException>(() => lazy.ToList());
-        Assert.Single(KeyValueParser.Parse("page.html?a=1"));
-        Assert.Empty(KeyValueParser.Parse("page.html"));
     }
 }

@@ -43,6 +43,16 @@ public class LocalDatabaseTests : TemporaryDataFolder
     }
 
     [Fact]
+    public async Task DataFolderOfANewMachineIsCreatedWithTheSchema()
+    {
+        AppPaths.CachedDataFolder = System.IO.Path.Combine(folder, "new", "data");
+        await new SchemaMigrator().MigrateAsync();
+
+        new UserDBRepository().SaveUser(new UserDBTable { user_name = "ann", enc_token = "token" });
+        Assert.Equal("ann", new UserDBRepository().GetCurrentLoggedInUser().user_name);
+    }
+
+    [Fact]
     public async Task MigrationFlagsAreSetForEveryStoredUser()
     {
         await new SchemaMigrator().MigrateAsync();

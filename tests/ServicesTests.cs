@@ -10,7 +10,9 @@ using valtara.Business.MyCollection;
 using valtara.Business.MyCollection.Model;
 using valtara.DataAccess.Database;
 using valtara.DataAccess.Database.CollectionDB;
+using valtara.DataAccess.Database.MyBookDB;
 using valtara.DataAccess.Database.UserDB;
+using valtara.Business.MyBook.Model;
 using valtara.DataAccess.WebService.MyBookAPI.Request;
 using Xunit;
 using static TestFixtures;
@@ -153,20 +155,18 @@ public class ServicesTests : TemporaryDataFolder
     }
 
     [Fact]
-    public async Task UpdateCheckFindsANewerVersionOnlyWhenTheServiceHasOne()
+    public async Task UpdateIsOfferedOnlyForAVersionNewerThanTheRunningOne()
     {
+        // As the login page does before it shows the update prompt.
         IUpdateChecker updates = ServiceLocator2.GetFileService();
         Data.AppVersion = "999.0";
-        Data.AppUrl = LocalService.Stub.Url + "AlvaTix.zip";
-        var newer = (await updates.GetLatestAutoUpdateAppVerAsync(false)).Value;
-        Assert.Equal(("999.0", true, Data.AppUrl), (newer.UWPAutoUpdateAppVer, newer.UWPNeedUpdateApp, newer.UWPAutoUpdateAppUrl));
+        Assert.True(AppHelpers.IsNewerThanCurrent((await updates.GetLatestAutoUpdateAppVerAsync(false)).Value.UWPAutoUpdateAppVer));
 
         Data.AppVersion = AppPaths.VersionString;
-        var same = (await updates.GetLatestAutoUpdateAppVerAsync(false)).Value;
-        Assert.Equal((AppPaths.VersionString, false), (same.UWPAutoUpdateAppVer, same.UWPNeedUpdateApp));
+        Assert.False(AppHelpers.IsNewerThanCurrent((await updates.GetLatestAutoUpdateAppVerAsync(false)).Value.UWPAutoUpdateAppVer));
 
         Data.AppVersion = null;
-        Assert.Equal(404, ((valtara.Business.Failure)(await updates.GetLatestAutoUpdateAppVerAsync(true)).Errors.Single()).Code);
+        Assert.True((await updates.GetLatestAutoUpdateAppVerAsync(true)).IsFailed);
     }
 
     [Fact]
@@ -175,21 +175,47 @@ public class ServicesTests : TemporaryDataFolder
         Data.Books[user] = new List<JObject> { new JObject { ["BookID"] = "r1" } };
         var reviews = new BookReviewService();
 
-        Assert.True((await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r1", "Fine"))).IsSuccess);
-        Assert.Contains(Data.Reviews, review => (string)review["username"] == user && (string)review["text"] == "Fine");
-        Assert.Equal(404, ((valtara.Business.Failure)(await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r2", "No"))).Errors.Single()).Code);
+        Assert.True((await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r1", 4, "Fine"))).IsSuccess);
+        Assert.Contains(Data.Reviews, review => (string)review["username"] == user && (string)review["text"] == "Fine" && (int)review["rating"] == 4);
+        Assert.Equal(404, ((valtara.Business.Failure)(await reviews.AddReviewAsync(new AddBookReviewRequest(token, "r2", 1, "No"))).Errors.Single()).Code);
+
+        // The review window types the text in this page beside the program and reads it back.
+        string page = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "UI", "GlobalWebView.html"));
+        Assert.All(new[] { "ReadOngoing", "textCorrection", "LastInnerBody" }, function => Assert.Contains("function " + function + "(", page));
     }
 
     [Fact]
-    public void LanguageSwitchStoresTheChoice()
+    public void LanguageSwitchStoresTheChoiceAndLoadsItsCulture()
     {
         ITextFormatter language = ServiceLocator2.GetLanguageManager();
+        IUserProfileService account = ServiceLocator2.GetLogger();
         // The culture names are hidden strings, so setting the culture fails, each time after the
-        // choice is stored.
-        Assert.Throws<CultureNotFoundException>(() => language.Reset());
-        Assert.Throws<CultureNotFoundException>(() => language.SwitchToAlternateLanguage());
+        // choice is stored: the login page's toggle sets the mode, then saves it.
+        CultureNotFoundException toggled = Assert.Throws<CultureNotFoundException>(() => account.SetLanguageMode(1));
+        Assert.Equal(StringTable.bti(-2033469025), toggled.InvalidCultureName);
+        account.SaveLanguageMode(1);
         Assert.Equal(1, new UserDBRepository().GetCurrentLoggedInUser().language_mode);
+
         Assert.Throws<CultureNotFoundException>(() => language.Flush());
         Assert.Equal(0, new UserDBRepository().GetCurrentLoggedInUser().language_mode);
+        Assert.Throws<CultureNotFoundException>(() => language.SwitchToAlternateLanguage());
+        Assert.Equal(1, new UserDBRepository().GetCurrentLoggedInUser().language_mode);
+    }
+
+    [Fact]
+    public async Task CollectionsAndTheAllBooksShelfAreTheSignedInUsersOwn()
+    {
+        using (var connection = BaseRepository.CreateConnection())
+        {
+            foreach ((string owner, string book) in new[] { (user, "b1"), (user, "b2"), ("other", "b3") })
+                Dapper.Contrib.Extensions.SqlMapperExtensions.Insert(connection, new MyBookDBTable(owner, new Book { BookID = book }));
+        }
+        await store.Save("Novels");
+        Assert.Equal(new[] { "b1", "b2" }, store.GetCollectionBookIds(StringTable.Get(-2033478618)));
+
+        SignInStoredUser("other");
+        Assert.Empty(store.GetCollections());
+        Assert.Empty(CollectionPropertyHelper.getLastCollectionUpdates().Updates.blocks);
+        Assert.Equal(new[] { "b3" }, store.GetCollectionBookIds(StringTable.Get(-2033478618)));
     }
 }

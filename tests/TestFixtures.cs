@@ -55,6 +55,7 @@ static class TestFixtures
         {
             Data.Tokens[token] = name;
         }
+        new UserDBRepository().ClearCurrentLoggedInUser();
         new UserDBRepository().SaveUser(new UserDBTable { user_name = name, enc_token = token });
         ServiceLocator2.GetLogger().InitializeAsync().Wait();
         return token;

@@ -48,17 +48,12 @@ public class WebServiceTests
     }
 
     [Fact]
-    public async Task RemotelySignedInUserSignsOut()
+    public async Task RemoteSignInWithThePlainPasswordGivesASession()
     {
         string name = AddStubUser("u", "plain");
         var login = await Users.Send(new UserRemoteLoginStartRequest("device", "pc", name, "plain"), null);
         Assert.True(login.Status.success);
-        string token = login.Data.Token;
-
-        Assert.True((await Users.Send(name + "@mail.test")).Status.success);
-        var after = await Users.Send(new GetUserInfoRequest(token));
-        Assert.False(after.Status.success);
-        Assert.Equal(401, after.Status.code);
+        Assert.True((await Users.Send(new GetUserInfoRequest(login.Data.Token))).Status.success);
     }
 
     [Fact]

@@ -2,13 +2,11 @@
 // here. A small ASP.NET Core server on 127.0.0.1 serving exactly those calls:
 // - WebServiceClient's form posts "?a=ACTION&m=METHOD" (body action=&method=&data=JSON), with the
 //   X-Signature/X-Timestamp/X-Nonce headers checked when sent, and its batch post (action x, method g);
-// - UserApiClient's JSON posts to /Account (the request class named in X-Request; none for the
-//   SendVerify post: sign-in, sign-out, profile and picture, passwords), the DELETE that ends a
-//   user's sessions and the GET that confirms an account;
+// - UserApiClient's JSON posts to /Account (the request class named in X-Request: sign-in,
+//   sign-out, profile and picture, passwords);
 // - plain GET downloads of the files in the folder StubData.Files.
 // It keeps what it is sent in memory (StubData) and answers from that and from the seed. Mail that
-// the real service would send (usernames, new passwords, verification codes) goes to the mail
-// callback and to Outbox. Replies are ServerResponse JSON: {"Status":{success,message,code,
+// the real service would send (new passwords) goes to the mail callback and to Outbox. Replies are ServerResponse JSON: {"Status":{success,message,code,
 // description},"Data":...}.
 using System;
 using System.Collections.Generic;
@@ -29,7 +27,7 @@ using Newtonsoft.Json.Linq;
 /// <summary>
 /// The seed (Users, Books, Consents, Agreements, app version, signing key, download folder) and
 /// what the service is sent. A user is {username, email, password, user_id, ...}; a book is an
-/// object in the program's Book shape, with BookID (and toc).
+/// object in the program's Book shape, with BookID (and toc, struct, EncOptkey).
 /// </summary>
 public sealed class StubData
 {
@@ -125,7 +123,10 @@ public sealed class WebServiceStub : IAsyncDisposable
             }),
             ["/Logic/ UserGetBookToc"] = d => WithBook(d, (u, b) => Ok(new JObject { ["toc"] = BooksOf(u).First(x => (string)x["BookID"] == b)["toc"] })),
             ["/Logic/ BookDownloadStart"] = d => WithBook(d, (u, b) => Keep(Data.Downloads, u, b, null)),
-            ["/Logic/ AddBookReview"] = d => WithBook(d, (u, b) => Keep(Data.Reviews, u, b, d["review"])),
+            ["BookLogic BookStructDownloadAlrinia"] = d => WithUser(d, u =>
+                BooksOf(u).FirstOrDefault(b => (string)b["BookID"] == (string)d["book_code"]) is JObject book ? Ok(book["struct"]) : Fail(404, "no such book")),
+            ["/Logic/ UserGetMultipleOptkey"] = d => WithUser(d, u => Ok(new JObject(BooksOf(u).Select(b => new JProperty((string)b["BookID"], b["EncOptkey"]))))),
+            ["/Logic/ AddBookReview"] = d => WithBook(d, (u, b) => Keep(Data.Reviews, u, b, d["review"], d["rating"])),
             ["CommentLogic UserAddComment"] = d => WithBook(d, (u, b) => Keep(Data.Comments, u, b, d["comment"])),
             ["CollectionLogic UpdateCollection"] = d => WithUser(d, u => Ok(UpdateCollections(u, (JObject)d["updates"]))),
             ["CollectionLogic UserSyncMyCollection"] = d => WithUser(d, u =>
@@ -232,24 +233,6 @@ public sealed class WebServiceStub : IAsyncDisposable
 
     private JObject Account(HttpRequest request, string body)
     {
-        var q = request.Query;
-        if (request.Method == "GET")
-        {
-            var user = FindUser(q["emailAddress"].ToString());
-            if (user == null || (string)user["verification_code"] != q["verificationCode"] || (string)user["verification_guid"] != q["verificationGuid"])
-                return Fail(404, "no such verification");
-            user["verified"] = true;
-            return Ok(null);
-        }
-        if (request.Method == "DELETE")
-        {
-            var user = FindUser(q["email"].ToString());
-            if (user == null)
-                return Fail(404, "no such user");
-            foreach (var token in Data.Tokens.Where(t => t.Value == (string)user["username"]).Select(t => t.Key).ToList())
-                Data.Tokens.Remove(token);
-            return Ok(null);
-        }
         var d = JObject.Parse(body);
         switch (request.Headers["X-Request"].ToString())
         {
@@ -258,15 +241,11 @@ public sealed class WebServiceStub : IAsyncDisposable
             case "UserRemoteLoginStartRequest":
             case "UserLoginStartAlriniaAndDALTERENRequest":
                 return Login(d, false);
-            case "":
-            case "CreateUserWithVerifyRequest":
-                return CreateUser(d);
             case "GetUserInfoRequest":
                 return WithUser(d, u =>
                 {
                     var info = (JObject)FindUser(u).DeepClone();
-                    foreach (var secret in new[] { "password", "verification_code", "verification_guid" })
-                        info.Remove(secret);
+                    info.Remove("password");
                     return Ok(info);
                 });
             case "UserGetTokenWebRequest":
@@ -303,8 +282,6 @@ public sealed class WebServiceStub : IAsyncDisposable
                     FindUser(u)["user_logo_file_base64"] = d["user_logo_file_base64"];
                     return Ok(null);
                 });
-            case "AskUsernameRequest":
-                return Mail(FindUser(d["email"]), u => "Your username is " + u["username"]);
             case "RequestNewPasswordRequest":
                 return Mail(FindUser(d["email"]), u => "Your new password is " + (u["password"] = Guid.NewGuid().ToString("N").Substring(0, 10)));
             default:
@@ -320,24 +297,6 @@ public sealed class WebServiceStub : IAsyncDisposable
         if (user == null || given != (hashed ? Md5Hex((string)user["password"]) : (string)user["password"]))
             return Reply(false, 6, "wrong username or password", new JObject { ["ServerTimeStamp"] = stamp });
         return Ok(new JObject { ["token"] = NewToken((string)user["username"]), ["TempToken"] = "", ["ServerTimeStamp"] = stamp });
-    }
-
-    private JObject CreateUser(JObject d)
-    {
-        if (FindUser(d["username"]) != null || FindUser(d["email"]) != null)
-            return Fail(409, "username or email taken");
-        var user = new JObject
-        {
-            ["username"] = d["username"],
-            ["email"] = d["email"],
-            ["password"] = d["password"],
-            ["user_id"] = (Data.Users.Count + 1).ToString(),
-            ["verified"] = false,
-            ["verification_code"] = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(),
-            ["verification_guid"] = Guid.NewGuid().ToString(),
-        };
-        Data.Users.Add(user);
-        return Mail(user, u => $"Your verification code is {u["verification_code"]} ({u["verification_guid"]})");
     }
 
     private JObject Mail(JObject user, Func<JObject, string> text)
@@ -376,9 +335,9 @@ public sealed class WebServiceStub : IAsyncDisposable
         return copy;
     }
 
-    private JObject Keep(List<JObject> list, string user, string book, JToken text)
+    private JObject Keep(List<JObject> list, string user, string book, JToken text, JToken rating = null)
     {
-        list.Add(new JObject { ["username"] = user, ["book_id"] = book, ["text"] = text });
+        list.Add(new JObject { ["username"] = user, ["book_id"] = book, ["text"] = text, ["rating"] = rating });
         return Ok(null);
     }
 

@@ -846,7 +846,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
         string path = await userProfileService!.GetWebTokenAsync()!;
 
-        System.Diagnostics.Process.Start(StringTable.bti(-2033457906) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookID + StringTable.bti(-2033457735) + path);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033457906) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookID + StringTable.bti(-2033457735) + path) { UseShellExecute = true });
     }
 
     /// <summary>
@@ -859,7 +859,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
         string path = await userProfileService!.GetWebTokenAsync()!;
 
-        System.Diagnostics.Process.Start(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SeriesName + StringTable.bti(-2033457735) + path);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SeriesName + StringTable.bti(-2033457735) + path) { UseShellExecute = true });
     }
 
     /// <summary>
@@ -872,7 +872,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
         string path = await userProfileService!.GetWebTokenAsync()!;
 
-        System.Diagnostics.Process.Start(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SubsName + StringTable.bti(-2033457735) + path);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033457714) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.SubsName + StringTable.bti(-2033457735) + path) { UseShellExecute = true });
     }
 
     /// <summary>
@@ -885,7 +885,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
         ShelfItemViewModel model = (sender as System.Windows.Controls.MenuItem)!.DataContext as ShelfItemViewModel;
         string path = await userProfileService!.GetWebTokenAsync()!;
 
-        System.Diagnostics.Process.Start(StringTable.bti(-2033457745) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookAuthor + StringTable.bti(-2033457735) + path);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033457745) + System.Linq.Enumerable.FirstOrDefault<valtara.Business.MyBook.Model.Book>(model.Books!)!.BookAuthor + StringTable.bti(-2033457735) + path) { UseShellExecute = true });
     }
 
     /// <summary>
@@ -1239,8 +1239,7 @@ public sealed partial class BookshelfPage : System.Windows.Controls.Page
     /// </summary>
     private void OnDownloadProgress(DownloadManager manager, IEventSubscriber subscriber)
     {
-        // The same accessor supplies both the book ID compared below and the value scaled into a
-        // percentage.
+        // The book ID is compared below and the progress scaled into a percentage.
         System.Console.WriteLine(StringTable.bti(-2033459191), subscriber.GetId(), subscriber.GetProgress());
         // Only the first book of each active item is compared. A series item whose later books are
         // downloading gets no progress. The loop returns at the first match.

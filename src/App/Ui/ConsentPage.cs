@@ -12,10 +12,6 @@ namespace App.Ui
         public ConsentPage()
         {
             InitializeComponent();
-            titleText.Text = StringExtensions.Localize("Register");
-            messageText.Text = StringExtensions.Localize("Please read and accept the terms of use and the privacy policy.");
-            agreeBox.Content = StringExtensions.Localize("I agree");
-            continueButton.Content = StringExtensions.Localize("Next");
         }
 
         private void OnAgreeChanged(object sender, RoutedEventArgs e)

@@ -16,7 +16,6 @@ namespace App.Ui
             InitializeComponent();
             FirstButton.Content = StringExtensions.Localize(StringTable.bti(-2033457249));
             SecondButton.Content = StringExtensions.Localize(StringTable.bti(-2033457263));
-            RememberBox.Content = StringExtensions.Localize("Remember my choice");
         }
 
         public string GetMessage()

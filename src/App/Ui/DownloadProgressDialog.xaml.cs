@@ -238,7 +238,7 @@ namespace App.Ui
                 return;
             }
             contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/AlvaTix;component/App/Ui/DownloadProgressDialog.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/AlvaTix;component/Utils/DownloadProgressDialog.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
         [System.Diagnostics.DebuggerNonUserCode()]

@@ -182,7 +182,7 @@ namespace App.Ui
 
         private void OnHelpClick(object sender, RoutedEventArgs e)
         {
-            Process.Start(AppPaths.ServerRoot);
+            Process.Start(new ProcessStartInfo(AppPaths.ServerRoot) { UseShellExecute = true });
         }
 
         private void OnAddButtonClick(object sender, RoutedEventArgs e)

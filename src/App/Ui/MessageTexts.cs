@@ -1,13 +1,14 @@
 namespace App.Ui
 {
     /// <summary>
-    /// Texts of the main window's prompts.
+    /// Texts of the main window's prompts. The program's own text is not part of this source, so
+    /// the prompt is empty.
     /// </summary>
     public static class MessageTexts
     {
         public static string GetExitConfirmation()
         {
-            return StringExtensions.Localize("Close the book and exit?");
+            return string.Empty;
         }
     }
 }

@@ -274,7 +274,7 @@ public sealed partial class ProfilePage : Page
 					return;
 				}
 				oHkey.SaveSortBookBy(oDlgLanguage.GetSelectedName());
-				// Preference rows are addressed by position: 0 is language, 1 is data source, 2 is
+				// Preference rows are addressed by position: 0 is book sort, 1 is data source, 2 is
 				// photo style. Reordering SettingsModel's preference items breaks these writes.
 				cellStackPanel.GetPreferenceItems()[0].Option = string.Format(StringTable.Get(-2033469112), oDlgLanguage.GetSelectedName());
 				state = ConfigKeys.SettingName3;
@@ -531,8 +531,8 @@ public sealed partial class ProfilePage : Page
 	{
 		string userId = oHkey.GetAccessToken();
 		string avatarData = BuildAvatarDataUrl(filePath);
-		// The avatar data URL is sent through oHkey.Delete, keyed by the current user id. On
-		// success, the profile rows are reloaded so the new image is bound.
+		// The avatar data URL is sent with the current user's token. On success, the profile
+		// rows are reloaded so the new image is bound.
 		Result result = await oHkey.UploadProfilePictureAsync(userId, avatarData);
 		if (result.IsSuccess)
 		{

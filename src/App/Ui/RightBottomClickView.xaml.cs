@@ -177,7 +177,7 @@ namespace App.Ui
 
         private void OnInfoClick(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(((AgreementData)((Button)sender).DataContext).agreement_info_path);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(((AgreementData)((Button)sender).DataContext).agreement_info_path) { UseShellExecute = true });
         }
     }
 }

@@ -111,7 +111,7 @@ namespace App.Ui
             UserModel user = profileService.GetCurrentUser();
             string format = StringTable.Get(-2033469112);
             profileItems.Add(new ProfileViewModel(string.Empty, user.UserName, user.DisplayName));
-            preferenceItems.Add(new OptionItem(StringExtensions.Localize(StringTable.Get(-2033472970)), string.Format(format, profileService.GetLanguageResource())));
+            preferenceItems.Add(new OptionItem(StringExtensions.Localize(StringTable.Get(-2033472970)), string.Format(format, user.SortBookBy)));
             preferenceItems.Add(new OptionItem(StringExtensions.Localize(StringTable.Get(-2033472993)), string.Format(format, OptionHelper.GetDisplayName(user.SortSeriesBy))));
             preferenceItems.Add(new OptionItem(StringExtensions.Localize(StringTable.Get(-2033471859)), string.Format(format, LanguageOptions.GetName(user.PreferredReadingFormat))));
             optionItems.Add(new OptionItem(StringTable.Get(-2033473634), string.Empty));

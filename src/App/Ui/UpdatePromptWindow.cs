@@ -32,11 +32,11 @@ namespace App.Ui
 
         private void openSite(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(StringTable.bti(-2033506492));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033506492)) { UseShellExecute = true });
         }
         private void openDocs(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(StringTable.bti(-2033506424));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.bti(-2033506424)) { UseShellExecute = true });
         }
 
         private async void openUpdate(object sender, RoutedEventArgs e)
@@ -44,7 +44,7 @@ namespace App.Ui
             // The link is built only after the token has been fetched, so it cannot open before
             // the fetch finishes.
             string accesstoken = await ServiceLocator2.GetLogger().GetWebTokenAsync();
-            System.Diagnostics.Process.Start(AppPaths.ServerRoot + StringTable.bti(-2033506518) + accesstoken + StringTable.bti(-2033506440) + AppPaths.VersionString + StringTable.bti(-2033506456) + StringTable.bti(-2033475362) + StringTable.bti(-2033506471) + StringTable.bti(-2033452988));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(AppPaths.ServerRoot + StringTable.bti(-2033506518) + accesstoken + StringTable.bti(-2033506440) + AppPaths.VersionString + StringTable.bti(-2033506456) + StringTable.bti(-2033475362) + StringTable.bti(-2033506471) + StringTable.bti(-2033452988)) { UseShellExecute = true });
         }
 
         private void confirm(object sender, RoutedEventArgs e)

@@ -204,6 +204,7 @@ namespace App.Ui
 				userModel.Phone = PhoneTextBox.Text;
 				userModel.Gender = GetSelectedGender();
 				userModel.AnonyMousReview = GetAnonymousReview();
+				userModel.Birthday = BirthdayPicker.SelectedDate.HasValue ? BirthdayPicker.SelectedDate.Value.ToString(StringTable.bti(-2033475428), new System.Globalization.CultureInfo(StringTable.bti(-2033493469))) : string.Empty;
 				var result = await new AccountService().Submit(secret);
 				if (result.IsSuccess)
 				{

@@ -71,7 +71,7 @@ public sealed partial class WebViewPage : Page
 				uri = uri.Substring(uri.IndexOf(StringTable.bti(-2033509311)) + 9);
 				firstValue = uri.Substring(0, uri.IndexOf(StringTable.bti(-2033509236)));
 				// This separator skips 10 characters instead. If neither separator is present,
-				// both values stay empty and are still passed to Register.
+				// both values stay empty and are still passed to RemoteLoginAsync.
 				secondValue = uri.Substring(uri.IndexOf(StringTable.bti(-2033509236)) + 10);
 			}
 			Result result = await userProfileService.RemoteLoginAsync(firstValue, secondValue);

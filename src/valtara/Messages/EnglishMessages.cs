@@ -3,8 +3,9 @@ namespace valtara.Messages
     internal static class EnglishMessages
     {
         /// <summary>
-        /// Put on a login reply that says nothing of the DALTEREN check.
+        /// Put on a login reply that says nothing of the DALTEREN check. The program's text is not
+        /// part of this source, so it is empty.
         /// </summary>
-        public const string DALTEREN_CheckFailed_LocalIsLogin = "The DALTEREN check did not run; signed in locally.";
+        public const string DALTEREN_CheckFailed_LocalIsLogin = "";
     }
 }

@@ -6,11 +6,12 @@ namespace valtara.Resources
     internal static class Resources
     {
         /// <summary>
-        /// The message of an error that has no message of its own; {0} is its code.
+        /// The message of an error that has no message of its own. The program's text is not part
+        /// of this source, so it is empty.
         /// </summary>
         internal static string NameAndReason
         {
-            get { return "Something went wrong (error {0})."; }
+            get { return string.Empty; }
         }
     }
 }

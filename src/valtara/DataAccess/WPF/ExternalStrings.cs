@@ -1,22 +1,23 @@
 namespace valtara.DataAccess.WPF
 {
     /// <summary>
-    /// Texts and formats the reader uses for its menus, bookmarks and book structure.
+    /// Texts and formats the reader uses for its menus, bookmarks and book structure. The menu and
+    /// bookmark texts are the program's own, not part of this source, so they are empty.
     /// </summary>
     internal static class ExternalStrings
     {
         internal static class lps
         {
-            public const string BookMark = "Bookmark";
-            public const string ExitFullScreen = "Exit full screen";
-            public const string FullScreen = "Full screen";
+            public const string BookMark = "";
+            public const string ExitFullScreen = "";
+            public const string FullScreen = "";
             public const string Image = "Image";
             public const string Link = "Link";
-            public const string Media = "Media";
-            public const string Page = "Page";
-            public const string ReviewText = "Review";
-            public const string Share = "Share";
-            public const string TOC = "Contents";
+            public const string Media = "";
+            public const string Page = "";
+            public const string ReviewText = "";
+            public const string Share = "";
+            public const string TOC = "";
             public const string Video = "Video";
             /// <summary>Joins a link to the language it is shown in.</summary>
             public const string _ = "_";

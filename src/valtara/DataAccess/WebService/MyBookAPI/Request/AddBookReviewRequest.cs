@@ -5,10 +5,11 @@ namespace valtara.DataAccess.WebService.MyBookAPI.Request
 {
     internal class AddBookReviewRequest : BaseRequest
     {
-        public AddBookReviewRequest(string token, string bookId, string review)
+        public AddBookReviewRequest(string token, string bookId, int rating, string review)
         {
             Token = token;
             BookId = bookId;
+            Rating = rating;
             Review = review;
         }
 
@@ -17,6 +18,9 @@ namespace valtara.DataAccess.WebService.MyBookAPI.Request
 
         [JsonProperty("book_id")]
         public string BookId { get; set; }
+
+        [JsonProperty("rating")]
+        public int Rating { get; set; }
 
         [JsonProperty("review")]
         public string Review { get; set; }
