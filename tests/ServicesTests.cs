@@ -4,15 +4,16 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Dapper.Contrib.Extensions;
 using Newtonsoft.Json.Linq;
 using valtara.Business.Consent.Model;
+using valtara.Business.MyBook.Model;
 using valtara.Business.MyCollection;
 using valtara.Business.MyCollection.Model;
 using valtara.DataAccess.Database;
 using valtara.DataAccess.Database.CollectionDB;
 using valtara.DataAccess.Database.MyBookDB;
 using valtara.DataAccess.Database.UserDB;
-using valtara.Business.MyBook.Model;
 using valtara.DataAccess.WebService.MyBookAPI.Request;
 using Xunit;
 using static TestFixtures;
@@ -208,7 +209,7 @@ public class ServicesTests : TemporaryDataFolder
         using (var connection = BaseRepository.CreateConnection())
         {
             foreach ((string owner, string book) in new[] { (user, "b1"), (user, "b2"), ("other", "b3") })
-                Dapper.Contrib.Extensions.SqlMapperExtensions.Insert(connection, new MyBookDBTable(owner, new Book { BookID = book }));
+                connection.Insert(new MyBookDBTable(owner, new Book { BookID = book }));
         }
         await store.Save("Novels");
         Assert.Equal(new[] { "b1", "b2" }, store.GetCollectionBookIds(StringTable.Get(-2033478618)));

@@ -6,8 +6,8 @@
 //   sign-out, profile and picture, passwords);
 // - plain GET downloads of the files in the folder StubData.Files.
 // It keeps what it is sent in memory (StubData) and answers from that and from the seed. Mail that
-// the real service would send (new passwords) goes to the mail callback and to Outbox. Replies are ServerResponse JSON: {"Status":{success,message,code,
-// description},"Data":...}.
+// the real service would send (new passwords) goes to the mail callback and to Outbox. Replies are
+// ServerResponse JSON: {"Status":{success,message,code,description},"Data":...}.
 using System;
 using System.Collections.Generic;
 using System.IO;
