@@ -87,7 +87,7 @@ namespace App.Ui
     }
 
     /// <summary>
-    /// The rows of the settings page: the profile, the preferences (language, data source, reading
+    /// The rows of the settings page: the profile, the preferences (book sort, data source, reading
     /// format, addressed by position), the options (storage mode first, data folder, script,
     /// offline cache) and the links.
     /// </summary>
