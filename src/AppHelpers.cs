@@ -312,10 +312,11 @@ public static partial class AppHelpers
         string result = "{}";
         try
         {
-            IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
             if (isolatedStorage.FileExists(fileName))
             {
-                result = new StreamReader(new IsolatedStorageFileStream(fileName, FileMode.Open, isolatedStorage)).ReadToEnd();
+                using StreamReader reader = new StreamReader(new IsolatedStorageFileStream(fileName, FileMode.Open, isolatedStorage));
+                result = reader.ReadToEnd();
             }
         }
         catch (Exception ex)
@@ -508,7 +509,7 @@ public static partial class AppHelpers
 
     public static bool IsNewerThanCurrent(string userVersion)
     {
-        if (userVersion.CompareTo(AppPaths.VersionString) > 0)
+        if (Version.TryParse(userVersion, out Version version) && version.CompareTo(new Version(AppPaths.VersionString)) > 0)
         {
             return true;
         }
@@ -574,7 +575,7 @@ public static partial class AppHelpers
         Version value = new Version(latestVersion);
         Version value2 = new Version(AppPaths.VersionString);
         int num = value2.CompareTo(value);
-        if (num > 0)
+        if (num < 0)
         {
             return false;
         }

@@ -20,6 +20,8 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
     private bool isSeriesMode;
 
+    private bool isLoadingNextPage;
+
     private ObservableCollection<BookShelfItem> cloudList;
 
     private ObservableCollection<BookShelfItem> subBookList;
@@ -305,11 +307,13 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     public async void LoadNextPage(string a)
     {
         // Paging stops once loaded books reach the server total; with TotalBookCount at 0 after a
-        // failed search, no further page is requested.
-        if (CountLoadedBooks() < TotalBookCount)
+        // failed search, no further page is requested, nor while the next page is still loading.
+        if (!isLoadingNextPage && CountLoadedBooks() < TotalBookCount)
         {
             int pageIndex = PageNo + 1;
+            isLoadingNextPage = true;
             Result<CloudResult> result = await cloudSync.LoadCloudListAsync(pageIndex, a);
+            isLoadingNextPage = false;
             if (result.IsSuccess)
             {
                 // Drops the trailing placeholder added after the previous page; it is removed

@@ -40,8 +40,8 @@ public sealed class CatalogNode
     }
 
     /// <summary>
-    /// Recursive: children are parsed before Depth and Path are set, so a child computes its Depth
-    /// from the parent's value at that moment.
+    /// Recursive: a node's Depth and Path are set before its children are parsed, so each child
+    /// builds on its parent's.
     /// </summary>
     public static List<CatalogNode> ParseChildren(XElement element, CatalogNode parent)
     {
@@ -54,8 +54,6 @@ public sealed class CatalogNode
             node.Key = childElement.Element(StringTable.bti(-2033479628)).Attribute(StringTable.bti(-2033468119)).Value;
             node.Parent = parent;
             nodes.Add(node);
-            List<CatalogNode> children = CatalogNode.ParseChildren(childElement, node);
-            node.Children = children;
             if (node.Parent != null)
             {
                 // Root nodes keep Depth 0 and an empty Path.
@@ -64,6 +62,8 @@ public sealed class CatalogNode
                 // prefix per level.
                 node.Path = StringTable.bti(-2033467696) + node.Parent.Path;
             }
+            List<CatalogNode> children = CatalogNode.ParseChildren(childElement, node);
+            node.Children = children;
         }
 
         return nodes;

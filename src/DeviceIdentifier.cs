@@ -21,7 +21,7 @@ public sealed class DeviceIdentifier
     /// </summary>
     private DeviceIdentifier()
     {
-        StoredId(ReadHardwareUuid());
+        StoredId(deviceId = ReadHardwareUuid());
     }
 
     public static DeviceIdentifier GetInstance()

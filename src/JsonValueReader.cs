@@ -87,9 +87,9 @@ internal sealed class JsonValueReader
     }
     try
     {
-      // JSON true or false does not convert to int here and goes to the catch, which returns the
-      // default.
-      int value = (int)jToken;
+      // JSON true and false convert to 1 and 0 here; text that is no number, such as "true", skips
+      // the cast and goes to the string tests below.
+      int value = jToken.Type == JTokenType.String && !int.TryParse((string)jToken, out _) ? -1 : (int)jToken;
       if (value == 1)
       {
         return true;
@@ -100,8 +100,8 @@ internal sealed class JsonValueReader
       }
       else
       {
-        // This branch is reached only with integers other than 0 and 1; for those the string tests
-        // never match, so the bool cast decides, and it fails to the default.
+        // This branch is reached with integers other than 0 and 1, for which the bool cast decides,
+        // and with text that is no number, which the string tests read.
         string stringValue = (string)jToken;
         if (stringValue.ToLower().Equals("true") || jToken.Equals(bool.TrueString))
         {

@@ -49,10 +49,9 @@ public sealed partial class ThemeWatcher
 	public void StartWatching()
 	{
 		var currentIdentity = System.Security.Principal.WindowsIdentity.GetCurrent();
-		// The format string has only {0}, so the registry path and value name arguments are not
-		// used in the query.
+		// A registry event query on the user's key under HKEY_USERS, for the one value.
 		var scopeString = String.Format(System.Globalization.CultureInfo.InvariantCulture,
-		@"\\{0}\root\Microsoft\Windows\CurrentVersion\Themes\Personalize",
+		@"SELECT * FROM RegistryValueChangeEvent WHERE Hive = 'HKEY_USERS' AND KeyPath = '{0}\\{1}' AND ValueName = '{2}'",
 		currentIdentity.User.Value,
 		@"SOFTWARE\Microsoft\Windows\CurrentVersion\Themes\Personalize".Replace(@"\", @"\\"),
 		"AppsUseLightTheme");

@@ -178,6 +178,7 @@ public class AccountTests : TemporaryDataFolder
     {
         await LoginState.GetInstance().addDefaultDeviceId(null);
         var device = DeviceIdentifier.GetInstance();
+        Assert.Equal(DeviceIdentifier.ReadHardwareUuid(), device.GetHardwareUuid());
 
         Assert.True(await device.RegisterDeviceAsync());
         Assert.Equal(device.GetMacAddress(), device.GetStoredId());

@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.IO.IsolatedStorage;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class HelperTests
@@ -31,5 +34,29 @@ public class HelperTests
         Assert.Equal(0, JsonConvert.DeserializeObject<Counted>("{\"Count\":null}").Count);
         Assert.Equal("{\"Count\":3}", JsonConvert.SerializeObject(new Counted { Count = 3 }));
         Assert.Throws<FormatException>(() => JsonConvert.DeserializeObject<Counted>("{\"Count\":\"1.5\"}"));
+    }
+
+    [Fact]
+    public void BoolReaderTakesNumbersJsonBooleansAndTrueFalseText()
+    {
+        JObject json = JObject.Parse("{\"one\":1,\"zero\":\"0\",\"yes\":true,\"text\":\"True\",\"no\":\"false\"}");
+        Assert.True(JsonValueReader.GetBool(json, "one"));
+        Assert.False(JsonValueReader.GetBool(json, "zero", true));
+        Assert.True(JsonValueReader.GetBool(json, "yes"));
+        Assert.True(JsonValueReader.GetBool(json, "text"));
+        Assert.False(JsonValueReader.GetBool(json, "no", true));
+    }
+
+    [Fact]
+    public void SettingsFileReadsTheSameEachTime()
+    {
+        string name = Path.GetRandomFileName();
+        using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+        using (var writer = new StreamWriter(store.CreateFile(name)))
+        {
+            writer.Write("{\"a\":1}");
+        }
+        Assert.Equal("{\"a\":1}", AppHelpers.ReadIsolatedStorageFile(name));
+        Assert.Equal("{\"a\":1}", AppHelpers.ReadIsolatedStorageFile(name));
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper.Contrib.Extensions;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using valtara.Business.Consent.Model;
 using valtara.Business.MyBook.Model;
@@ -168,6 +169,19 @@ public class ServicesTests : TemporaryDataFolder
 
         Data.AppVersion = null;
         Assert.True((await updates.GetLatestAutoUpdateAppVerAsync(true)).IsFailed);
+
+        string running = AppPaths.VersionString;
+        AppPaths.VersionString = "9.0";
+        Assert.True(AppHelpers.IsNewerThanCurrent("10.0"));
+        Assert.False(AppHelpers.IsNewerThanCurrent("8.0"));
+        AppPaths.VersionString = running;
+
+        // The newest platform version is kept in the login state's file.
+        JsonConvert.PopulateObject("{\"platform_version\":\"999.0\"}", LoginState.GetInstance());
+        Assert.False(AppHelpers.IsUpToDate());
+        JsonConvert.PopulateObject("{\"platform_version\":\"0.1\"}", LoginState.GetInstance());
+        Assert.True(AppHelpers.IsUpToDate());
+        JsonConvert.PopulateObject("{\"platform_version\":null}", LoginState.GetInstance());
     }
 
     [Fact]
