@@ -8,6 +8,9 @@ internal sealed partial class CounterModeDeriveBytes : DeriveBytes
   private int iterationCount;
   private readonly byte[] _name;
   private readonly HmacProvider _hmacObj = new HmacProvider();
+  private readonly byte[] blockIndex = new byte[4];
+  private int startIndex;
+  private int endIndex;
 
   public CounterModeDeriveBytes(byte[] password, byte[] salt, int iterations)
   {
@@ -28,16 +31,20 @@ internal sealed partial class CounterModeDeriveBytes : DeriveBytes
   public override byte[] GetBytes(int cb)
   {
     int length = this._hmacObj.GetHashSize();
+    // Bytes the last call derived past its end come first, so the calls read one stream.
+    int num0 = Math.Min(cb, this.endIndex - this.startIndex);
     // Rounds up to whole hash blocks, for example cb 40 with a 32-byte hash gives 2 blocks.
-    int num1 = (cb + length - 1) / length;
-    byte[] rgbIndex = new byte[4];
-    byte[] numArray = new byte[num1 * length];
-    int destinationIndex = 0;
+    int num1 = (cb - num0 + length - 1) / length;
+    byte[] rgbIndex = this.blockIndex;
+    byte[] numArray = new byte[num0 + num1 * length];
+    Buffer.BlockCopy(this._name, this.startIndex, numArray, 0, num0);
+    this.startIndex += num0;
+    int destinationIndex = num0;
     this._hmacObj.SetKey(this.pinnedPasswordCopy);
     for (int index1 = 1; index1 <= num1; ++index1)
     {
       // Adds one to the 4-byte big-endian block counter, carrying into the next byte on wrap, so
-      // the first block uses 00 00 00 01.
+      // the first block of the stream uses 00 00 00 01.
       int index2 = 3;
       while (true)
       {
@@ -53,9 +60,13 @@ internal sealed partial class CounterModeDeriveBytes : DeriveBytes
       this.Func(this.pinnedSalt, this.iterationCount, rgbIndex, numArray, destinationIndex);
       destinationIndex += length;
     }
-    // Output past cb is cut off, so 64 bytes shrink to 40 in the example above.
+    // Output past cb is cut off and kept for the next call, so 64 bytes shrink to 40 in the
+    // example above.
     if (cb < numArray.Length)
     {
+      this.startIndex = 0;
+      this.endIndex = numArray.Length - cb;
+      Buffer.BlockCopy(numArray, cb, this._name, 0, this.endIndex);
       byte[] dst = new byte[cb];
       Buffer.BlockCopy(numArray, 0, dst, 0, cb);
       numArray = dst;
@@ -64,7 +75,8 @@ internal sealed partial class CounterModeDeriveBytes : DeriveBytes
   }
 
   /// <summary>
-  /// The counter starts fresh on every GetBytes call, and Reset is not supported.
+  /// Each GetBytes call continues the stream where the last one stopped, and Reset is not
+  /// supported.
   /// </summary>
   public override void Reset()
   {

@@ -53,12 +53,13 @@ internal sealed class FallbackPasswordDeriveBytes : DeriveBytes
                 useFallback = true;
             }
         }
-        // The fallback is rebuilt from the stored password, salt and iteration count, so it starts
-        // from the beginning of its output stream rather than continuing where the failed one
-        // stopped.
+        // When the first deriver fails, the fallback is built from the stored password, salt and
+        // iteration count, so it starts from the beginning of its output stream rather than
+        // continuing where the failed one stopped; a fallback already in use keeps its stream.
         if (array == null)
         {
-            deriveBytes = new CounterModeDeriveBytes(password, salt, iterations);
+            if (!(deriveBytes is CounterModeDeriveBytes))
+                deriveBytes = new CounterModeDeriveBytes(password, salt, iterations);
             array = deriveBytes.GetBytes(i);
         }
         return array;

@@ -10,9 +10,10 @@ internal static class StorageBootstrap
 
     private static IByteReader TryCreateSecureStorage()
     {
+        SecureByteBuffer buffer = null;
         try
         {
-            var buffer = new SecureByteBuffer();
+            buffer = new SecureByteBuffer();
             if (!PassesSelfTest(buffer))
             {
                 buffer.Dispose();
@@ -22,6 +23,7 @@ internal static class StorageBootstrap
         }
         catch (Exception exception) when (!IsFatal(exception))
         {
+            buffer?.Dispose();
             return null;
         }
     }

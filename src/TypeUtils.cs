@@ -98,9 +98,8 @@ internal static class TypeUtils
         {
           X = 1
         });
-        // Drops only the symbol; the space before it stays, so the next suffix check still sees
-        // its leading space.
-        s = s.Substring(0, s.Length - 1);
+        // Drops the symbol with the space before it, so the next suffix check sees the name's end.
+        s = s.Substring(0, s.Length - 2);
       }
       else if (s.EndsWith(" *", System.StringComparison.Ordinal))
       {
@@ -108,7 +107,7 @@ internal static class TypeUtils
         {
           X = 0
         });
-        s = s.Substring(0, s.Length - 1);
+        s = s.Substring(0, s.Length - 2);
       }
       else if (s.EndsWith(" [*]", System.StringComparison.Ordinal))
       {
@@ -117,9 +116,8 @@ internal static class TypeUtils
           X = 2,
           Y = 1
         });
-        // Removes "*]" and leaves " [", which then ends in neither "]" nor a known suffix, so the
-        // loop stops there.
-        s = s.Substring(0, s.Length - 2);
+        // Removes " [*]" whole, like the suffixes above.
+        s = s.Substring(0, s.Length - 4);
       }
       else
       {

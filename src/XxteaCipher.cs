@@ -92,7 +92,7 @@ internal static class XxteaCipher
         {
             throw new ArgumentException();
         }
-        for (int end = sourceOffset + byteCount, i = sourceOffset; i < end; i += 4)
+        for (int end = sourceOffset + wordCount * 4, i = sourceOffset; i < end; i += 4)
         {
             // Bytes are packed little-endian, so bytes 01 02 03 04 become 0x04030201.
             destination[destinationOffset + (i - sourceOffset) / 4] = (uint)(source[i] | (uint)source[i + 1] << 8 | (uint)source[i + 2] << 16 | (uint)source[i + 3] << 24);

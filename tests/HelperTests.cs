@@ -59,4 +59,23 @@ public class HelperTests
         Assert.Equal("{\"a\":1}", AppHelpers.ReadIsolatedStorageFile(name));
         Assert.Equal("{\"a\":1}", AppHelpers.ReadIsolatedStorageFile(name));
     }
+
+    [Fact]
+    public void XxteaKeyDropsItsTrailingPartialWord()
+    {
+        byte[] ten = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+        byte[] data = { 1, 2, 3, 4, 5, 6, 7, 8 }, same = (byte[])data.Clone();
+        XxteaCipher.EncryptBytes(data, 0, 8, ten);
+        XxteaCipher.EncryptBytes(same, 0, 8, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+        Assert.Equal(same, data);
+    }
+
+    [Fact]
+    public void TypeModifiersParseChainedSuffixes()
+    {
+        Assert.Equal(typeof(int).MakePointerType().MakeByRefType(),
+            TypeUtils.ApplyTypeModifiers(typeof(int), TypeUtils.ParseTypeModifiers("int * &")));
+        Assert.Equal(typeof(int).MakePointerType().MakeArrayType(),
+            TypeUtils.ApplyTypeModifiers(typeof(int), TypeUtils.ParseTypeModifiers("int * [*]")));
+    }
 }
