@@ -99,7 +99,7 @@ namespace App.Ui
         {
             TransferQueue info = arg as TransferQueue;
             // Bytes are turned into MB by dividing by 1024 twice, e.g. 5,242,880 bytes gives 5.0.
-            double inProgressMB = (double)(info.DownloadedBytes() + info.TotalBytes()) / 1024.0 / 1024.0;
+            double inProgressMB = (double)info.DownloadedBytes() / 1024.0 / 1024.0;
             double finishedMB = (double)info.Throughput() / 1024.0 / 1024.0;
 
             statusText.Text = StringExtensions.Localize(StringTable.bti(-2033469573))

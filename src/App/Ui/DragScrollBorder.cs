@@ -46,6 +46,7 @@ namespace App.Ui
                 // start drag-scroll action  
                 mouseDownTime = System.DateTime.Now;
                 scrollStartPoint = e.GetPosition(scrollViewer);
+                dragDelta = new System.Windows.Point();
                 scrollStartOffset = new System.Windows.Point(scrollViewer.HorizontalOffset, scrollViewer.VerticalOffset);
                 this.Cursor = System.Windows.Input.Cursors.Hand;
                 target.CaptureMouse();
@@ -60,8 +61,8 @@ namespace App.Ui
 
                 System.TimeSpan elapsed = System.DateTime.Now - mouseDownTime;
                 // A release counts as a click on the button only when the drag offset is under 5
-                // in both axes and less than a second has passed since the press. dragDelta is
-                // never assigned in this class, so it stays (0,0).
+                // in both axes and less than a second has passed since the press. dragDelta is the
+                // pointer's distance from the press, kept by HandleMouseMove.
                 if (dragDelta.X < 5 && dragDelta.Y < 5 && elapsed.TotalSeconds < 1 && GetClickTarget() != null)
                 {
                     GetClickTarget().RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
@@ -92,6 +93,7 @@ namespace App.Ui
                 // moves from y=50 to y=30, so the new offset is 100 + 20 = 120.
                 double horizontalOffset = scrollStartOffset.X + (scrollStartPoint.X - e.GetPosition(scrollViewer).X);
                 double verticalOffset = scrollStartOffset.Y + (scrollStartPoint.Y - e.GetPosition(scrollViewer).Y);
+                dragDelta = new System.Windows.Point(System.Math.Abs(scrollStartPoint.X - e.GetPosition(scrollViewer).X), System.Math.Abs(scrollStartPoint.Y - e.GetPosition(scrollViewer).Y));
                 scrollViewer.ScrollToVerticalOffset(verticalOffset);
                 scrollViewer.ScrollToHorizontalOffset(horizontalOffset);
             }

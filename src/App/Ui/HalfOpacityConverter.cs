@@ -7,8 +7,7 @@ using System.Windows.Data;
 namespace App.Ui
 {
     /// <summary>
-    /// Any non-null value gives 0.5 and null gives 0. The return is a boxed int in one case and a
-    /// boxed double in the other.
+    /// Any non-null value gives 0.5 and null gives 0.
     /// </summary>
     public sealed class HalfOpacityConverter : IValueConverter
     {
@@ -18,7 +17,7 @@ namespace App.Ui
         {
             if (value == null)
             {
-                return 0;
+                return 0.0;
             }
             return 0.5;
         }

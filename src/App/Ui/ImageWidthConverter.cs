@@ -13,8 +13,7 @@ namespace App.Ui
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             ImageSource imageSource = (ImageSource)value;
-            // The 0 is a boxed int, while Width is a double.
-            return imageSource == null ? (object)0 : imageSource.Width;
+            return imageSource == null ? 0.0 : imageSource.Width;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

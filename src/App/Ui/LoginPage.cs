@@ -247,7 +247,7 @@ namespace App.Ui
 				return;
 			}
 			LoginButton.IsEnabled = true;
-			statusWindow.Close();
+			statusWindow.Hide();
 		}
 
 		private void CompleteLogin()

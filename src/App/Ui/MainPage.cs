@@ -310,7 +310,7 @@ namespace App.Ui
             {
                 await ViewModel.DeleteCollectionAsync(item.Collection.CollectionID);
                 bookStore.HasBookChanges = true;
-                collectionPage.InitializeViewModel(ViewModel.SelectedCollectionId);
+                collectionPage?.InitializeViewModel(ViewModel.SelectedCollectionId);
             }
         }
 

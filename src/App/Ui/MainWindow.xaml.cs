@@ -214,9 +214,10 @@ namespace App.Ui
 
             if (hasNewClientUpdateItem)
             {
+                ProgressWindow w = null;
                 try
                 {
-                    var w = new ProgressWindow();
+                    w = new ProgressWindow();
                     w.Owner = Window.GetWindow(this);
                     w.SetDetailText(StringExtensions.Localize("檢查更新") + "...");
                     w.SetProgressValue(1);
@@ -241,22 +242,22 @@ namespace App.Ui
                     System.Diagnostics.Process p = System.Diagnostics.Process.Start(directory, String.Empty);
                     // This blocks the UI thread until the installer exits, so the window stays
                     // unresponsive while the helper runs.
-                    System.Diagnostics.Process.GetProcessById(p.Id).WaitForExit();
+                    p.WaitForExit();
 
 
                     w.SetProgressValue(2);
                     w.Close();
 
                 }
-                catch { }
+                catch { w?.Close(); }
             }
 
             if (hasNewNotificationUpdateItem)
             {
-
+                ProgressWindow w = null;
                 try
                 {
-                    var w = new ProgressWindow();
+                    w = new ProgressWindow();
                     w.Owner = Window.GetWindow(this);
                     w.SetDetailText(StringExtensions.Localize("檢查更新") + "...");
                     // With only this component missing the bar runs 0 to 1 of 2. With both missing
@@ -267,13 +268,13 @@ namespace App.Ui
                     string directory;
                     directory = AppDomain.CurrentDomain.BaseDirectory + "lm_iii1i1.exe";
                     System.Diagnostics.Process p = System.Diagnostics.Process.Start(directory, String.Empty);
-                    System.Diagnostics.Process.GetProcessById(p.Id).WaitForExit();
+                    p.WaitForExit();
 
                     w.SetProgressValue(hasUpdateItem == 2 ? 4 : 1);
                     w.Close();
                     Window.GetWindow(this).Activate();
                 }
-                catch { }
+                catch { w?.Close(); }
             }
 
 

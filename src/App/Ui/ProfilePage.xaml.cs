@@ -67,6 +67,10 @@ public sealed partial class ProfilePage : Page
 	{
 		contentGrid.Visibility = Visibility.Visible;
 		loadingPanel.Visibility = Visibility.Collapsed;
+		if (e.Error != null)
+		{
+			CustomMessageBox.Show(e.Error.Message);
+		}
 	}
 
 	/// <summary>

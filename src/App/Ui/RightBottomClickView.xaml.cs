@@ -92,7 +92,7 @@ namespace App.Ui
 
             if (consentData.AcceptStatus != 0)
             {
-                consentData.AcceptStatus = 1;
+                consentData.AcceptStatus = -1;
             }
             this.UpdateButtons();
         }
@@ -102,7 +102,7 @@ namespace App.Ui
 
             if (consentData.AcceptStatus != 1)
             {
-                consentData.AcceptStatus = 0;
+                consentData.AcceptStatus = -1;
             }
             this.UpdateButtons();
         }

@@ -40,9 +40,13 @@ namespace App.Ui
         /// </summary>
         private async void NavigateToUri(Uri uri)
         {
-            // Browser data is stored under AppPaths.AppDataPath.
-            CoreWebView2Environment environment = await CoreWebView2Environment.CreateAsync(null, AppPaths.AppDataPath, null);
-            await this.WebView.EnsureCoreWebView2Async(environment);
+            // Browser data is stored under AppPaths.AppDataPath. The control takes its environment
+            // once; a later call navigates the control it already has.
+            if (this.WebView.CoreWebView2 == null)
+            {
+                CoreWebView2Environment environment = await CoreWebView2Environment.CreateAsync(null, AppPaths.AppDataPath, null);
+                await this.WebView.EnsureCoreWebView2Async(environment);
+            }
             this.WebView.CoreWebView2.Settings.UserAgent = AppPaths.BaseFolderName;
             this.WebView.Source = uri;
         }

@@ -36,14 +36,12 @@ namespace App.Ui
 			{
 				if (normalized.Length == 10)
 				{
-					// The untrimmed text is used here, so surrounding whitespace makes the exact
-					// parse below fail.
-					normalized = dateText + " 00:00:00";
+					normalized = normalized + " 00:00:00";
 				}
 				else
 				{
 					// Inputs shorter than 10 characters throw from Substring.
-					normalized = dateText.Substring(0, 10) + " 00:00:00";
+					normalized = normalized.Substring(0, 10) + " 00:00:00";
 				}
 			}
 			DateTime targetDate = AppHelpers.ParseDateExact(normalized, "yyyy-MM-dd HH:mm:ss");
@@ -524,8 +522,7 @@ namespace App.Ui
 			double remaining = (double)value - 60.0;
 			if (remaining <= 0.0)
 			{
-				// Returns a boxed int here but a double otherwise.
-				return 0;
+				return 0.0;
 			}
 			return remaining;
 		}
