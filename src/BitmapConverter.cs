@@ -29,6 +29,8 @@ internal sealed class BitmapConverter
             using (NonClosingStream stream = new NonClosingStream(memory))
             {
                 bitmap.Save(stream, ImageFormat.Bmp);
+                // Saving leaves the stream at its end, so it is rewound for the decoder.
+                stream.Position = 0;
                 source = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
         }

@@ -37,7 +37,7 @@ public static class BookProgressHelper
 					{
 						return 0.0;
 					}
-					if (book.CurrentPage == book.PageCount)
+					if (book.CurrentPage == book.AlterPageCount)
 					{
 						return 0.0;
 					}

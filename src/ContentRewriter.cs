@@ -161,7 +161,7 @@ internal sealed class ContentRewriter
                 result = result.Replace(content, replacement);
             }
         }
-        return html;
+        return result;
     }
     public static string InsertOffsetMarkers(string html, int offset)
     {

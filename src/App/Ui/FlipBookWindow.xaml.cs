@@ -51,7 +51,8 @@ namespace App.Ui
 
             DownloadState state = (DownloadState)values[1];
 
-            if ((bool)values[2]) return Visibility.Collapsed;
+            // A hide value that is unset or not a bool counts as false, like the first value.
+            if ((values[2] as bool?) == true) return Visibility.Collapsed;
 
             if (state == DownloadState.SUCCEEDED || state == DownloadState.RUNNING) return Visibility.Collapsed;
             // The control is shown only when the download is neither running nor finished and the

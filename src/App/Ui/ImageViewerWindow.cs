@@ -58,6 +58,11 @@ public sealed partial class ImageViewerWindow : Window
 
 	private void OnRotateClicked(object sender, RoutedEventArgs e)
 	{
+		// An image that failed to load at startup has no source, and reloading its path would throw.
+		if (Picture.Source == null)
+		{
+			return;
+		}
 		// The zoom is reset first because the rotated bitmap has different bounds.
 		ZoomBorder.ResetZoom();
 		rotationAngle += 90.0;

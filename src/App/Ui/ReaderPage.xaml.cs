@@ -23,11 +23,11 @@ namespace App.Ui
     {
         private IEpubPageView viewModel;
 
-        private WindowState previousWindowState;
+        private static WindowState previousWindowState;
 
-        private WindowStyle previousWindowStyle;
+        private static WindowStyle previousWindowStyle;
 
-        private ResizeMode previousResizeMode;
+        private static ResizeMode previousResizeMode;
 
         private Window window;
 
@@ -657,7 +657,9 @@ namespace App.Ui
             closure.Height = height;
             contentWidth = closure.Width;
             contentHeight = closure.Height;
-            base.Dispatcher.Invoke(new Action(closure.Apply));
+            // A render worker calls this while it holds the view model's lock, so it must not
+            // wait for the UI thread, which may itself be waiting for that lock.
+            base.Dispatcher.BeginInvoke(new Action(closure.Apply));
         }
 
         private void OnPageSliderValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -676,7 +678,7 @@ namespace App.Ui
         public void JumpToPage(int index)
         {
             flipView.skipAnimation = true;
-            flipView.SelectedIndex = index + 1;
+            flipView.SelectedIndex = index;
         }
 
         private void ToggleFullScreen()
@@ -704,9 +706,14 @@ namespace App.Ui
                 mainWindow.SetOverlayVisible(true);
                 double maxHeight = window.MaxHeight;
                 window.MaxHeight = SystemParameters.VirtualScreenHeight;
-                previousWindowState = window.WindowState;
-                previousWindowStyle = window.WindowStyle;
-                previousResizeMode = window.ResizeMode;
+                // A window that is already borderless is still in the full screen of the reader
+                // page before this one, so the state saved then is kept.
+                if (window.WindowStyle != WindowStyle.None)
+                {
+                    previousWindowState = window.WindowState;
+                    previousWindowStyle = window.WindowStyle;
+                    previousResizeMode = window.ResizeMode;
+                }
                 if (maxHeight != SystemParameters.VirtualScreenHeight)
                 {
                     window.WindowState = WindowState.Normal;

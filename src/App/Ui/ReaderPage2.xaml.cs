@@ -18,9 +18,9 @@ namespace App.Ui
 {
     public sealed partial class ReaderPage2 : Page, IReadingProgressView, IMessageView
     {
-        private WindowState fullBeforeWindowState;
-        private WindowStyle fullBeforeWindowStyle;
-        private ResizeMode fullBeforeResizeMode;
+        private static WindowState fullBeforeWindowState;
+        private static WindowStyle fullBeforeWindowStyle;
+        private static ResizeMode fullBeforeResizeMode;
         private Window window;
         internal static BookInfo CurrentBook;
         internal EpubReaderViewModel ViewModel;
@@ -935,10 +935,15 @@ namespace App.Ui
                 window.MaxHeight = SystemParameters.VirtualScreenHeight;
 
                 // The window state, style and resize mode are saved before they are changed, and
-                // restored in the same order on exit.
-                fullBeforeWindowState = window.WindowState;
-                fullBeforeWindowStyle = window.WindowStyle;
-                fullBeforeResizeMode = window.ResizeMode;
+                // restored in the same order on exit. A window that is already borderless is still
+                // in the full screen of the reader page before this one, so the state saved then
+                // is kept.
+                if (window.WindowStyle != WindowStyle.None)
+                {
+                    fullBeforeWindowState = window.WindowState;
+                    fullBeforeWindowStyle = window.WindowStyle;
+                    fullBeforeResizeMode = window.ResizeMode;
+                }
 
                 // The window is made Normal first unless MaxHeight already equalled the virtual
                 // screen height. The change from Normal to Maximized then applies the new

@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
@@ -513,8 +514,10 @@ namespace App.Ui
 
         /// <summary>
         /// Only sizes are recalculated here; bitmaps are not re-rendered. CalculatePageSize leaves
-        /// its result in PageWidth/PageHeight, and each slot copies it.
+        /// its result in PageWidth/PageHeight, and each slot copies it. It holds the view model's
+        /// lock, so no worker closes a document it reads.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void UpdateSizeAllPages()
         {
             for (int index = 0; index < totalPages && index < Pages.Count; index++)
@@ -532,8 +535,9 @@ namespace App.Ui
 
         /// <summary>
         /// Book mode resizes only the current slot. Other modes resize a window of slots within 2
-        /// of the current one.
+        /// of the current one. Like UpdateSizeAllPages, it holds the view model's lock.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void RefreshPages()
         {
             int i;
@@ -601,16 +605,18 @@ namespace App.Ui
 
         /// <summary>
         /// Runs on the worker thread. An existing bitmap is reused unless the worker was started
-        /// with force.
+        /// with force. One worker renders at a time, holding the view model's lock, so no other
+        /// thread opens, closes or resets its documents meanwhile.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void worker_DoWork(object sender, DoWorkEventArgs ev)
         {
-            isLoading = true;
             int indexPage = (int)ev.Argument;
             if (indexPage < 0 || indexPage >= Pages.Count)
                 return;
             if (Pages[indexPage].Bitmap != null && !((ReadingProgressWorker)sender).isForced)
                 return;
+            isLoading = true;
             // In double-page mode, spread n shows book pages 2n-1 and 2n. For example, spread 3
             // shows pages 5 and 6, and spread 0 starts at -1, which GetPageDocument replaces with
             // the last used key.
@@ -897,8 +903,10 @@ namespace App.Ui
 
         /// <summary>
         /// Keeps open documents within a window around the index. The handles exactly 5 keys away
-        /// on either side are closed and their streams released.
+        /// on either side are closed and their streams released. The workers and the UI thread
+        /// both call this, so it holds the view model's lock.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private nint GetPageDocument(int index, bool next)
         {
             if (index < 0)

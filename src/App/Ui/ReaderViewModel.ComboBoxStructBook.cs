@@ -42,7 +42,6 @@ namespace App.Ui
         /// </summary>
         private void load_list()
         {
-            structureItems = structureItems.OrderBy(c => c.GetNumber()).ToList();
             for (int i = 0; i < structureData.CollectionEntries.Count(); ++i)
             {
                 if (structureData.CollectionEntries[i].FirstCount <= totalPages)
@@ -61,6 +60,8 @@ namespace App.Ui
                     }
                 }
             }
+            // The sort is stable, so each chapter heading stays ahead of its media items.
+            structureItems = structureItems.OrderBy(c => c.GetNumber()).ToList();
             List<string> strs = new List<string>();
             foreach (ErrorInfo item in structureItems)
             {

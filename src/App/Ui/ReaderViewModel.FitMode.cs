@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 namespace App.Ui
 {
     internal sealed partial class ReaderViewModel
@@ -202,8 +203,9 @@ namespace App.Ui
 
         /// <summary>
         /// Closes every cached document and releases every stream before clearing the slots.
-        /// Calling this while a worker is rendering would leave it with closed handles.
+        /// It holds the view model's lock, so it waits for a worker that is still rendering.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void ResetPagesAll()
         {
             MemoryStreamStore.ReleaseAll();

@@ -75,10 +75,17 @@ namespace App.Ui
             // With the origin at the top-left, the translation is the offset of the child's
             // corner, which the wheel math relies on.
             target.RenderTransformOrigin = new Point(0.0, 0.0);
+            // The handlers belong to this border, so any from an earlier target are removed first
+            // and each event is handled once.
+            MouseWheel -= HandleMouseWheel;
             MouseWheel += HandleMouseWheel;
+            MouseLeftButtonDown -= HandleMouseLeftButtonDown;
             MouseLeftButtonDown += HandleMouseLeftButtonDown;
+            MouseLeftButtonUp -= HandleMouseLeftButtonUp;
             MouseLeftButtonUp += HandleMouseLeftButtonUp;
+            MouseMove -= HandleMouseMove;
             MouseMove += HandleMouseMove;
+            PreviewMouseRightButtonDown -= HandlePreviewMouseRightButtonDown;
             PreviewMouseRightButtonDown += HandlePreviewMouseRightButtonDown;
         }
 
