@@ -24,7 +24,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
     /// <returns></returns>
     public async Task<List<CollectionDBTable>> LoadCollectionTablesAsync()
     {
-        string sql = "SELECT *FROM collections";
+        string sql = "SELECT *FROM collections WHERE user_name = @user_name";
         // The user name is read before the connection opens, so a failing logger stops the call
         // before any database work starts.
         var userName = ServiceLocator2.GetLogger().GetCurrentUser().UserName;
@@ -349,6 +349,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
                     }
                     catch (SQLiteException ex)
                     {
+                        throw;
                     }
                 }
                 finally
@@ -361,9 +362,9 @@ internal sealed partial class CollectionSyncService : BaseRepository
 
     public async Task UpdateCollectionAsync(CollectionDBTable value)
     {
-        // A row is matched by both collection id and user name. The server id, name and order id
-        // are bound as parameters but are not columns this statement changes.
-        string sql = "UPDATE Collections SET books=@books, edit_date=@edit_date,  status=@status WHERE collection_id = @collection_id AND user_name = @user_name";
+        // A row is matched by both server id and user name, as the sync finds it. The collection id,
+        // name and order id are bound as parameters but are not columns this statement changes.
+        string sql = "UPDATE Collections SET books=@books, edit_date=@edit_date,  status=@status WHERE server_collection_id = @server_collection_id AND user_name = @user_name";
 
         using (var conn = CreateConnection())
         {
@@ -393,6 +394,7 @@ internal sealed partial class CollectionSyncService : BaseRepository
                     }
                     catch (SQLiteException ex)
                     {
+                        throw;
                     }
                 }
                 finally
@@ -435,12 +437,13 @@ internal sealed partial class CollectionSyncService : BaseRepository
                     }
                     catch (SQLiteException ex)
                     {
+                        throw;
                     }
                 }
                 finally
                 {
-                    // Close runs even after a swallowed SQLiteException, before the transaction
-                    // and connection are disposed.
+                    // Close runs even after a SQLiteException, before the transaction and
+                    // connection are disposed.
                     conn.Close();
                 }
             }

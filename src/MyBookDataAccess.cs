@@ -104,9 +104,8 @@ internal sealed class MyBookDataAccess : BaseRepository
                 try
                 {
                     sqliteConnection.Open();
-                    // DeleteAsync is not awaited and the connection closes right after, so the
-                    // delete may not finish.
-                    sqliteConnection.DeleteAsync(list, null, null);
+                    // The delete is waited for before the connection closes.
+                    sqliteConnection.DeleteAsync(list, null, null).GetAwaiter().GetResult();
                 }
                 catch (System.Data.SQLite.SQLiteException)
                 {

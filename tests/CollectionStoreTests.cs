@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
@@ -16,10 +17,11 @@ using Xunit;
 public class CollectionStoreTests : TemporaryDataFolder
 {
     private readonly CollectionSyncService service = new CollectionSyncService();
+    private readonly string token;
 
     public CollectionStoreTests()
     {
-        TestFixtures.SignInStoredUser("ann");
+        token = TestFixtures.SignInStoredUser("ann");
     }
 
     private static List<T> Query<T>(string sql)
@@ -36,15 +38,45 @@ public class CollectionStoreTests : TemporaryDataFolder
     }
 
     [Fact]
-    public async Task SyncedCollectionIsSavedOnceAndARemovedOneIsSkipped()
+    public async Task SyncedCollectionIsSavedOnceThenUpdatedAndARemovedOneIsSkipped()
     {
         List<CollectionDBTable> fromService = new List<CollectionDBTable> { FromService("17", "Novels", 0, "b1", "b2"), FromService("18", "Old", 1) };
         await service.ProcessTablesAsync(fromService);
+        fromService[0].books = "b1,b3";
         await service.ProcessTablesAsync(fromService);
+        // Another user's collection is not loaded.
+        await service.InsertCollectionAsync(new CollectionDBTable { user_name = "bob", collection_name = "Comics" });
 
         CollectionDBTable stored = Assert.Single(await service.LoadCollectionTablesAsync());
         Assert.Equal(("ann", "Novels", "17", Collections.COLLECTION_STATUS_DEFAULT), (stored.user_name, stored.collection_name, stored.server_collection_id, stored.status));
-        Assert.Equal(new[] { "b1", "b2" }, CollectionDBAccess.GetListBookTagIDs(stored.collection_id));
+        Assert.Equal(new[] { "b1", "b3" }, CollectionDBAccess.GetListBookTagIDs(stored.collection_id));
+    }
+
+    [Fact]
+    public async Task WritesFailOnADatabaseWithoutTheSchema()
+    {
+        AppPaths.CachedDataFolder = System.IO.Path.Combine(folder, "unmigrated");
+        CollectionDBTable collection = FromService("17", "Novels", 0, "b1");
+
+        await Assert.ThrowsAsync<SQLiteException>(() => service.InsertCollectionAsync(collection));
+        await Assert.ThrowsAsync<SQLiteException>(() => service.UpdateCollectionAsync(collection));
+        await Assert.ThrowsAsync<SQLiteException>(() => service.InsertHistoryAsync(collection));
+    }
+
+    [Fact]
+    public async Task FailedUpdateRequestLeavesTheCollectionsPending()
+    {
+        await service.InsertCollectionAsync(FromService("17", "Novels", 0, "b1"));
+        lock (TestFixtures.Data)
+        {
+            TestFixtures.Data.Tokens.Remove(token);
+        }
+        var store = new MyCollectionService();
+        store.Save(true);
+
+        await store.updateCollectionDBFromNio(new MyCollectionDataModel { CollectionId = 17 });
+
+        Assert.True(store.HasPendingChanges());
     }
 
     [Fact]

@@ -97,14 +97,10 @@ public class ServicesTests : TemporaryDataFolder
         var synced = await service.FindCollectionAsync(token, "1");
         Assert.Equal(int.Parse(novels), synced.Value.CollectionId);
         Assert.True(synced.Value.Status.success);
-        // The download runs in an async void method, which clears the pending flag when done.
+        // The download clears the pending flag when done.
         store.Save(true);
-        service.updateCollectionDBFromNio(synced.Value);
-        await Task.Run(async () =>
-        {
-            while (store.HasPendingChanges())
-                await Task.Delay(50);
-        }).WaitAsync(TimeSpan.FromSeconds(10));
+        await service.updateCollectionDBFromNio(synced.Value);
+        Assert.False(store.HasPendingChanges());
         using (var connection = BaseRepository.CreateConnection())
         {
             // Each stored collection keeps the service's block of the synced one.

@@ -74,7 +74,7 @@ namespace valtara.Business.MyCollection
 
 
 
-        public async void updateCollectionDBFromNio(MyCollectionDataModel CurrentSelectedCollection)
+        public async Task updateCollectionDBFromNio(MyCollectionDataModel CurrentSelectedCollection)
         {
 
 
@@ -117,6 +117,10 @@ namespace valtara.Business.MyCollection
 
 
             Result<UpdateCollectionsData> result = await _collectionSyncService.updateCollections(CollectionPropertyHelper.getLastCollectionUpdates());
+            if (result.IsFailed)
+            {
+                return false;
+            }
 
             List<IndexModel> list_IndexModel = result.Value.blocks.ToList();
             List<BookNameModel> list_BookNameModel = result.Value.bookList.ToList();
