@@ -148,7 +148,8 @@ internal sealed class BookFileLoader : TransferQueue
         string targetPath;
         string folderPath = basePath + bookId;
         // Directory.GetFiles throws if the folder is missing; that happens outside the try below
-        // and reaches the caller.
+        // and reaches the caller, which reports Failed, as it does for any step that throws inside
+        // the try.
         string[] files = Directory.GetFiles(folderPath);
         if (files.Length == 0)
         {
@@ -165,7 +166,7 @@ internal sealed class BookFileLoader : TransferQueue
             fileStore = new FileStore(archivePath);
             // The steps run in order: extract, process, send, submit, delete the archive, copy the
             // result back under the archive's name, then remove the extracted folder.
-            if (await fileStore.ExtractArchiveAsync(extractPath, archivePath))
+            if (await fileStore.ExtractArchiveAsync(archivePath, extractPath))
             {
                 await ProxyInvoker.InvokeAsync(extractPath, bookId);
                 await RemoteProxy.SendAsync(extractPath, bookId);
@@ -179,6 +180,7 @@ internal sealed class BookFileLoader : TransferQueue
         catch
         {
             Console.WriteLine(string.Empty);
+            throw;
         }
     }
 

@@ -206,7 +206,9 @@ internal sealed class DownloadManager
 					else
 					{
 						// Any other existing entry is replaced by the new object under the same
-						// id.
+						// id. The replaced entry's handler is detached, so the one attached below is
+						// the only one, also when the same object is passed again.
+						existing.Unsubscribe(OnDownloadStateChanged);
 						downloads.Remove(id);
 						downloads.Add(id, download);
 					}
@@ -462,7 +464,10 @@ internal sealed class DownloadManager
 			{
 				// When a finished download still holds the slot, all active entries are dropped so
 				// the queue can advance.
-				activeDownloads.Clear();
+				lock (syncRoot)
+				{
+					activeDownloads.Clear();
+				}
 			}
 			else
 			{
@@ -471,6 +476,11 @@ internal sealed class DownloadManager
 		}
 		lock (syncRoot)
 		{
+			// Another thread may have emptied the queue since the check above.
+			if (queue.Count <= 0)
+			{
+				return;
+			}
 			IEventSubscriber download = queue.First.Value;
 			queue.RemoveFirst();
 			// A paused download at the head resumes via Connect; any other is started.

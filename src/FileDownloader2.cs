@@ -18,10 +18,10 @@ public static class FileDownloader2
             {
                 Console.WriteLine(string.Format(@"URI: {0}, FILE: {1}", uri, file));
 
-                try { await webClient.DownloadFileTaskAsync(uri, file); } catch (Exception) { }
+                try { await webClient.DownloadFileTaskAsync(uri, file); } catch (Exception ex) { return Result.Fail(new ExceptionalError(ex)); }
             }
         }
-        catch (Exception) { }
+        catch (Exception ex) { return Result.Fail(new ExceptionalError(ex)); }
 
         return Result.Ok();
     }
@@ -31,8 +31,8 @@ public static class FileDownloader2
         var rh = Activate.WhateverHelper();
 
         var endpoint = await rh.GetAppUpdateEndpoint();
-        await DownloadFile(endpoint.Value);
+        var result = await DownloadFile(endpoint.Value);
 
-        return true;
+        return result.IsSuccess;
     }
 }

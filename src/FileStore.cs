@@ -51,9 +51,9 @@ public sealed class FileStore
                     // The last non-empty segment is taken as the file name. For a folder entry
                     // such as "ch1/" that is the folder's own name.
                     string fileName = list[list.Length - 1];
-                    // This strips the file name text from the entry name to leave its folder part,
-                    // so "ch1/img/a.png" becomes "ch1/img/".
-                    string extractPath0 = entry.FullName.Replace(fileName, string.Empty);
+                    // This strips the trailing file name from the entry name to leave its folder
+                    // part, so "ch1/img/a.png" becomes "ch1/img/".
+                    string extractPath0 = entry.FullName.Substring(0, entry.FullName.LastIndexOf(fileName));
                     extractPath0.Replace('/', '\\');
                     string entryDirectory = extractPath + "\\" + extractPath0;
                     // Both the entry's folder and its final file path must resolve under the
@@ -66,7 +66,7 @@ public sealed class FileStore
                         continue;
                     }
                     DirectoryInfo root = Directory.CreateDirectory(entryDirectory);
-                    if (!entry.FullName.EndsWith("\\"))
+                    if (!entry.FullName.EndsWith("\\") && !entry.FullName.EndsWith("/"))
                     {
                         // we check if the file with an provided zip path exits or not
 

@@ -242,12 +242,18 @@ internal abstract class TransferQueue : IEventSubscriber
 
     public void Connect()
     {
+        // A paused queue goes on with the items its pause left pending.
+        bool resume = BulkDownloaderState == DownloadState.PAUSED && pendingItems.Count > 0;
         BulkDownloaderState = DownloadState.RUNNING;
         foreach (FileDownloader value in activeDownloads.Values)
         {
             value.StartDownloadAsync();
         }
         OnStatusChanged(LoadStatus.Downloading);
+        if (resume)
+        {
+            FillSlots();
+        }
     }
 
     /// <summary>
@@ -293,7 +299,7 @@ internal abstract class TransferQueue : IEventSubscriber
     /// <summary>
     /// With items left, this starts at most one download and returns; DownloadItem calls back here
     /// when it finishes, so the queue advances one item at a time. Completion is reported only once
-    /// the pending list is empty.
+    /// the pending list is empty and the final step has not thrown; if it has, Failed is reported.
     /// </summary>
     private async void FillSlots()
     {
@@ -307,7 +313,15 @@ internal abstract class TransferQueue : IEventSubscriber
             }
             return;
         }
-        await FetchItemsAsync();
+        try
+        {
+            await FetchItemsAsync();
+        }
+        catch (Exception)
+        {
+            OnStatusChanged(LoadStatus.Failed);
+            return;
+        }
         OnStatusChanged(LoadStatus.Completed);
     }
 
@@ -328,8 +342,9 @@ internal abstract class TransferQueue : IEventSubscriber
 
     /// <summary>
     /// Each file is written to "&lt;name&gt;.temp" in its folder and renamed to its final name when
-    /// the transfer ends. The outer catch swallows everything because an exception escaping an
-    /// async void method would crash the process.
+    /// the transfer succeeds; a file that fails for good is deleted. The outer catch reports any
+    /// other exception as Failed, because an exception escaping an async void method would crash
+    /// the process.
     /// </summary>
     private async void DownloadItem(RequestInfo fileToDownload)
     {
@@ -395,9 +410,14 @@ internal abstract class TransferQueue : IEventSubscriber
             catch (Exception)
             {
                 activeDownloads.Remove(fileToDownload.FirstText());
-                // A failure flips to the other link and puts the item back at the front, so the
-                // next attempt retries the same file before moving on.
-                if (retryCount < MaxRetries)
+                // A pause puts the item back at the front without counting a retry. A failure
+                // flips to the other link and puts the item back at the front, so the next attempt
+                // retries the same file before moving on.
+                if (BulkDownloaderState == DownloadState.PAUSED)
+                {
+                    pendingItems.AddFirst(fileToDownload);
+                }
+                else if (retryCount < MaxRetries)
                 {
                     retryCount++;
                     useFallbackLink = !useFallbackLink;
@@ -405,23 +425,23 @@ internal abstract class TransferQueue : IEventSubscriber
                 }
                 else
                 {
-                    File.Move(tempPath, finalPath);
+                    File.Delete(tempPath);
                     activeDownloads.Remove(fileToDownload.FirstText());
-                    // A failure is reported for the whole queue only when nothing has completed
-                    // and nothing is left to try.
-                    if (completedCount == 0 && pendingItems.Count == 0)
+                    // A file that fails for good fails the whole queue, unless it was canceled.
+                    if (!stopped)
                     {
                         OnStatusChanged(LoadStatus.Failed);
                         stopped = true;
                     }
-                    else if (stopped)
+                    else
                     {
                         OnStatusChanged(LoadStatus.Cancelled);
                     }
                 }
             }
-            // Also runs after a retry was queued, so FillSlots picks up the re-added item.
-            if (!stopped)
+            // Also runs after a retry was queued, so FillSlots picks up the re-added item. A paused
+            // queue goes on in Connect.
+            if (!stopped && BulkDownloaderState != DownloadState.PAUSED)
             {
                 SetDownloadedBytes(DownloadedBytes() + downloader.Downloaded());
                 FillSlots();
@@ -429,6 +449,7 @@ internal abstract class TransferQueue : IEventSubscriber
         }
         catch
         {
+            OnStatusChanged(LoadStatus.Failed);
         }
     }
 

@@ -154,7 +154,7 @@ public sealed class TaskHelper
 {
     public static string FormatByteSize(long byteCount)
     {
-        var units = new[] { "Bit", "KB", "MB", "GB", "TB" };
+        var units = new[] { "B", "KB", "MB", "GB", "TB" };
         double size = byteCount;
         var unitIndex = 0;
 

@@ -205,4 +205,125 @@ public class BooksTests : TemporaryDataFolder
         Assert.True(written < 64 * 1024 * 1024);
         Assert.False(File.Exists(Path.Combine(target, "big.pack")));
     }
+
+    /// <summary>
+    /// Starts the transfer on its own and gives the status it ends with, Completed or Failed.
+    /// </summary>
+    private static async Task<LoadStatus> Outcome(TransferQueue transfer)
+    {
+        TaskCompletionSource<LoadStatus> end = new TaskCompletionSource<LoadStatus>();
+        transfer.Subscribe((sender, e) =>
+        {
+            if (e.GetPayload() == LoadStatus.Completed || e.GetPayload() == LoadStatus.Failed)
+            {
+                end.TrySetResult(e.GetPayload());
+            }
+        });
+        transfer.Start();
+        return await end.Task.WaitAsync(TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task FileThatCannotBeFetchedOrWrittenFailsTheTransfer()
+    {
+        string target = Directory.CreateDirectory(Path.Combine(folder, "book")).FullName;
+        WriteFile(folder, "p0.pack", 3000);
+        // The first file arrives and the second is not served: the transfer fails, and the second
+        // file is left neither under its name nor as its temporary file.
+        Assert.Equal(LoadStatus.Failed, await Outcome(new FileTransfer("b303", target, "p0.pack", "gone.pack")));
+        Assert.Equal(new[] { "p0.pack" }, Directory.GetFiles(target).Select(Path.GetFileName));
+        // No temporary file can be made in a missing folder.
+        Assert.Equal(LoadStatus.Failed, await Outcome(new FileTransfer("b304", Path.Combine(folder, "none"), "p0.pack")));
+    }
+
+    [Fact]
+    public async Task PausedTransferWritesNothingAndGoesOnWhenResumed()
+    {
+        string target = Directory.CreateDirectory(Path.Combine(folder, "book")).FullName;
+        string big = WriteFile(folder, "big.pack", 64 * 1024 * 1024);
+        string temp = Path.Combine(target, "big.pack.temp");
+        FileTransfer transfer = new FileTransfer("b305", target, "big.pack");
+        Task<LoadStatus> end = Outcome(transfer);
+        // Paused more often than a failing file is retried.
+        for (int pause = 0; pause < 4; pause++)
+        {
+            while (!File.Exists(temp) || new FileInfo(temp).Length == 0)
+            {
+                await Task.Delay(10);
+            }
+            transfer.Stop();
+            await Task.Delay(300);
+            long written = new FileInfo(temp).Length;
+            await Task.Delay(300);
+            Assert.Equal(written, new FileInfo(temp).Length);
+            transfer.Connect();
+        }
+        Assert.Equal(LoadStatus.Completed, await end);
+        Assert.Equal(File.ReadAllBytes(big), File.ReadAllBytes(Path.Combine(target, "big.pack")));
+    }
+
+    /// <summary>
+    /// A download that only reports what the test gives it; reading its progress runs Asked.
+    /// </summary>
+    private sealed class Download : IEventSubscriber
+    {
+        private readonly string id;
+        private EventHandler<PayloadEventArgs> handlers;
+        public float Progress;
+        public Action Asked;
+
+        public Download(string id)
+        {
+            this.id = id;
+        }
+
+        public void Raise(LoadStatus status) => handlers?.Invoke(this, new PayloadEventArgs(status));
+        public void Subscribe(EventHandler<PayloadEventArgs> handler) => handlers += handler;
+        public void Unsubscribe(EventHandler<PayloadEventArgs> handler) => handlers -= handler;
+        public void Start(bool little) { }
+        public void Unsubscribe() { }
+        public void Connect() { }
+        public void Stop() { }
+        public void Reset() { }
+        public void ReportFileStatus(string id) { }
+        public string GetId() => id;
+        public App.Ui.DownloadState GetState() => App.Ui.DownloadState.RUNNING;
+
+        public float GetProgress()
+        {
+            Asked?.Invoke();
+            return Progress;
+        }
+    }
+
+    [Fact]
+    public void QueuedDownloadIsHandledOnceWhenActivatedOrTakenAway()
+    {
+        DownloadManager manager = DownloadManager.GetInstance();
+        int completed = 0;
+        DownloadManager.DownloadEventHandler onCompleted = (sender, download) => completed++;
+        manager.SubscribeRemoved(onCompleted);
+        Download running = new Download("d1");
+        try
+        {
+            manager.Activate(running, false);
+            // Queued behind the running download, then activated with the same object.
+            Download queued = new Download("d2");
+            manager.Enqueue(queued, false);
+            manager.Activate(queued, false);
+            queued.Raise(LoadStatus.Completed);
+            Assert.Equal(1, completed);
+            // The running download is found finished while another thread takes away the only
+            // queued one.
+            running.Progress = 1f;
+            running.Asked = () => manager.Remove("d3");
+            manager.Enqueue(new Download("d3"), false);
+            Assert.False(manager.Contains("d3"));
+        }
+        finally
+        {
+            manager.UnsubscribeRemoved(onCompleted);
+            manager.Remove("d1");
+        }
+    }
 }

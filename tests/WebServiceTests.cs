@@ -107,6 +107,9 @@ public class WebServiceTests
         Assert.True(await FileDownloader2.ProbeAsync());
         Assert.Equal("update", File.ReadAllText(target + "AlvaTix-2.0.zip"));
         File.Delete(target + "AlvaTix-2.0.zip");
+        // An address that is not served is no update downloaded.
+        Data.AppUrl = LocalService.Stub.Url + "AlvaTix-2.1.zip";
+        Assert.False(await FileDownloader2.ProbeAsync());
     }
 
     [Fact]
